@@ -1,0 +1,13 @@
+using Microsoft.AspNet.SignalR;
+using System.Collections.Generic;
+using System.Web;
+using System.Web.Mvc;
+
+namespace VueWebApi.Hubs
+{
+    //用于服务器记录用户登录状态
+    public class UserInfo
+    {
+        public static IList<string> userList = new List<string>();//在线用户列表
+    }
+}

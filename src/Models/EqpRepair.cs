@@ -1,0 +1,54 @@
+using System.Data;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+
+namespace VueWebApi.Models
+{
+    public class EqpRepair
+    {
+        /// <summary>
+        /// code
+        /// </summary>
+        public string code
+        {
+            get;
+            set;
+        }
+        /// <summary>
+        /// name
+        /// </summary>
+        public string name
+        {
+            get;
+            set;
+        }
+        /// <summary>
+        /// repaircycle
+        /// </summary>
+        public string repaircycle
+        {
+            get;
+            set;
+        }
+        /// <summary>
+        /// description
+        /// </summary>
+        public string description
+        {
+            get;
+            set;
+        }
+        /// <summary>
+        /// Data
+        /// </summary>
+        public DataTable Data
+        {
+            get;
+            set;
+        }
+    }
+}
