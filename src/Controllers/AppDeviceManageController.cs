@@ -3,7 +3,6 @@ using System.Net.Http;
 using System.Web;
 using System.Web.Http;
 using System.Web.Http.Description;
-using ServiceStack.Redis;
 using VueWebApi.Models;
 using VueWebApi.Options;
 using Newtonsoft.Json;

@@ -90,5 +90,14 @@ namespace VueWebApi.Controllers
             LogHelper.WriteLogData1(Newtonsoft.Json.JsonConvert.SerializeObject(response));
             return Newtonsoft.Json.JsonConvert.SerializeObject(response);
         }
+
+        private dynamic DealOrderPayMsg(MessageBase message)
+        {
+            LogHelper.WriteLogData("开始OrderPay");
+            var orderPayContent = Newtonsoft.Json.JsonConvert.DeserializeObject<OrderPayContent>(message.bizContent.ToString());
+            Console.WriteLine("OrderNo:" + orderPayContent.orderNo);
+            LogHelper.WriteLogData("结束OrderPay");
+            return "OrderNo:" + orderPayContent.orderNo;
+        }
     }
 }

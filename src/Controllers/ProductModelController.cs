@@ -1,5 +1,4 @@
 using Newtonsoft.Json.Linq;
-using Swashbuckle.Swagger.Annotations;
 using VueWebApi.DLL.BLL;
 using VueWebApi.Models;
 using VueWebApi.Tools;

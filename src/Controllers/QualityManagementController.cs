@@ -1,12 +1,9 @@
-using Microsoft.Owin;
 using Newtonsoft.Json.Linq;
-using Swashbuckle.Swagger.Annotations;
 using VueWebApi.DLL.BLL;
 using VueWebApi.DLL.DAL;
 using VueWebApi.Models;
 using VueWebApi.Tools;
 using NPOI.XSSF.UserModel;
-using Swashbuckle.Swagger;
 
 using System.Net.Http;
 using System.Web;

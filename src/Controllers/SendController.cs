@@ -39,7 +39,7 @@ namespace VueWebApi.Controllers
             return Request.CreateResponse(HttpStatusCode.SwitchingProtocols);
         }
 
-        public async Task ProcessRequest(AspNetWebSocketContext context)
+        private async Task ProcessRequest(AspNetWebSocketContext context)
         {
             try
             {

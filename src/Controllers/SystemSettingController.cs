@@ -13,7 +13,6 @@ using System.Web;
 using System.Data.SqlClient;
 using Dapper;
 using Newtonsoft.Json;
-using ServiceStack.Redis;
 using System.Globalization;
 
 namespace VueWebApi.Controllers

@@ -1,7 +1,6 @@
 using Microsoft.AspNet.SignalR;
 using System.Collections.Generic;
 using System.Web;
-using System.Web.Mvc;
 
 namespace VueWebApi.Hubs
 {

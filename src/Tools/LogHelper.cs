@@ -59,5 +59,14 @@ namespace VueWebApi.Tools
             ILog log = LogManager.GetLogger(@"日志记录");
             log.Error(content);
         }
+        /// <summary>
+        /// 错误日志
+        /// </summary>
+        /// <param name="aa"></param>
+        public static void WriteLogData2(string aa)
+        {
+            ILog log = LogManager.GetLogger(@"日志记录");
+            log.Error(aa);
+        }
     }
 }

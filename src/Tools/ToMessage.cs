@@ -29,5 +29,13 @@ namespace VueWebApi.Tools
             };
             return response;
         }
+
+        /// <summary>
+        /// 以JSON返回本实例
+        /// </summary>
+        public HttpResponseMessage toJson()
+        {
+            return TJson.toJson(this);
+        }
     }
 }

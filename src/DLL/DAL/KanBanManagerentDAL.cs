@@ -71,7 +71,7 @@ namespace VueWebApi.DLL.DAL
                 // Split directly, so a null code there throws.
                 if (shopcode != null && shopcode != "")
                 {
-                    string[] shopcodeArry = Array.ConvertAll<string, string>(shopcode.Split(','
+                    string[] shopcodeArry = Array.ConvertAll<string, string>(shopcode.Split(new[] { ',' }
                    , StringSplitOptions.RemoveEmptyEntries), s => s.ToString());
                     // An order is listed only while its planned quantity exceeds good, bad and NG
                     // output summed over its final steps (isend='Y'). Example: plan 100 with 60
@@ -191,7 +191,7 @@ namespace VueWebApi.DLL.DAL
             DynamicParameters p = new DynamicParameters();
             // Split runs before the try block, so a null shopcode throws out of this method
             // instead of yielding a code 300 message.
-            string[] shopcodeArry = Array.ConvertAll<string, string>(shopcode.Split(','
+            string[] shopcodeArry = Array.ConvertAll<string, string>(shopcode.Split(new[] { ',' }
             , StringSplitOptions.RemoveEmptyEntries), s => s.ToString());
             try
             {
@@ -233,7 +233,7 @@ namespace VueWebApi.DLL.DAL
             string sql = "";
             DynamicParameters p = new DynamicParameters();
             // Split runs outside the try block; a null shopcode throws to the caller.
-            string[] shopcodeArry = Array.ConvertAll<string, string>(shopcode.Split(','
+            string[] shopcodeArry = Array.ConvertAll<string, string>(shopcode.Split(new[] { ',' }
             , StringSplitOptions.RemoveEmptyEntries), s => s.ToString());
             try
             {
@@ -278,7 +278,7 @@ namespace VueWebApi.DLL.DAL
             string sql = "";
             DynamicParameters p = new DynamicParameters();
             // Split runs outside the try block; a null shopcode throws to the caller.
-            string[] shopcodeArry = Array.ConvertAll<string, string>(shopcode.Split(','
+            string[] shopcodeArry = Array.ConvertAll<string, string>(shopcode.Split(new[] { ',' }
             , StringSplitOptions.RemoveEmptyEntries), s => s.ToString());
             try
             {
@@ -490,7 +490,7 @@ namespace VueWebApi.DLL.DAL
             {
                 // Here Split is inside the try block, so a null shopcode comes back as a code 300
                 // message carrying the exception text.
-                string[] shopcodeArry = Array.ConvertAll<string, string>(shopcode.Split(','
+                string[] shopcodeArry = Array.ConvertAll<string, string>(shopcode.Split(new[] { ',' }
                 , StringSplitOptions.RemoveEmptyEntries), s => s.ToString());
 
                 sql = @"select contents  from TSystemAnnouncement

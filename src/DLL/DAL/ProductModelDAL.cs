@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data.SqlClient;
 using System.Data;
-using FastReport.Export.Image;
 using VueWebApi.Models;
 using Dapper;
 

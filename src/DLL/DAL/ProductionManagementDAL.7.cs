@@ -176,11 +176,6 @@ namespace VueWebApi.DLL.DAL
 
 
         #region 公共
-        /// <summary>
-        /// One ToMessage instance is shared by every call on this class, and each call overwrites
-        /// its fields.
-        /// </summary>
-        public static ToMessage mes = new ToMessage();
         public static string strProcName = "";
         public static List<SqlParameter> listStr = new List<SqlParameter>();
         #endregion

@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="VueWebApi.WebApiApplication" Language="C#" %>
