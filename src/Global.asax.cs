@@ -1,3 +1,4 @@
+using Microsoft.AspNet.SignalR;
 using System;
 using System.Web;
 using System.Web.Http;
@@ -22,6 +23,8 @@ namespace VueWebApi
                     webRoute.RouteHandler = new SessionControllerRouteHandler();
                 }
             }
+            // 消息推送(Hubs/ChatHub)
+            RouteTable.Routes.MapHubs();
         }
 
         /// <summary>

@@ -2,6 +2,7 @@
 // package that runs here (Microsoft.AspNet.SignalR.Core needs Owin, which isn't served). It holds
 // only what Hubs/ChatHub.cs uses: Hub with Clients (All, Client, Clients) and Context.ConnectionId.
 // A message sent to a client is queued on its connection; HubEndpoint.cs hands it on over HTTP.
+using Newtonsoft.Json.Linq;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Dynamic;
@@ -29,7 +30,7 @@ namespace Microsoft.AspNet.SignalR
     public class HubMessage
     {
         public string method { get; set; }
-        public object[] args { get; set; }
+        public JArray args { get; set; }
     }
 
     public class HubConnectionContext
@@ -69,7 +70,8 @@ namespace Microsoft.AspNet.SignalR
                     BlockingCollection<HubMessage> queue;
                     if (id != null && Connections.TryGetValue(id, out queue))
                     {
-                        queue.Add(new HubMessage { method = binder.Name, args = args });
+                        // the arguments as they are now, not as the objects may later become
+                        queue.Add(new HubMessage { method = binder.Name, args = JArray.FromObject(args) });
                     }
                 }
                 result = null;
