@@ -415,11 +415,12 @@ namespace VueWebApi.Tools
 
                 for (int i = 0; i < sqlList.Count; i++)
                 {
-                    // Each element must expose public properties named "str" (the SQL text) and
-                    // "parm" (its parameters), for example new { str = ..., parm = ... }. If
-                    // either property is missing, GetProperty returns null and the call throws,
-                    // which rolls back the whole batch.
-                    conn.Execute(sqlList[i].GetType().GetProperty("str").GetValue(sqlList[i], null).ToString(), sqlList[i].GetType().GetProperty("parm").GetValue(sqlList[i], null), transaction);
+                    // Each element carries the SQL text as its first property and its parameters
+                    // as its second, whatever their names (new { str = ..., parm = ... },
+                    // new { sql = ..., parameters = ... }, Item<string, object>). A failing
+                    // statement rolls back the whole batch.
+                    System.Reflection.PropertyInfo[] item = sqlList[i].GetType().GetProperties();
+                    conn.Execute(item[0].GetValue(sqlList[i], null).ToString(), item[1].GetValue(sqlList[i], null), transaction);
                 }
                 transaction.Commit();
 
@@ -459,7 +460,8 @@ namespace VueWebApi.Tools
                     for (int i = 0; i < sqlList.Count; i++)
                     {
                         // Sums the rows affected across statements. An empty list returns 0.
-                        result += conn.Execute(sqlList[i].GetType().GetProperty("str").GetValue(sqlList[i], null).ToString(), sqlList[i].GetType().GetProperty("parm").GetValue(sqlList[i], null), transaction);
+                        System.Reflection.PropertyInfo[] item = sqlList[i].GetType().GetProperties();
+                        result += conn.Execute(item[0].GetValue(sqlList[i], null).ToString(), item[1].GetValue(sqlList[i], null), transaction);
                     }
                     transaction.Commit();
                 }
