@@ -33,13 +33,13 @@ redis-cli -p $REDIS_PORT ping >/dev/null 2>&1 || redis-server --daemonize yes --
 # SQL Server stand-in
 if [ -f stubs/SqlServer/bin/SqlServerStandIn.dll ]; then
   pkill -f "SqlServerStandIn.dll --port $SQL_PORT " 2>/dev/null || true
-  nohup dotnet stubs/SqlServer/bin/SqlServerStandIn.dll --port $SQL_PORT --database $DB_NAME --schema db/schema.sql $FRESH > $LOGS/sqlserver.log 2>&1 &
+  nohup dotnet stubs/SqlServer/bin/SqlServerStandIn.dll --port $SQL_PORT --database $DB_NAME --schema stubs/Erp/erp.sql --schema db/schema.sql $FRESH > $LOGS/sqlserver.log 2>&1 &
   for i in $(seq 60); do grep -q "listening" $LOGS/sqlserver.log && break; sleep 1; done
   grep -q "listening" $LOGS/sqlserver.log || { cat $LOGS/sqlserver.log; exit 1; }
 fi
 
 # the program: fastcgi-mono-server4 behind nginx
-pkill -f "fastcgi-mono-server4 /applications=/:$ROOT/src/ " 2>/dev/null || true
+pkill -f "fastcgi-mono-server4.exe /applications=/:$ROOT/src/ " 2>/dev/null || true
 [ -f $LOGS/nginx.pid ] && nginx -p "$ROOT/" -c $LOGS/nginx.conf -s stop 2>/dev/null || true
 sleep 1
 sed "s/8080/$HTTP_PORT/; s/9000/$FCGI_PORT/; s#/tmp/vuewebapi-nginx#$LOGS/nginx#" host/nginx.conf > $LOGS/nginx.conf

@@ -4,7 +4,7 @@ cd "$(dirname "$0")/.."
 HTTP_PORT=${HTTP_PORT:-8080} SQL_PORT=${SQL_PORT:-1433} REDIS_PORT=${REDIS_PORT:-6379}
 LOGS=/tmp/vuewebapi-$HTTP_PORT
 [ -f $LOGS/nginx.pid ] && nginx -p "$PWD/" -c $LOGS/nginx.conf -s stop 2>/dev/null
-pkill -f "fastcgi-mono-server4 /applications=/:$PWD/src/ "
+pkill -f "fastcgi-mono-server4.exe /applications=/:$PWD/src/ "
 pkill -f "SqlServerStandIn.dll --port $SQL_PORT "
 if [ "${1:-}" = "--all" ]; then
   redis-cli -p $REDIS_PORT shutdown nosave 2>/dev/null

@@ -1,3 +1,5 @@
+using System.Data;
+using System.Data.SqlClient;
 using System.Net.Http.Headers;
 using System.Text;
 using Newtonsoft.Json.Linq;
@@ -52,5 +54,33 @@ public class Api
         file.Headers.ContentType = new MediaTypeHeaderValue("application/octet-stream");
         form.Add(file, field, fileName);
         return JToken.Parse(await Text(await Http.PostAsync(path, form)));
+    }
+
+    /// <summary>A client logged in as the first administrator (admin / 123456), with its token.</summary>
+    public static async Task<Api> Admin()
+    {
+        var api = new Api();
+        var login = await api.Get("api/Login/LoginSave?username=admin&password=123456&usertype=PC");
+        Assert.Contains((string)login["code"], new[] { "200", "302" }); // 302: already logged in elsewhere
+        api.Token = (string)login["data"]["rediskey"];
+        return api;
+    }
+
+    /// <summary>A name no other test run uses.</summary>
+    public static string Unique(string prefix) => prefix + Guid.NewGuid().ToString("N")[..8];
+
+    /// <summary>The database, through the SQL Server stand-in (VUEWEBAPI_SQL), for data no route writes.</summary>
+    public static DataTable Sql(string sql, object args = null)
+    {
+        using var conn = new SqlConnection(Environment.GetEnvironmentVariable("VUEWEBAPI_SQL")
+            ?? "Data Source=127.0.0.1,1433;Initial Catalog=vuewebapi;User ID=sa;Password=sa;Encrypt=False");
+        conn.Open();
+        using var cmd = new SqlCommand(sql, conn);
+        if (args != null)
+            foreach (var p in args.GetType().GetProperties())
+                cmd.Parameters.AddWithValue("@" + p.Name, p.GetValue(args) ?? DBNull.Value);
+        var table = new DataTable();
+        using (var reader = cmd.ExecuteReader()) table.Load(reader);
+        return table;
     }
 }

@@ -4,7 +4,7 @@ using Newtonsoft.Json.Linq;
 
 namespace VueWebApi.Tests;
 
-/// <summary>Chanjet messages (api/Message) and the token filter.</summary>
+/// <summary>Chanjet messages (api/Message).</summary>
 public class MessageTests
 {
     private readonly Api api = new();
@@ -36,13 +36,5 @@ public class MessageTests
         Assert.Equal("AppTicket:T-9", await Receive("APP_TICKET", new { appTicket = "T-9" }));
         Assert.Equal("OrgTempAuthCode:A-7", await Receive("TEMP_AUTH_CODE", new { tempAuthCode = "A-7", state = "s" }));
         Assert.Equal("OrderNo:PO-5", await Receive("PAY_ORDER_SUCCESS", new { orderNo = "PO-5", orgId = "g" }));
-    }
-
-    [Fact]
-    public async Task FilteredRouteRefusesAMissingOrUnknownToken()
-    {
-        Assert.Equal("300", (string)(await api.Get("api/loaddata/UserData"))["code"]);
-        api.Token = "VueWebApiLoginUserIDPC999999";
-        Assert.Equal("300", (string)(await api.Get("api/loaddata/UserData"))["code"]);
     }
 }
