@@ -1,4 +1,9 @@
+using System.Threading;
+using System.Threading.Tasks;
+using System.Web;
 using System.Web.Http;
+using System.Web.Http.Controllers;
+using System.Web.Http.Metadata;
 
 namespace VueWebApi
 {
@@ -15,6 +20,24 @@ namespace VueWebApi
                 routeTemplate: "api/{controller}/{id}",
                 defaults: new { id = RouteParameter.Optional }
             );
+
+            // 上传文件(multipart/form-data)交给HttpPostedFileBase参数
+            config.ParameterBindingRules.Add(typeof(HttpPostedFileBase), p => new PostedFileBinding(p));
+        }
+    }
+
+    /// <summary>
+    /// 请求上传的文件(HttpContext.Current.Request.Files的第一个)作为参数值,无文件时为null
+    /// </summary>
+    public class PostedFileBinding : HttpParameterBinding
+    {
+        public PostedFileBinding(HttpParameterDescriptor descriptor) : base(descriptor) { }
+
+        public override Task ExecuteBindingAsync(ModelMetadataProvider metadataProvider, HttpActionContext actionContext, CancellationToken cancellationToken)
+        {
+            HttpFileCollection files = HttpContext.Current.Request.Files;
+            SetValue(actionContext, files.Count > 0 ? new HttpPostedFileWrapper(files[0]) : null);
+            return Task.FromResult(0);
         }
     }
 }

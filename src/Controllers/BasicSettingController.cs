@@ -362,7 +362,7 @@ namespace VueWebApi.Controllers
             string RoleTypeCode = obj["RoleTypeCode"].ToString();
             string description = obj["description"].ToString();
 
-            string usercode = HttpContext.Current.Request.Cookies["navTabId"].Value.ToString();
+            string usercode = HttpContext.Current.Request.Cookies["admin"].Value.ToString();
             string OperType = obj["OperType"].ToString();
 
             mes = BasicSettingBLL.AddUpdateRole(RoleId, RoleCode, RoleName, RoleTypeCode, description, usercode, OperType);
