@@ -563,13 +563,33 @@ static class Sql
         int sel = s.FindIndex(x => x.Is("SELECT"));
         if (sel < 0) return null;
         var res = new List<string>();
-        foreach (var (a, b) in SelectItems(s, sel, out _))
+        foreach (var (a, b) in SelectItems(s, sel, out int end))
         {
             var name = ItemName(s, a, b, out _, out _);
-            if (name == null) return null;
+            if (name == null)
+            {
+                // a bare '*' over one derived table: that table's columns, as it spells them
+                var inner = b - a == 1 ? DerivedColumns(s, end) : null;
+                if (inner == null) return null;
+                res.AddRange(inner);
+                continue;
+            }
             res.Add(name);
         }
         return res;
+    }
+
+    /// <summary>The result columns of "FROM (SELECT ..) [AS] x" at s[from] when that derived table
+    /// is all the FROM clause holds; null otherwise.</summary>
+    static List<string> DerivedColumns(List<Node> s, int from)
+    {
+        if (from + 1 >= s.Count || !s[from].Is("FROM") || s[from + 1].Kind != K.Group) return null;
+        int k = from + 2;
+        if (k < s.Count && s[k].Is("AS")) k++;
+        if (k < s.Count && s[k].IsIdent) k++;
+        if (k < s.Count && !(s[k].Kind == K.Semi || s[k].IsAny("WHERE", "GROUP", "HAVING", "ORDER", "UNION", "EXCEPT", "INTERSECT", "OPTION"))) return null;
+        var kids = s[from + 1].Kids;
+        return kids.Count > 0 && kids[0].Is("SELECT") ? ResultColumns(kids) : null;
     }
 
     static void CollectNames(List<Node> s, Translated t)

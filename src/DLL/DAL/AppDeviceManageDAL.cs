@@ -167,7 +167,7 @@ namespace VueWebApi.DLL.DAL
                     thisParam = new
                     {
                         cunm2 = RuleNo,
-                        RightCode = "1027"
+                        RightCode = "2040"
                     }
                 });
 
@@ -344,7 +344,7 @@ namespace VueWebApi.DLL.DAL
                     thisParam = new
                     {
                         cunm2 = RuleNo,
-                        RightCode = "1028"
+                        RightCode = "2041"
                     }
                 });
 
@@ -917,7 +917,7 @@ namespace VueWebApi.DLL.DAL
                         from TAnDon_Roul_ConFig A
                         inner join TAnDonType B on A.andotype_code=B.code
                         inner  join TEqpInfo E on A.wkshp_code=e.wksp_code
-                        left join(select type,wkshp_code,eqp_code  from TAnDon_Task_Info where eqp_code=@eqpcode and wkshp_code=@wkshpcode and status='START') F on A.wkshp_code=F.wkshp_code and E.code=F.eqp_code
+                        left join(select type,wkshp_code,eqp_code  from TAnDon_Task_Info where eqp_code=@eqpcode and wkshp_code=@wkshpcode and status='START') F on A.wkshp_code=F.wkshp_code and E.code=F.eqp_code and A.andotype_code=F.type
                         where A.wkshp_code=@wkshpcode and E.code=@eqpcode and A.enable='N'";
                 param.Add("@wkshpcode", wkshpcode);
                 param.Add("@eqpcode", eqpcode);
@@ -1029,7 +1029,7 @@ namespace VueWebApi.DLL.DAL
                                 wkshp_code = wkshpcode,
                                 eqp_code = eqpcode,
                                 type = code,
-                                resp_user = json[i].children[j].usercode,
+                                resp_user = json[i].children[j].username,
                                 status = "N"
                             }
                         });
