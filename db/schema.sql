@@ -922,7 +922,7 @@ CREATE TABLE TSystemAnnouncement (
     lm_user nvarchar(100),
     lm_date datetime,
     if_cancel nvarchar(50),
-    cancel_date datetime,
+    cancel_date nvarchar(50),
     priority nvarchar(50),
     is_delete nvarchar(50) DEFAULT '0'
 );

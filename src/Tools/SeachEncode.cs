@@ -103,9 +103,10 @@ namespace VueWebApi.Tools
                                     digit = newbit + newdigit.ToString();
                                 }
                                 data = prefix + each + digit;
-                                // In this branch value is never written back, so the stored
-                                // counter stays unchanged and the next call returns the same
-                                // number again.
+                                sqlone = @"update T_CodeRules set value=@cunm2  where rightcode=@rightcode";
+                                parameters.Add("@cunm2", digit);
+                                parameters.Add("@rightcode", rightcode);
+                                ObjectData.Add(new { query = sqlone, parameter = parameters });
                                 sucessceb = DapperHelper.DoTransaction(ObjectData);
                                 if (sucessceb)
                                 {
@@ -156,6 +157,10 @@ namespace VueWebApi.Tools
                                     digit = newbit + newdigit.ToString();
                                 }
                                 data = prefix + each + digit;
+                                sqlone = @"update T_CodeRules set value=@cunm2  where rightcode=@rightcode";
+                                parameters.Add("@cunm2", digit);
+                                parameters.Add("@rightcode", rightcode);
+                                ObjectData.Add(new { query = sqlone, parameter = parameters });
                                 sucessceb = DapperHelper.DoTransaction(ObjectData);
                                 if (sucessceb)
                                 {
@@ -201,6 +206,10 @@ namespace VueWebApi.Tools
                                     digit = newbit + newdigit.ToString();
                                 }
                                 data = prefix + each + digit;
+                                sqlone = @"update T_CodeRules set value=@cunm2  where rightcode=@rightcode";
+                                parameters.Add("@cunm2", digit);
+                                parameters.Add("@rightcode", rightcode);
+                                ObjectData.Add(new { query = sqlone, parameter = parameters });
                                 sucessceb = DapperHelper.DoTransaction(ObjectData);
                                 if (sucessceb)
                                 {

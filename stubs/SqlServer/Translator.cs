@@ -1204,7 +1204,14 @@ static class Sql
         List<Node> Join(params List<Node>[] parts) { var r = new List<Node>(); foreach (var p in parts) { if (r.Count > 0) r.Add(Node.Comma()); r.AddRange(p); } return r; }
         switch (name)
         {
-            case "isnull": Call("COALESCE", Level(g.Kids)); break;
+            case "isnull":
+                // ISNULL takes the type of its first argument: a bare number after a typed first argument goes in
+                // untyped ('0'), so that ISNULL(max(varchar_col), 0) stays varchar as in T-SQL.
+                if (args.Count == 2 && args[1].Count == 1 && args[1][0].Kind == K.Num
+                    && !(args[0].Count == 1 && (args[0][0].Kind is K.Str or K.Raw or K.Num || args[0][0].Is("NULL"))))
+                    Call("COALESCE", Join(A(0), new List<Node> { Node.S(args[1][0].Text) }));
+                else Call("COALESCE", Level(g.Kids));
+                break;
             case "count":
                 {
                     var inner = new List<Node> { Node.R("count"), Node.G(Level(g.Kids), false) };
