@@ -775,9 +775,7 @@ CREATE TABLE TOrganization (
     parent_id int DEFAULT 0,
     lm_user nvarchar(100),
     lm_date datetime,
-    is_delete nvarchar(50) DEFAULT '0',
-    code nvarchar(100),
-    name nvarchar(200)
+    is_delete nvarchar(50) DEFAULT '0'
 );
 GO
 

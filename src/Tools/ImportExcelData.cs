@@ -981,7 +981,7 @@ namespace VueWebApi.Tools
                 return message;
             }
 
-            if (excelTable[0].Columns.Count != 6)
+            if (excelTable[0].Columns.Count != 5)
             {
                 code = "300";
                 message = "设备保养项目模板不符合规范,请检查列名字段数";
@@ -1036,7 +1036,7 @@ namespace VueWebApi.Tools
                 return message;
             }
 
-            if (excelTable[0].Columns.Count != 6)
+            if (excelTable[0].Columns.Count != 5)
             {
                 code = "300";
                 message = "设备保养项目模板不符合规范,请检查列名字段数";
@@ -3553,7 +3553,7 @@ namespace VueWebApi.Tools
                 {
 
                     #region 车间编码:车间编码需要关联车间信息表获取
-                    string strSql = @"select code,name from TOrganization where org_name=@wkshp and description='W' and is_delete<>'1'";
+                    string strSql = @"select org_code as code,org_name as name from TOrganization where org_name=@wkshp and description='W' and is_delete<>'1'";
                     parameters.Add("@wkshp", excelTable[2].Rows[i][6].ToString());
                     DataTable detedt = DapperHelper.selectdata(strSql, parameters);
                     #endregion
@@ -3569,7 +3569,7 @@ namespace VueWebApi.Tools
                             devicename = excelTable[2].Rows[i][2].ToString().Trim(),
                             devicetype = excelTable[2].Rows[i][3].ToString().Trim(),
                             devicegroup = excelTable[2].Rows[i][4].ToString().Trim(),
-                            workshop = excelTable[2].Rows[i][6].ToString().Trim(),
+                            workshop = detedt.Rows.Count > 0 ? detedt.Rows[0]["code"].ToString() : "",
                             importdate = excelTable[2].Rows[i][5].ToString().Trim(),
                             ratio = excelTable[2].Rows[i][8].ToString().Trim(),
                             status = excelTable[2].Rows[i][7].ToString().Trim(),
@@ -3723,7 +3723,7 @@ namespace VueWebApi.Tools
                 {
                     string cycle = "";
                     string isscan = "";
-                    switch (excelTable.Rows[i][4].ToString().Trim())
+                    switch (excelTable.Rows[i][3].ToString().Trim())
                     {
                         case "是":
                             isscan = "Y";
@@ -3744,7 +3744,7 @@ namespace VueWebApi.Tools
                         {
                             code = excelTable.Rows[i][1].ToString().Trim(),
                             name = excelTable.Rows[i][2].ToString().Trim(),
-                            descr = excelTable.Rows[i][5].ToString().Trim(),
+                            descr = excelTable.Rows[i][4].ToString().Trim(),
                             isscan = isscan,
                             cycle = "",
                             Operator = User,
