@@ -291,7 +291,17 @@ sealed class Session : IDisposable
     void Pg(string sql) { using var c = new NpgsqlCommand(sql, pg); c.ExecuteNonQuery(); }
 
     // ----- the interpreter -------------------------------------------------------------------------
-    public void RunText(string text, Scope sc) => Exec(Parser.Parse(text), sc);
+    public void RunText(string text, Scope sc)
+    {
+        var b = Parser.Parse(text);
+        // a batch that begins with a procedure's name runs that procedure, as if EXEC came first
+        if (b.Body.Count > 0 && b.Body[0] is SqlS q && q.N.Count > 0 && q.N[0].Kind is K.Word or K.QId)
+        {
+            var e = Parser.ParseExec(q.N.Prepend(Node.W("EXEC")).ToList());
+            if (cat.Proc(NormName(e.Proc)) != null) b.Body[0] = e;
+        }
+        Exec(b, sc);
+    }
 
     Flow Exec(Stmt s, Scope sc)
     {

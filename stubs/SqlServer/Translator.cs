@@ -365,7 +365,7 @@ static class Parser
         return res;
     }
 
-    static ExecS ParseExec(List<Node> all)
+    public static ExecS ParseExec(List<Node> all)
     {
         var e = new ExecS(); int k = 1;
         if (k < all.Count && all[k].Kind == K.Group) { e.Dynamic = all[k].Kids; return e; }
