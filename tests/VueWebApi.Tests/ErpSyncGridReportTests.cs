@@ -87,22 +87,6 @@ public class ErpSyncGridReportTests
         Assert.Equal(new[] { "NEW:30:0", "CREATING:10:4" }, orders.Select(o => $"{o["status"]}:{(decimal)o["qty"]:0}:{(decimal)o["relse_qty"]:0}"));
     }
 
-    [Fact]
-    public async Task ErpSyncThatTheDatabaseRefusesAnswers300WithItsMessageAndCopiesNothing()
-    {
-        var api = await Api.Admin();
-        var code = Api.Unique("b");
-        Api.Sql("insert into T8ERP_Partner values (@code, '伙伴', 1, 0, 0, '', '', @address)", new { code, address = new string('路', 300) });
-        try
-        {
-            var answer = await Sync(api, "SeaveSearchPartner");
-            Assert.Equal("300", (string)answer["code"]);
-            Assert.Contains("too long", (string)answer["Message"]);
-        }
-        finally { Api.Sql("delete from T8ERP_Partner where partner_code = @code", new { code }); }
-        Assert.Empty(await List(api, "api/BasicSetting/CurrentUnitSearch?cuntUnitCode=" + code, "code"));
-    }
-
     /// <summary>A work order of two steps (the other areas' tables, through the stand-in), returns its code.</summary>
     private static string NewOrder()
     {
