@@ -57,14 +57,16 @@ public class Api
     }
 
     /// <summary>A client logged in as the first administrator (admin / 123456), with its token.</summary>
-    public static async Task<Api> Admin()
+    public static async Task<Api> Admin() => new Api { Token = await adminToken.Value };
+
+    // one login for the whole run: LoginDAL keeps its query parameters in static fields, so
+    // logins at the same moment can spoil each other
+    private static readonly Lazy<Task<string>> adminToken = new(async () =>
     {
-        var api = new Api();
-        var login = await api.Get("api/Login/LoginSave?username=admin&password=123456&usertype=PC");
+        var login = await new Api().Get("api/Login/LoginSave?username=admin&password=123456&usertype=PC");
         Assert.Contains((string)login["code"], new[] { "200", "302" }); // 302: already logged in elsewhere
-        api.Token = (string)login["data"]["rediskey"];
-        return api;
-    }
+        return (string)login["data"]["rediskey"];
+    });
 
     /// <summary>A name no other test run uses.</summary>
     public static string Unique(string prefix) => prefix + Guid.NewGuid().ToString("N")[..8];
