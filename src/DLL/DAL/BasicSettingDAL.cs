@@ -1810,8 +1810,11 @@ namespace VueWebApi.DLL.DAL
                 }
                 else
                 {
+                    sql = "select ISNULL(IDENT_CURRENT('TAnDon_Roul_ConFig')+1,1) as id";
+                    DataTable dtdata = DapperHelper.selecttable(sql);
+                    mid = Convert.ToInt32(dtdata.Rows[0]["ID"].ToString());
                     sql = "insert into TAnDon_Roul_ConFig(wkshp_code,andotype_code,lm_user,lm_date,enable) values(@wkshp_code,@andotype_code,@lm_user,@lm_date,@enable)";
-                    mid = DapperHelper.insertReturnId0(sql, new { wkshp_code = wkshopcode, andotype_code = calltypecode,lm_user=usercode, lm_date = DateTime.Now.ToString(),enable }, "TAnDon_Roul_ConFig");
+                    list.Add(new { sql = sql, parameters = new { wkshp_code = wkshopcode, andotype_code = calltypecode,lm_user=usercode, lm_date = DateTime.Now.ToString(),enable } });
                 }
 
                 for (int i=0;i<json.Rows.Count;i++)
