@@ -46,16 +46,6 @@ CREATE TABLE mes_tk_wms_stock (
 );
 GO
 
-CREATE TABLE mes_tk_wrk_man (
-    wo_code nvarchar(100),
-    status nvarchar(50),
-    plan_startdate datetime,
-    plan_enddate datetime,
-    exchag nvarchar(50),
-    allocfag nvarchar(50)
-);
-GO
-
 CREATE TABLE T_Bas_Login (
     usercode nvarchar(100),
     origin nvarchar(50),
@@ -609,7 +599,9 @@ CREATE TABLE TK_Wrk_Man (
     piroque nvarchar(50),
     closeuser nvarchar(100),
     closedate datetime,
-    isaps nvarchar(50)
+    isaps nvarchar(50),
+    exchag nvarchar(50),
+    allocfag nvarchar(50)
 );
 GO
 
@@ -623,8 +615,8 @@ CREATE TABLE TK_Wrk_OutRecord (
     style nvarchar(50),
     lm_date datetime,
     fqty decimal(18,4),
-    ng_qty decimal(18,4),
-    bad_qty decimal(18,4),
+    ng_qty decimal(18,4) DEFAULT 0,
+    bad_qty decimal(18,4) DEFAULT 0,
     step_seq int,
     lm_user nvarchar(100)
 );
@@ -643,7 +635,7 @@ CREATE TABLE TK_Wrk_OutRecordSub (
     lm_date datetime,
     sqty decimal(18,4),
     ng_qty decimal(18,4),
-    bad_qty decimal(18,4)
+    bad_qty decimal(18,4) DEFAULT 0
 );
 GO
 
@@ -663,7 +655,7 @@ CREATE TABLE TK_Wrk_Record (
     open_time datetime,
     start_qty decimal(18,4),
     ng_qty decimal(18,4),
-    bad_qty decimal(18,4)
+    bad_qty decimal(18,4) DEFAULT 0
 );
 GO
 
@@ -679,9 +671,9 @@ CREATE TABLE TK_Wrk_RecordSub (
     style nvarchar(50),
     lm_user nvarchar(100),
     lm_date datetime,
-    bad_qty decimal(18,4),
-    verify nvarchar(50),
-    bad_money decimal(18,4),
+    bad_qty decimal(18,4) DEFAULT 0,
+    verify nvarchar(50) DEFAULT 'N',
+    bad_money decimal(18,4) DEFAULT 0,
     updatereportuser nvarchar(100),
     updatereportdate datetime,
     verifyuser nvarchar(100),
@@ -692,9 +684,9 @@ GO
 CREATE TABLE TK_Wrk_Step (
     id int IDENTITY(1,1) PRIMARY KEY,
     wo_code nvarchar(100),
-    good_qty decimal(18,4),
-    ng_qty decimal(18,4),
-    bad_qty decimal(18,4),
+    good_qty decimal(18,4) DEFAULT 0,
+    ng_qty decimal(18,4) DEFAULT 0,
+    bad_qty decimal(18,4) DEFAULT 0,
     isend nvarchar(50),
     seq int,
     step_code nvarchar(100),

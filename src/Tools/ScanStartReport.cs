@@ -398,13 +398,8 @@ namespace VueWebApi.Tools
                                         var resultsql = DapperHelper.selectdata(selectsql, dp);
                                         if (resultsql.Rows.Count > 0)
                                         {
-                                            // Only the first report row of the previous step is
-                                            // read here. Its good quantity is not summed over all
-                                            // rows.
-                                            string goodqty = resultsql.Rows[0]["GOOD_QTY"].ToString();//上道良品数据
+                                            string goodqty = resultsql.AsEnumerable().Select(d => d.Field<decimal>("GOOD_QTY")).Sum().ToString();//上道良品数据
                                             sdr.planqty = decimal.Parse(resultdata.Rows[0]["PLAN_QTY"].ToString());
-                                            // decimal.Parse throws on an empty or null GOOD_QTY.
-                                            // The catch then handles the exception.
                                             sdr.startqty = decimal.Parse(goodqty);
                                             sdr.noreportqty = decimal.Parse(goodqty);
                                             sdr.reportqty = 0;
@@ -624,9 +619,7 @@ namespace VueWebApi.Tools
                                         // Nothing has been issued yet, so the full plan is open.
                                         sdr.planqty = decimal.Parse(resultdata.Rows[0]["PLAN_QTY"].ToString());
                                         sdr.noreportqty = decimal.Parse(resultdata.Rows[0]["PLAN_QTY"].ToString());
-                                        // reportqty is set to the plan quantity here, although
-                                        // nothing has been issued.
-                                        sdr.reportqty = decimal.Parse(resultdata.Rows[0]["PLAN_QTY"].ToString());
+                                        sdr.reportqty = 0;
                                         sdr.startqty = decimal.Parse(resultdata.Rows[0]["PLAN_QTY"].ToString()); ;
                                         mes.code = "200";
                                         mes.count = 2;

@@ -1204,7 +1204,13 @@ static class Sql
         List<Node> Join(params List<Node>[] parts) { var r = new List<Node>(); foreach (var p in parts) { if (r.Count > 0) r.Add(Node.Comma()); r.AddRange(p); } return r; }
         switch (name)
         {
-            case "isnull": Call("COALESCE", Level(g.Kids)); break;
+            case "isnull":
+                // T-SQL converts the second argument to the first one's type: a number there becomes an
+                // untyped literal, so ISNULL(MAX(varchar), 0) stays varchar as in T-SQL.
+                if (args.Count == 2 && args[1].Count == 1 && args[1][0].Kind == K.Num && !(args[0].Count == 1 && args[0][0].Kind is K.Str or K.Num or K.Raw))
+                    Call("COALESCE", Join(A(0), new List<Node> { Node.S(args[1][0].Text) }));
+                else Call("COALESCE", Level(g.Kids));
+                break;
             case "count":
                 {
                     var inner = new List<Node> { Node.R("count"), Node.G(Level(g.Kids), false) };

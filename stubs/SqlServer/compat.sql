@@ -134,6 +134,9 @@ CREATE OR REPLACE FUNCTION string_split(s text, sep text) RETURNS TABLE(value te
 -- (5 + '1' resolves the literal as a number, as T-SQL converts it). 'a' + NULL is NULL as in T-SQL.
 
 -- Numbers ------------------------------------------------------------------------------------
+-- varchar + number adds, as T-SQL converts the varchar to the number's type ('7' + 1 = 8).
+CREATE OR REPLACE FUNCTION __text_add_num(text, numeric) RETURNS numeric LANGUAGE sql IMMUTABLE
+  AS $$ SELECT $1::numeric + $2 $$;
 CREATE OR REPLACE FUNCTION round(double precision, int) RETURNS double precision LANGUAGE sql IMMUTABLE
   AS $$ SELECT round($1::numeric, $2)::double precision $$;
 CREATE OR REPLACE FUNCTION round(numeric, int, int) RETURNS numeric LANGUAGE sql IMMUTABLE
@@ -174,6 +177,9 @@ CREATE OR REPLACE FUNCTION object_id(t text, kind text) RETURNS int LANGUAGE sql
 DO $$ BEGIN
   IF NOT EXISTS (SELECT 1 FROM pg_operator WHERE oprname = '+' AND oprleft = 'text'::regtype AND oprright = 'text'::regtype) THEN
     CREATE OPERATOR + (LEFTARG = text, RIGHTARG = text, FUNCTION = textcat);
+  END IF;
+  IF NOT EXISTS (SELECT 1 FROM pg_operator WHERE oprname = '+' AND oprleft = 'text'::regtype AND oprright = 'numeric'::regtype) THEN
+    CREATE OPERATOR + (LEFTARG = text, RIGHTARG = numeric, FUNCTION = __text_add_num);
   END IF;
   IF NOT EXISTS (SELECT 1 FROM pg_operator WHERE oprname = '+' AND oprleft = 'timestamp'::regtype AND oprright = 'numeric'::regtype) THEN
     CREATE OPERATOR + (LEFTARG = timestamp, RIGHTARG = numeric, FUNCTION = __ts_add_days);

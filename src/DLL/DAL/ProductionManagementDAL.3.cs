@@ -84,8 +84,8 @@ namespace VueWebApi.DLL.DAL
                     {
                         sqlStr = @"insert into  TK_Wrk_RecordSub(m_id,eqp_code,report_person,report_date,report_qty,usergroup_code,ng_qty,style,lm_user,lm_date) 
                                 values(@m_id,@eqp_code,@report_person,@report_date,@report_qty,@usergroup_code,@ng_qty,@style,@lm_user,@lm_date)";
-                        trans.Add(new { sqlStr, param = new { m_id = int.Parse(dt5.Rows[0]["ID"].ToString()), eqpcode, report_person = saleuser[i], report_date = dt, report_qty = reportqty,
-                            usergroupcode, ngqty, style = "B", lm_user = username, lm_date = dt } });
+                        trans.Add(new { sqlStr, param = new { m_id = int.Parse(dt5.Rows[0]["ID"].ToString()), eqp_code = eqpcode, report_person = saleuser[i], report_date = dt, report_qty = reportqty,
+                            usergroup_code = usergroupcode, ng_qty = ngqty, style = "B", lm_user = username, lm_date = dt } });
                     }
                     // Defect rows are written only when a code list was sent and the defect
                     // quantity is not the literal "0".
@@ -132,8 +132,8 @@ namespace VueWebApi.DLL.DAL
                             sqlStr,
                             param = new
                             {
-                                m_id = int.Parse(dt5.Rows[0]["ID"].ToString()), eqpcode, report_person = saleuser[i], report_date = dt, report_qty = reportqty,
-                                usergroupcode, ngqty, style = "B", lm_user = username, lm_date = dt
+                                m_id = int.Parse(dt5.Rows[0]["ID"].ToString()), eqp_code = eqpcode, report_person = saleuser[i], report_date = dt, report_qty = reportqty,
+                                usergroup_code = usergroupcode, ng_qty = ngqty, style = "B", lm_user = username, lm_date = dt
                             }
                         });
                     }
@@ -220,7 +220,7 @@ namespace VueWebApi.DLL.DAL
                 {
                     sqlStr = @"update TK_Wrk_OutRecord set fqty=fqty+@fqty,lm_user=@username,lm_date=@CreateDate
                              where wo_code=@mesordercode and step_code=@stepcode and wx_code=@wx_code and style='F'";
-                    trans.Add(new { sqlStr, param = new { mesordercode, stepcode, wx_code= wxcode, fqty = decimal.Parse(fqty), username, lm_date = dt } });
+                    trans.Add(new { sqlStr, param = new { mesordercode, stepcode, wx_code= wxcode, fqty = decimal.Parse(fqty), username, CreateDate = dt } });
                     sqlStr = @"insert into  TK_Wrk_OutRecordSub(m_id,wx_code,out_person,out_time,fqty,style,lm_user,lm_date) 
                                 values(@m_id,@wx_code,@out_person,@out_time,@fqty,@style,@lm_user,@lm_date)";
                     // For a repeat dispatch, the sub row links to the id of the existing header
@@ -244,7 +244,7 @@ namespace VueWebApi.DLL.DAL
                         sqlStr,
                         param = new
                         {
-                            mesordercode, stepseq, stepcode, wx_code = wxcode, partcode, style= 'F', fqty, username, lm_date = dt
+                            mesordercode, stepseq, stepcode, wx_code = wxcode, partcode, style= 'F', fqty, lm_user = username, lm_date = dt
                         }
                     });
 
@@ -373,11 +373,10 @@ namespace VueWebApi.DLL.DAL
                     
 
                     // The remaining quantity is the dispatched FQTY minus what has already been
-                    // received. Only SQTY is summed here, so earlier defect quantities are not
-                    // subtracted. Example: 100 sent, 60 received so far, a new receipt of 30 good
-                    // plus 15 defective gives 105 > 100, so it is rejected and 40 is shown as
-                    // pending.
-                    decimal sqty1 = dt1.AsEnumerable().Select(d => d.Field<decimal>("SQTY")).Sum();
+                    // received, good, defective and scrapped. Example: 100 sent, 60 good and 10
+                    // defective received so far, a new receipt of 30 good plus 15 defective gives
+                    // 115 > 100, so it is rejected and 30 is shown as pending.
+                    decimal sqty1 = dt1.AsEnumerable().Select(d => d.Field<decimal>("SQTY") + d.Field<decimal>("NG_QTY") + d.Field<decimal>("BAD_QTY")).Sum();
                     decimal fqty = dt3.AsEnumerable().Select(d => d.Field<decimal>("FQTY")).Sum();
 
                     if (sqty1 + decimal.Parse(sqty)+ decimal.Parse(ngqty) > fqty)
@@ -557,9 +556,9 @@ namespace VueWebApi.DLL.DAL
                             {
                                 record_subid = int.Parse(json.Data.Rows[i]["M_ID"].ToString())
                                 ,wo_code= json.Data.Rows[i]["WO_CODE"].ToString()
-                                ,partnumber= json.Data.Rows[i]["MATERIEL_CODE"].ToString()
+                                ,partcode= json.Data.Rows[i]["MATERIEL_CODE"].ToString()
                                 ,stepseq= json.Data.Rows[i]["SEQ"].ToString()
-                                ,step_code= json.Data.Rows[i]["STEP_CODE"].ToString()
+                                ,stepcode= json.Data.Rows[i]["STEP_CODE"].ToString()
                                 ,repair_qty=decimal.Parse(json.Data.Rows[i]["REPAIR_QTY"].ToString())
                                 ,bad_qty=decimal.Parse(json.Data.Rows[i]["BAD_QTY"].ToString())
                                 ,defect_code= json.Data.Rows[i]["DEFECT_CODE"].ToString()
@@ -609,11 +608,11 @@ namespace VueWebApi.DLL.DAL
                                 ,
                                 wo_code = json.Data.Rows[i]["WO_CODE"].ToString()
                                 ,
-                                partnumber = json.Data.Rows[i]["MATERIEL_CODE"].ToString()
+                                partcode = json.Data.Rows[i]["MATERIEL_CODE"].ToString()
                                 ,
                                 stepseq = json.Data.Rows[i]["SEQ"].ToString()
                                 ,
-                                step_code = json.Data.Rows[i]["STEP_CODE"].ToString()
+                                stepcode = json.Data.Rows[i]["STEP_CODE"].ToString()
                                 ,
                                 repair_qty = decimal.Parse(json.Data.Rows[i]["REPAIR_QTY"].ToString())
                                 ,

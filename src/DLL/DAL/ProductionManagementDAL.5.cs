@@ -132,12 +132,8 @@ namespace VueWebApi.DLL.DAL
                         list_sql.Add(new { sqlexec, par = new { wo_code = json[c].wo_code.ToString(), partnumber = json[c].partnumber.ToString(), step_seq = json[c].step_seq.ToString(), step_code = json[c].step_code.ToString(), record_id = int.Parse(json[c].id), style = "B" } });
                         sqlexec = @"delete from CSR_WorkRecord_DefectHandle where  wo_code=@wo_code and partnumber=@partnumber and step_seq=@step_seq and step_code=@step_code and record_subid=@record_subid and style=@style";//删除处置
                         list_sql.Add(new { sqlexec, par = new { wo_code = json[c].wo_code.ToString(), partnumber = json[c].partnumber.ToString(), step_seq = json[c].step_seq.ToString(), step_code = json[c].step_code.ToString(), record_subid = int.Parse(json[c].id), style = "B" } });
-                        // In this delete id comes from json.id and m_id from json.sbid. The
-                        // un-approve update above maps them the other way round (m_id from id, id
-                        // from sbid), so keep each mapping as it stands when editing either
-                        // statement.
                         sqlexec = @"delete from TK_Wrk_RecordSub where  id=@id and m_id=@m_id and style=@style";//删除派工
-                        list_sql.Add(new { sqlexec, par = new { id = int.Parse(json[c].id), m_id = int.Parse(json[c].sbid), style = "B" } });
+                        list_sql.Add(new { sqlexec, par = new { id = int.Parse(json[c].sbid), m_id = int.Parse(json[c].id), style = "B" } });
 
                         //主表
                         sqlexec = @"delete from TK_Wrk_Record where  id=@id and style=@style";//删除主表

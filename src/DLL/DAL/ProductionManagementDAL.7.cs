@@ -144,7 +144,7 @@ namespace VueWebApi.DLL.DAL
                 // BottFrointv days forward. Both are 0 here (BottFrointv comes from the query's
                 // constant '0'), so the bottleneck dates are kept without their time.
                 list.Add(new { sql = psql, parameters = new { plan_startdate = Convert.ToDateTime(Startgs).AddDays(Convert.ToDouble(-BottPrev)).ToString("yyyy-MM-dd"), plan_enddate = Convert.ToDateTime(Endgs).AddDays(Convert.ToDouble(BottFrointv)).ToString("yyyy-MM-dd"), sched_qty = allocQty, wocode = wocode } });
-                psql = @"update mes_tk_wrk_man set status='SCHED',plan_startdate =convert(varchar(100),@plan_startdate,21),  plan_enddate =convert(varchar(100),@plan_enddate,21), exchag='Y',allocfag='N' where wo_code =@wocode";
+                psql = @"update TK_Wrk_Man set status='SCHED',plan_startdate =convert(varchar(100),@plan_startdate,21),  plan_enddate =convert(varchar(100),@plan_enddate,21), exchag='Y',allocfag='N' where wo_code =@wocode";
                 list.Add(new { sql = psql, parameters = new { plan_startdate = Convert.ToDateTime(Startgs).AddDays(Convert.ToDouble(-BottPrev)).ToString("yyyy-MM-dd"), plan_enddate = Convert.ToDateTime(Endgs).AddDays(Convert.ToDouble(BottFrointv)).ToString("yyyy-MM-dd"), sched_qty = allocQty, wocode = wocode } });
                 // Material shares, step dates and the order header commit or fail together. The
                 // allocations and summaries committed earlier are not rolled back if this

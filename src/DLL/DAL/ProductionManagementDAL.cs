@@ -226,7 +226,7 @@ namespace VueWebApi.DLL.DAL
             DynamicParameters parameters = new DynamicParameters();
             try
             {
-                strsql = "select *  from TK_Wrk_Man where m_po=@erpordercode and status<> 'CLOSED'";
+                strsql = "select *  from TK_Wrk_Man where m_po=@erpordercode and status<> 'CLOSED' and is_delete<>'1'";
                 parameters.Add("@erpordercode", erpordercode);
                 DataTable dt = DapperHelper.selectdata(strsql, parameters);
                 if (dt.Rows.Count > 0)
