@@ -717,6 +717,8 @@ static class Sql
             if (it.Count > 3 && it[1].Kind == K.Dot && it[3].Kind == K.Op) it = it.Skip(2).ToList();
             if (it.Count > 2 && it[1].Kind == K.Op && it[1].Text.Length == 2 && it[1].Text[1] == '=' && it[1].Text[0] != '<' && it[1].Text[0] != '>' && it[1].Text[0] != '!')
                 it = new List<Node> { it[0], new Node(K.Op, "="), it[0], new Node(K.Op, it[1].Text[..1]), Node.G(it.Skip(2).ToList()) };
+            // col = '': typed text, so that a datetime column takes 1900-01-01 by compat.sql's assignment cast
+            if (it.Count == 3 && it[1].IsOp("=") && it[2].Kind == K.Str && it[2].Text == "") it = new List<Node> { it[0], it[1], Node.R("CAST('' AS text)") };
             if (sets.Count > 0) sets.Add(Node.Comma());
             sets.AddRange(it);
         }

@@ -85,6 +85,11 @@ CREATE OR REPLACE FUNCTION __days_add_ts(numeric, timestamp) RETURNS timestamp L
 CREATE OR REPLACE FUNCTION __ts_sub_days(timestamp, numeric) RETURNS timestamp LANGUAGE sql IMMUTABLE
   AS $$ SELECT $1 - $2 * interval '1 day' $$;
 
+-- varchar assigned to a datetime column converts as in T-SQL, and '' is 1900-01-01 (the translator
+-- types UPDATE ... SET col = '' as text).
+CREATE OR REPLACE FUNCTION __text_to_ts(text) RETURNS timestamp LANGUAGE sql IMMUTABLE
+  AS $$ SELECT CASE WHEN $1 = '' THEN timestamp '1900-01-01' ELSE timestamp_in($1::cstring, 0, -1) END $$;
+
 -- Strings ------------------------------------------------------------------------------------
 -- LEN ignores trailing blanks.
 CREATE OR REPLACE FUNCTION len(text) RETURNS int LANGUAGE sql IMMUTABLE AS $$ SELECT length(rtrim($1)) $$;
@@ -189,5 +194,11 @@ DO $$ BEGIN
   END IF;
   IF NOT EXISTS (SELECT 1 FROM pg_operator WHERE oprname = '-' AND oprleft = 'timestamp'::regtype AND oprright = 'numeric'::regtype) THEN
     CREATE OPERATOR - (LEFTARG = timestamp, RIGHTARG = numeric, FUNCTION = __ts_sub_days);
+  END IF;
+  IF NOT EXISTS (SELECT 1 FROM pg_cast WHERE castsource = 'text'::regtype AND casttarget = 'timestamp'::regtype) THEN
+    CREATE CAST (text AS timestamp) WITH FUNCTION __text_to_ts(text) AS ASSIGNMENT;
+  END IF;
+  IF NOT EXISTS (SELECT 1 FROM pg_cast WHERE castsource = 'varchar'::regtype AND casttarget = 'timestamp'::regtype) THEN
+    CREATE CAST (varchar AS timestamp) WITH FUNCTION __text_to_ts(text) AS ASSIGNMENT;
   END IF;
 END $$;

@@ -33,7 +33,7 @@ namespace VueWebApi.DLL.DAL
                 // greater than "2020-03-04 23:59". If objs is empty, Max throws, and the catch
                 // below returns that error with code 300.
                 string Endgs = objs.Max(t => Convert.ToDateTime(t.AlreEndDate).ToString("yyyy-MM-dd HH:mm"));
-                string Startgs = objs.Min(t => Convert.ToDateTime(t.AlreEndDate).ToString("yyyy-MM-dd HH:mm"));
+                string Startgs = objs.Min(t => Convert.ToDateTime(t.AlreStartDate).ToString("yyyy-MM-dd HH:mm"));
                 psql = @"select 
                         A.id, A.status,
                         '0' BottFrointv,  convert(varchar(100),B.plan_enddate-0,21) Plan_end ,
