@@ -233,6 +233,24 @@ public class ProductionManagementTests
     }
 
     [Fact]
+    public async Task OutsourcedFirstStepSendsOutWhatIsLeftOfThePlan()
+    {
+        var m = Master(); var route = m.X + "R2"; var wo = Api.Unique("WO");
+        Api.Sql("insert into TFlw_Rout (code, name, enable) values (@route, 'r2', 'Y'); insert into TFlw_Rtdt (step_code, rout_code, seq, first_choke, last_choke) values (@S3, @route, 1, 'Y', 'Y')", new { route, m.S3 });
+        Ok(await Post("AddUpdateMesOrder", new
+        {
+            mesorderstus = "", sourceorder = "", ordertype = "PO", mesordercode = wo, partcode = m.P, mesqty = "100", routecode = route,
+            wkshopcode = m.WS, planstartdate = "2024-05-01", planenddate = "2024-05-10", orderlev = "3", OperType = "Add"
+        }));
+        var scan = Ok(await Scan(wo, m.S3, "WX", "OUT"))["data"];
+        Assert.Equal((100m, 0m), ((decimal)scan["startqty"], (decimal)scan["reportqty"]));
+        Ok(await Post("SavaMesOrderStepOut", new { mesordercode = wo, partcode = m.P, stepseq = "1", stepcode = m.S3, wxcode = m.C2, outuser = m.U1, taskqty = "100", fqty = "30" }));
+        scan = Ok(await Scan(wo, m.S3, "WX", "OUT"))["data"];
+        Assert.Equal((70m, 30m), ((decimal)scan["startqty"], (decimal)scan["reportqty"]));
+        Refused(await Scan(wo, m.S3), "外协标签");
+    }
+
+    [Fact]
     public async Task NonConformingGoodsAreRepairedOrScrapped()
     {
         var m = Master(); var wo = await Order(m);
