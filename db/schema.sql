@@ -767,9 +767,7 @@ CREATE TABLE TOrganization (
     parent_id int DEFAULT 0,
     lm_user nvarchar(100),
     lm_date datetime,
-    is_delete nvarchar(50) DEFAULT '0',
-    code nvarchar(100),
-    name nvarchar(200)
+    is_delete int DEFAULT 0
 );
 GO
 
@@ -914,7 +912,7 @@ CREATE TABLE TSystemAnnouncement (
     lm_user nvarchar(100),
     lm_date datetime,
     if_cancel nvarchar(50),
-    cancel_date datetime,
+    cancel_date nvarchar(50),
     priority nvarchar(50),
     is_delete nvarchar(50) DEFAULT '0'
 );

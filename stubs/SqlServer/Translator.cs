@@ -365,7 +365,7 @@ static class Parser
         return res;
     }
 
-    static ExecS ParseExec(List<Node> all)
+    public static ExecS ParseExec(List<Node> all)
     {
         var e = new ExecS(); int k = 1;
         if (k < all.Count && all[k].Kind == K.Group) { e.Dynamic = all[k].Kids; return e; }
@@ -563,13 +563,33 @@ static class Sql
         int sel = s.FindIndex(x => x.Is("SELECT"));
         if (sel < 0) return null;
         var res = new List<string>();
-        foreach (var (a, b) in SelectItems(s, sel, out _))
+        foreach (var (a, b) in SelectItems(s, sel, out int end))
         {
             var name = ItemName(s, a, b, out _, out _);
-            if (name == null) return null;
+            if (name == null)
+            {
+                // a bare '*' over one derived table: that table's columns, as it spells them
+                var inner = b - a == 1 ? DerivedColumns(s, end) : null;
+                if (inner == null) return null;
+                res.AddRange(inner);
+                continue;
+            }
             res.Add(name);
         }
         return res;
+    }
+
+    /// <summary>The result columns of "FROM (SELECT ..) [AS] x" at s[from] when that derived table
+    /// is all the FROM clause holds; null otherwise.</summary>
+    static List<string> DerivedColumns(List<Node> s, int from)
+    {
+        if (from + 1 >= s.Count || !s[from].Is("FROM") || s[from + 1].Kind != K.Group) return null;
+        int k = from + 2;
+        if (k < s.Count && s[k].Is("AS")) k++;
+        if (k < s.Count && s[k].IsIdent) k++;
+        if (k < s.Count && !(s[k].Kind == K.Semi || s[k].IsAny("WHERE", "GROUP", "HAVING", "ORDER", "UNION", "EXCEPT", "INTERSECT", "OPTION"))) return null;
+        var kids = s[from + 1].Kids;
+        return kids.Count > 0 && kids[0].Is("SELECT") ? ResultColumns(kids) : null;
     }
 
     static void CollectNames(List<Node> s, Translated t)
@@ -1207,9 +1227,10 @@ static class Sql
         switch (name)
         {
             case "isnull":
-                // T-SQL converts the second argument to the first one's type: a number there becomes an
-                // untyped literal, so ISNULL(MAX(varchar), 0) stays varchar as in T-SQL.
-                if (args.Count == 2 && args[1].Count == 1 && args[1][0].Kind == K.Num && !(args[0].Count == 1 && args[0][0].Kind is K.Str or K.Num or K.Raw))
+                // ISNULL takes the type of its first argument: a bare number after a typed first argument goes in
+                // untyped ('0'), so that ISNULL(max(varchar_col), 0) stays varchar as in T-SQL.
+                if (args.Count == 2 && args[1].Count == 1 && args[1][0].Kind == K.Num
+                    && !(args[0].Count == 1 && (args[0][0].Kind is K.Str or K.Raw or K.Num || args[0][0].Is("NULL"))))
                     Call("COALESCE", Join(A(0), new List<Node> { Node.S(args[1][0].Text) }));
                 else Call("COALESCE", Level(g.Kids));
                 break;

@@ -84,6 +84,9 @@ CREATE OR REPLACE FUNCTION __days_add_ts(numeric, timestamp) RETURNS timestamp L
   AS $$ SELECT $2 + $1 * interval '1 day' $$;
 CREATE OR REPLACE FUNCTION __ts_sub_days(timestamp, numeric) RETURNS timestamp LANGUAGE sql IMMUTABLE
   AS $$ SELECT $1 - $2 * interval '1 day' $$;
+-- varchar + int is int arithmetic in T-SQL (int ranks above varchar): '2' + 1 = 3.
+CREATE OR REPLACE FUNCTION __text_add_int(text, int) RETURNS int LANGUAGE sql IMMUTABLE
+  AS $$ SELECT $1::int + $2 $$;
 
 -- varchar assigned to a datetime column converts as in T-SQL, and '' is 1900-01-01 (the translator
 -- types UPDATE ... SET col = '' as text).
@@ -139,9 +142,6 @@ CREATE OR REPLACE FUNCTION string_split(s text, sep text) RETURNS TABLE(value te
 -- (5 + '1' resolves the literal as a number, as T-SQL converts it). 'a' + NULL is NULL as in T-SQL.
 
 -- Numbers ------------------------------------------------------------------------------------
--- varchar + number adds, as T-SQL converts the varchar to the number's type ('7' + 1 = 8).
-CREATE OR REPLACE FUNCTION __text_add_num(text, numeric) RETURNS numeric LANGUAGE sql IMMUTABLE
-  AS $$ SELECT $1::numeric + $2 $$;
 CREATE OR REPLACE FUNCTION round(double precision, int) RETURNS double precision LANGUAGE sql IMMUTABLE
   AS $$ SELECT round($1::numeric, $2)::double precision $$;
 CREATE OR REPLACE FUNCTION round(numeric, int, int) RETURNS numeric LANGUAGE sql IMMUTABLE
@@ -183,14 +183,14 @@ DO $$ BEGIN
   IF NOT EXISTS (SELECT 1 FROM pg_operator WHERE oprname = '+' AND oprleft = 'text'::regtype AND oprright = 'text'::regtype) THEN
     CREATE OPERATOR + (LEFTARG = text, RIGHTARG = text, FUNCTION = textcat);
   END IF;
-  IF NOT EXISTS (SELECT 1 FROM pg_operator WHERE oprname = '+' AND oprleft = 'text'::regtype AND oprright = 'numeric'::regtype) THEN
-    CREATE OPERATOR + (LEFTARG = text, RIGHTARG = numeric, FUNCTION = __text_add_num);
-  END IF;
   IF NOT EXISTS (SELECT 1 FROM pg_operator WHERE oprname = '+' AND oprleft = 'timestamp'::regtype AND oprright = 'numeric'::regtype) THEN
     CREATE OPERATOR + (LEFTARG = timestamp, RIGHTARG = numeric, FUNCTION = __ts_add_days);
   END IF;
   IF NOT EXISTS (SELECT 1 FROM pg_operator WHERE oprname = '+' AND oprleft = 'numeric'::regtype AND oprright = 'timestamp'::regtype) THEN
     CREATE OPERATOR + (LEFTARG = numeric, RIGHTARG = timestamp, FUNCTION = __days_add_ts);
+  END IF;
+  IF NOT EXISTS (SELECT 1 FROM pg_operator WHERE oprname = '+' AND oprleft = 'text'::regtype AND oprright = 'int4'::regtype) THEN
+    CREATE OPERATOR + (LEFTARG = text, RIGHTARG = int, FUNCTION = __text_add_int);
   END IF;
   IF NOT EXISTS (SELECT 1 FROM pg_operator WHERE oprname = '-' AND oprleft = 'timestamp'::regtype AND oprright = 'numeric'::regtype) THEN
     CREATE OPERATOR - (LEFTARG = timestamp, RIGHTARG = numeric, FUNCTION = __ts_sub_days);
