@@ -417,10 +417,13 @@ namespace VueWebApi.Tools
                 {
                     // Each element carries the SQL text as its first property and its parameters
                     // as its second, whatever their names (new { str = ..., parm = ... },
-                    // new { sql = ..., parameters = ... }, Item<string, object>). A failing
+                    // new { sql = ..., parameters = ... }, Item<string, object>), or else as its
+                    // other properties (new { strsql, partcode, routecode }). A failing
                     // statement rolls back the whole batch.
                     System.Reflection.PropertyInfo[] item = sqlList[i].GetType().GetProperties();
-                    conn.Execute(item[0].GetValue(sqlList[i], null).ToString(), item[1].GetValue(sqlList[i], null), transaction);
+                    object parm = item[1].GetValue(sqlList[i], null);
+                    if (item.Length > 2 || parm is string || (parm != null && parm.GetType().IsValueType)) parm = sqlList[i];
+                    conn.Execute(item[0].GetValue(sqlList[i], null).ToString(), parm, transaction);
                 }
                 transaction.Commit();
 

@@ -1204,7 +1204,16 @@ static class Sql
         List<Node> Join(params List<Node>[] parts) { var r = new List<Node>(); foreach (var p in parts) { if (r.Count > 0) r.Add(Node.Comma()); r.AddRange(p); } return r; }
         switch (name)
         {
-            case "isnull": Call("COALESCE", Level(g.Kids)); break;
+            case "isnull":
+                {
+                    // ISNULL takes the type of its first argument: a bare integer default becomes an
+                    // untyped literal, so ISNULL(MAX(textcol), 0) stays text as in T-SQL.
+                    var kids = Level(g.Kids);
+                    if (args.Count == 2 && args[1].Count == 1 && args[1][0].Kind == K.Num && args[1][0].Text.All(char.IsDigit)
+                        && !(args[0].Count == 1 && (args[0][0].Kind is K.Str or K.Raw or K.Num || args[0][0].Is("NULL"))))
+                        kids[^1] = Node.S(args[1][0].Text);
+                    Call("COALESCE", kids); break;
+                }
             case "count":
                 {
                     var inner = new List<Node> { Node.R("count"), Node.G(Level(g.Kids), false) };

@@ -84,6 +84,11 @@ CREATE OR REPLACE FUNCTION __days_add_ts(numeric, timestamp) RETURNS timestamp L
   AS $$ SELECT $2 + $1 * interval '1 day' $$;
 CREATE OR REPLACE FUNCTION __ts_sub_days(timestamp, numeric) RETURNS timestamp LANGUAGE sql IMMUTABLE
   AS $$ SELECT $1 - $2 * interval '1 day' $$;
+-- varchar + int: T-SQL converts the string to int ('2' + 1 = 3).
+CREATE OR REPLACE FUNCTION __text_add_int(text, int) RETURNS int LANGUAGE sql IMMUTABLE
+  AS $$ SELECT $1::int + $2 $$;
+CREATE OR REPLACE FUNCTION __int_add_text(int, text) RETURNS int LANGUAGE sql IMMUTABLE
+  AS $$ SELECT $1 + $2::int $$;
 
 -- Strings ------------------------------------------------------------------------------------
 -- LEN ignores trailing blanks.
@@ -183,5 +188,11 @@ DO $$ BEGIN
   END IF;
   IF NOT EXISTS (SELECT 1 FROM pg_operator WHERE oprname = '-' AND oprleft = 'timestamp'::regtype AND oprright = 'numeric'::regtype) THEN
     CREATE OPERATOR - (LEFTARG = timestamp, RIGHTARG = numeric, FUNCTION = __ts_sub_days);
+  END IF;
+  IF NOT EXISTS (SELECT 1 FROM pg_operator WHERE oprname = '+' AND oprleft = 'text'::regtype AND oprright = 'int4'::regtype) THEN
+    CREATE OPERATOR + (LEFTARG = text, RIGHTARG = int, FUNCTION = __text_add_int);
+  END IF;
+  IF NOT EXISTS (SELECT 1 FROM pg_operator WHERE oprname = '+' AND oprleft = 'int4'::regtype AND oprright = 'text'::regtype) THEN
+    CREATE OPERATOR + (LEFTARG = int, RIGHTARG = text, FUNCTION = __int_add_text);
   END IF;
 END $$;

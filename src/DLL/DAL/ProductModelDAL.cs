@@ -310,7 +310,7 @@ namespace VueWebApi.DLL.DAL
                 strsql = @"select * from  TMateriel_Info  where uom_code=@uomcode";
                 parameters.Add("uomcode", uomcode);
                 nCont = Tools.DapperHelper.selectcount(strsql, parameters);
-                if (nCont <= 0)
+                if (nCont > 0)
                 {
                     mes.code = "300";
                     mes.Message = "单位已关联物料,不能删除!";
@@ -872,16 +872,14 @@ namespace VueWebApi.DLL.DAL
                 if (opertype == "Add")
                 {
                     #region 执行新增
-                    string strsql1 = @"select ISNULL(IDENT_CURRENT('TBom_Main')+1,1) as id";
-                    DataTable dt1 = Tools.DapperHelper.selecttable(strsql1);
                     strsql = @"insert into TBom_Main(materiel_code,quantity,status,version,lm_user,lm_date,startdate) 
                             values(@materiel_code,@quantity,@status,@version,@username,@CreateDate,@startdate)";
                     list.Add(new { strsql, materiel_code = parentpartcode, quantity, status, version, username, CreateDate = DateTime.Now.ToString(), startdate});
                     for(int i=0;i<objs.Count;i++)
                     {
                         strsql = @"insert into TBom_Deta(m_id,seq,smateriel_code,base_quantity,loss_quantity,total_quantity,pn_type) 
-                            values(@m_id,@seq,@smateriel_code,@base_quantity,@loss_quantity,@total_quantity,@pn_type)";
-                        list.Add(new { strsql, m_id = dt1.Rows[0]["id"].ToString(), seq = objs[i].seq.ToString(), smateriel_code = objs[i].smaterirl_code.ToString(), base_quantity = objs[i].base_quantity.ToString(), loss_quantity = objs[i].loss_quantity.ToString(), total_quantity = objs[i].total_quantity.ToString(), pn_type = objs[i].pn_type.ToString()});
+                            values(IDENT_CURRENT('TBom_Main'),@seq,@smateriel_code,@base_quantity,@loss_quantity,@total_quantity,@pn_type)";
+                        list.Add(new { strsql, seq = objs[i].seq.ToString(), smateriel_code = objs[i].smaterirl_code.ToString(), base_quantity = objs[i].base_quantity.ToString(), loss_quantity = objs[i].loss_quantity.ToString(), total_quantity = objs[i].total_quantity.ToString(), pn_type = objs[i].pn_type.ToString()});
 
                     }
                     bool res = Tools.DapperHelper.DoTransaction(list);
@@ -1560,7 +1558,7 @@ namespace VueWebApi.DLL.DAL
                                 left join(
                                 select distinct A.eqp_code  from TFlw_Rteqp A 
                                 inner join TCustomer B on A.eqp_code=B.code 
-                                where B.btype=@wxcode and A.is_delete<>'1' and B.is_delete<>'1'
+                                where A.step_code=@stepcode and B.btype=@wxcode and A.is_delete<>'1' and B.is_delete<>'1'
                                 ) B on A.code=B.eqp_code where A.btype=@wxcode and A.is_delete<>'1'";
                         parameters.Add("@wxcode", r.code);
                         DataTable dt2 = Tools.DapperHelper.selectdata(strsql, parameters);
