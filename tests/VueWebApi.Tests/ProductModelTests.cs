@@ -9,13 +9,17 @@ public class ProductModelTests
     private const string P = "api/ProductModel/";
     private const string Page = "page=1&rows=1000&order=asc&prop=";
 
-    /// <summary>Admin with the token and the "admin" cookie (the user code) that the front end sends.</summary>
-    private static async Task<Api> Admin()
+    /// <summary>A client with the "admin" cookie (the user code) that the front end sends; the routes of
+    /// this area want no token.</summary>
+    private static Api Client(Api api = null)
     {
-        var api = await Api.Admin();
+        api ??= new Api();
         api.Http.DefaultRequestHeaders.Add("Cookie", "admin=admin");
         return api;
     }
+
+    /// <summary>Also logged in, for the other areas' routes (token).</summary>
+    private static async Task<Api> Admin() => Client(await Api.Admin());
 
     private static string Code(JToken r) => (string)r["code"];
     private static JArray Data(JToken r) => (JArray)r["data"];
@@ -111,7 +115,7 @@ public class ProductModelTests
     [Fact]
     public async Task MaterialTypesAreAddedSearchedUpdatedAndDeleted()
     {
-        var api = await Admin();
+        var api = Client();
         Assert.Contains(Data(await api.Get(P + "StockTypeSelect")), x => (string)x["code"] == "YCL");
         var a = await MaterialType(api);
         var b = await MaterialType(api, "CP");
@@ -135,7 +139,7 @@ public class ProductModelTests
     [Fact]
     public async Task UnitsAreAddedInBatchesAndDeletedWhenUnused()
     {
-        var api = await Admin();
+        var api = Client();
         var a = Api.Unique("u");
         var b = Api.Unique("u");
         var add = await api.Post(P + "UomAdd", new[] { new { code = a, name = "个", digdect = "0", r_ule = "R" }, new { code = b, name = "千克", digdect = "2", r_ule = "R" } });
@@ -200,7 +204,7 @@ public class ProductModelTests
     [Fact]
     public async Task BomVersionsNumberThemselvesAndKeepTheirLines()
     {
-        var api = await Admin();
+        var api = Client();
         var parent = await NewMaterial(api, "bp");
         var c1 = await NewMaterial(api);
         var c2 = await NewMaterial(api);
@@ -231,7 +235,7 @@ public class ProductModelTests
     [Fact]
     public async Task RoutesListTheirStepsInOrderAndAreDeleted()
     {
-        var api = await Admin();
+        var api = Client();
         var s1 = await Step(api);
         var s2 = await Step(api);
         var s3 = await Step(api);
@@ -372,7 +376,7 @@ public class ProductModelTests
     [Fact]
     public async Task MaterialInABomOrWithBeatRatesCannotBeDeleted()
     {
-        var api = await Admin();
+        var api = Client();
         var parent = await NewMaterial(api);
         var child = await NewMaterial(api);
         Assert.Equal("200", Code(await AddBom(api, parent, "V1", lines: new[] { (child, "1") })));
