@@ -12,6 +12,18 @@ public class Api
     public static readonly string BaseUrl =
         Environment.GetEnvironmentVariable("VUEWEBAPI_URL") ?? "http://127.0.0.1:8080";
 
+    /// <summary>
+    /// The program predicts new ids as IDENT_CURRENT+1 before it inserts; on a table that never
+    /// held a row SQL Server (and its stand-in) answers IDENT_CURRENT with the seed, so the first
+    /// row's prediction is one too high. The tests work on a database in use, as the program does:
+    /// each such table has held a row before the first test runs.
+    /// </summary>
+    static Api()
+    {
+        foreach (var table in new[] { "TAnDon_Roul_ConFig", "TAnDon_Task_Info", "TBom_Main", "TK_Wrk_Record", "TK_Wrk_OutRecord", "TStepCheckRecord" })
+            Sql($"if ident_current('{table}') = 1 and not exists (select 1 from {table}) begin insert into {table} default values; delete from {table}; end");
+    }
+
     public readonly HttpClient Http = new(new HttpClientHandler { UseCookies = true })
     {
         BaseAddress = new Uri(BaseUrl),
@@ -57,14 +69,16 @@ public class Api
     }
 
     /// <summary>A client logged in as the first administrator (admin / 123456), with its token.</summary>
-    public static async Task<Api> Admin()
+    public static async Task<Api> Admin() => new Api { Token = await adminToken.Value };
+
+    // one login for the whole run: LoginDAL keeps its query parameters in static fields, so
+    // logins at the same moment can spoil each other
+    private static readonly Lazy<Task<string>> adminToken = new(async () =>
     {
-        var api = new Api();
-        var login = await api.Get("api/Login/LoginSave?username=admin&password=123456&usertype=PC");
+        var login = await new Api().Get("api/Login/LoginSave?username=admin&password=123456&usertype=PC");
         Assert.Contains((string)login["code"], new[] { "200", "302" }); // 302: already logged in elsewhere
-        api.Token = (string)login["data"]["rediskey"];
-        return api;
-    }
+        return (string)login["data"]["rediskey"];
+    });
 
     /// <summary>A name no other test run uses.</summary>
     public static string Unique(string prefix) => prefix + Guid.NewGuid().ToString("N")[..8];
