@@ -872,14 +872,16 @@ namespace VueWebApi.DLL.DAL
                 if (opertype == "Add")
                 {
                     #region 执行新增
+                    string strsql1 = @"select ISNULL(IDENT_CURRENT('TBom_Main')+1,1) as id";
+                    DataTable dt1 = Tools.DapperHelper.selecttable(strsql1);
                     strsql = @"insert into TBom_Main(materiel_code,quantity,status,version,lm_user,lm_date,startdate) 
                             values(@materiel_code,@quantity,@status,@version,@username,@CreateDate,@startdate)";
                     list.Add(new { strsql, materiel_code = parentpartcode, quantity, status, version, username, CreateDate = DateTime.Now.ToString(), startdate});
                     for(int i=0;i<objs.Count;i++)
                     {
                         strsql = @"insert into TBom_Deta(m_id,seq,smateriel_code,base_quantity,loss_quantity,total_quantity,pn_type) 
-                            values(IDENT_CURRENT('TBom_Main'),@seq,@smateriel_code,@base_quantity,@loss_quantity,@total_quantity,@pn_type)";
-                        list.Add(new { strsql, seq = objs[i].seq.ToString(), smateriel_code = objs[i].smaterirl_code.ToString(), base_quantity = objs[i].base_quantity.ToString(), loss_quantity = objs[i].loss_quantity.ToString(), total_quantity = objs[i].total_quantity.ToString(), pn_type = objs[i].pn_type.ToString()});
+                            values(@m_id,@seq,@smateriel_code,@base_quantity,@loss_quantity,@total_quantity,@pn_type)";
+                        list.Add(new { strsql, m_id = dt1.Rows[0]["id"].ToString(), seq = objs[i].seq.ToString(), smateriel_code = objs[i].smaterirl_code.ToString(), base_quantity = objs[i].base_quantity.ToString(), loss_quantity = objs[i].loss_quantity.ToString(), total_quantity = objs[i].total_quantity.ToString(), pn_type = objs[i].pn_type.ToString()});
 
                     }
                     bool res = Tools.DapperHelper.DoTransaction(list);
