@@ -46,7 +46,7 @@ sed "s/8080/$HTTP_PORT/; s/9000/$FCGI_PORT/; s#/tmp/vuewebapi-nginx#$LOGS/nginx#
 MONO_IOMAP=all nohup fastcgi-mono-server4 /applications=/:"$ROOT/src/" /socket=tcp:127.0.0.1:$FCGI_PORT > $LOGS/fastcgi.log 2>&1 &
 nginx -p "$ROOT/" -c $LOGS/nginx.conf
 for i in $(seq 120); do
-  curl -s -m 60 -o /dev/null "http://127.0.0.1:$HTTP_PORT/api/Message/OAuth?code=up&state=0" && break
+  curl -sf -m 60 -o /dev/null "http://127.0.0.1:$HTTP_PORT/api/Message/OAuth?code=up&state=0" && break
   sleep 1
 done
 echo "VueWebApi answers on http://127.0.0.1:$HTTP_PORT"
