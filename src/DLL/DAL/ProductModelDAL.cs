@@ -310,7 +310,7 @@ namespace VueWebApi.DLL.DAL
                 strsql = @"select * from  TMateriel_Info  where uom_code=@uomcode";
                 parameters.Add("uomcode", uomcode);
                 nCont = Tools.DapperHelper.selectcount(strsql, parameters);
-                if (nCont <= 0)
+                if (nCont > 0)
                 {
                     mes.code = "300";
                     mes.Message = "单位已关联物料,不能删除!";
@@ -1560,7 +1560,7 @@ namespace VueWebApi.DLL.DAL
                                 left join(
                                 select distinct A.eqp_code  from TFlw_Rteqp A 
                                 inner join TCustomer B on A.eqp_code=B.code 
-                                where B.btype=@wxcode and A.is_delete<>'1' and B.is_delete<>'1'
+                                where A.step_code=@stepcode and B.btype=@wxcode and A.is_delete<>'1' and B.is_delete<>'1'
                                 ) B on A.code=B.eqp_code where A.btype=@wxcode and A.is_delete<>'1'";
                         parameters.Add("@wxcode", r.code);
                         DataTable dt2 = Tools.DapperHelper.selectdata(strsql, parameters);
