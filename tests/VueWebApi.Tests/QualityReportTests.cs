@@ -3,7 +3,10 @@ using Newtonsoft.Json.Linq;
 namespace VueWebApi.Tests;
 
 /// <summary>api/QualityManagement (defect codes, inspection items, standards and results) and api/ReportManager
-/// (outsourcing, team and personal pay, defects, repairs), over records made through api/ProductionManagement.</summary>
+/// (outsourcing, team and personal pay, defects, repairs), over records made through api/ProductionManagement.
+/// Runs alone: its records go through other areas' routes, whose DALs keep each answer in a static field (mes)
+/// that calls at the same moment from those areas' tests would share.</summary>
+[Collection(nameof(QualityReportTests))]
 public class QualityReportTests
 {
     const string Q = "api/QualityManagement/", R = "api/ReportManager/", PM = "api/ProductionManagement/";
@@ -38,19 +41,32 @@ public class QualityReportTests
         {
             id = "", unitcode = s.C, unitname = "外协" + s.X, mtypecode = "", btypecode = "WX", htypecode = "", person = "", contact = "", description = "", OperType = "Add"
         }));
-        // part, steps, route, the route's devices and piece prices (api/ProductModel, issue 7, not on this branch)
-        Api.Sql(@"insert into TMateriel_Info (partcode, partname, partspec, default_route) values (@P, N'零件' + @X, N'规格' + @X, @Rt);
-            insert into TStep (stepcode, stepname, flwtype, enable) values (@S1, N'下料' + @X, 'Z', 'Y'), (@S2, N'电镀' + @X, 'W', 'Y'), (@S3, N'装配' + @X, 'Z', 'Y');
-            insert into TFlw_Rout (code, name, enable) values (@Rt, N'路线', 'Y');
-            insert into TMateriel_Route (materiel_code, route_code) values (@P, @Rt);
-            insert into TFlw_Rtdt (step_code, rout_code, seq, first_choke, last_choke) values (@S1, @Rt, 1, 'Y', 'N'), (@S2, @Rt, 2, 'N', 'N'), (@S3, @Rt, 3, 'N', 'Y');
-            insert into TFlw_Rteqp (eqp_code, step_code, style) values (@E, @S1, 'E'), (@E, @S3, 'E'), (@C, @S2, 'W');
-            insert into TPrteEqp_Stad (eqp_code, materiel_code, stand_value, route_code, unprice, step_code, wkspcode) values (@E, @P, 60, @Rt, 1.5, @S1, @Ws), (@E, @P, 60, @Rt, 2.5, @S3, @Ws);
-            insert into TDefect_Step (defect_code, step_code) values (@D1, @S1), (@D2, @S1)",
-            new { s.X, s.P, s.Rt, s.S1, s.S2, s.S3, s.E, s.C, s.Ws, s.D1, s.D2 });
-        // defect codes, inspection items and a standard (this area)
+        // part, steps with their devices and defects, route, piece prices (api/ProductModel)
+        const string PMod = "api/ProductModel/";
+        Dev.Ok(await api.Post(PMod + "AddUpdateInventoryFile", new
+        {
+            id = "", materialcode = s.P, materialname = "零件" + s.X, materialspec = "规格" + s.X, uomcode = "", warehousecode = "",
+            stocktypecode = "CP", materialtypecode = "", minstockqty = "0", maxstockqty = "0", OperType = "Add"
+        }));
         Dev.Ok(await Defect(api, "Add", s.D1, "划伤" + s.X, ""));
         Dev.Ok(await Defect(api, "Add", s.D2, "变形" + s.X, ""));
+        foreach (var (step, name, type, eqp) in new[] { (s.S1, "下料", "Z", s.E), (s.S2, "电镀", "W", s.C), (s.S3, "装配", "Z", s.E) })
+        {
+            Dev.Ok(await api.Post(PMod + "AddUpdateStep", new { id = "", stepcode = step, stepname = name + s.X, steptypecode = type, enable = "Y", description = "", OperType = "Add" }));
+            Dev.Ok(await api.Post(PMod + "SaveStepAssociationEqp?stepcode=" + step, new[] { new { code = eqp, name = type == "W" ? "W" : "E" } }));
+        }
+        Dev.Ok(await api.Post(PMod + "SaveStepAssociationDefect?stepcode=" + s.S1, new[] { new { code = s.D1, name = "" }, new { code = s.D2, name = "" } }));
+        Dev.Ok(await api.Post(PMod + "AddUpdateRoute?opertype=Add", new
+        {
+            code = s.Rt, name = "路线" + s.X, description = "", enable = "Y", Data = new[] { s.S1, s.S2, s.S3 }.Select((c, i) => new { seq = i + 1, stepcode = c, stepname = "" })
+        }));
+        Dev.Ok(await api.Post(PMod + "SaveInventoryFile?" + Api.Query(("partcode", s.P), ("defaultroute_code", s.Rt)), new[] { new { code = s.Rt, name = "" } }));
+        foreach (var (step, price) in new[] { (s.S1, "1.5"), (s.S3, "2.5") })
+            Dev.Ok(await api.Post(PMod + "SaveBeatRate", new
+            {
+                partcode = s.P, routecode = s.Rt, stepcode = step, eqpcode = s.E, wkshopcode = s.Ws, eqp_value = "60", stand_value = "60", cavity_qty = "1", unprice = price
+            }));
+        // inspection items and a standard (this area)
         Dev.Ok(await Item(api, "Add", s.I1, "尺寸", ""));
         Dev.Ok(await Item(api, "Add", s.I2, "外观", ""));
         Dev.Ok(await Standard(api, "Add", s.CS, "标准" + s.X, (s.I1, "量尺寸"), (s.I2, "看外观")));
@@ -306,3 +322,6 @@ public class QualityReportTests
         Assert.Equal(new[] { "收料:" + s.S2 }, (await Export(api, R + "MaintenanceDetailsReportExcelSearch", ("wocode", s.Wo), ("style", "S"))).Select(r => r["操作类型"] + ":" + r["工序编码"]));
     }
 }
+
+[CollectionDefinition(nameof(QualityReportTests), DisableParallelization = true)]
+public class QualityReportCollection { }
