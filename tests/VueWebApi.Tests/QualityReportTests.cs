@@ -3,10 +3,7 @@ using Newtonsoft.Json.Linq;
 namespace VueWebApi.Tests;
 
 /// <summary>api/QualityManagement (defect codes, inspection items, standards and results) and api/ReportManager
-/// (outsourcing, team and personal pay, defects, repairs), over records made through api/ProductionManagement.
-/// Runs alone: its records go through other areas' routes, whose DALs keep each answer in a static field (mes)
-/// that calls at the same moment from those areas' tests would share.</summary>
-[Collection(nameof(QualityReportTests))]
+/// (outsourcing, team and personal pay, defects, repairs), over records made through api/ProductionManagement.</summary>
 public class QualityReportTests
 {
     const string Q = "api/QualityManagement/", R = "api/ReportManager/", PM = "api/ProductionManagement/";
@@ -322,6 +319,3 @@ public class QualityReportTests
         Assert.Equal(new[] { "收料:" + s.S2 }, (await Export(api, R + "MaintenanceDetailsReportExcelSearch", ("wocode", s.Wo), ("style", "S"))).Select(r => r["操作类型"] + ":" + r["工序编码"]));
     }
 }
-
-[CollectionDefinition(nameof(QualityReportTests), DisableParallelization = true)]
-public class QualityReportCollection { }
