@@ -80,6 +80,20 @@ public class Api
         return (string)login["data"]["rediskey"];
     });
 
+    /// <summary>A user made through api/BasicSetting/AddUpdateUser; returns (usercode, id).</summary>
+    public static async Task<(string code, int id)> NewUser(string name, string password)
+    {
+        var code = Unique("u");
+        var added = await (await Admin()).Post("api/BasicSetting/AddUpdateUser", new
+        {
+            id = "", UserCode = code, UserName = name ?? "用户" + code, Password = password, Enable = "Y", StuOrg = "",
+            groupcode = "", wagetype = "", Mobile = "", Email = "", Operator = "admin", OperType = "Add"
+        });
+        Assert.Equal("200", (string)added["code"]);
+        var user = await new Api().Get("api/Login/LoginAppSave?" + Query(("username", code), ("password", password), ("usertype", "APP")));
+        return (code, (int)user["data"]["userid"]);
+    }
+
     /// <summary>A name no other test run uses.</summary>
     public static string Unique(string prefix) => prefix + Guid.NewGuid().ToString("N")[..8];
 

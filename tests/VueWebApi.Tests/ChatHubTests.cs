@@ -34,14 +34,14 @@ public class ChatHubTests
         }
 
         // SendLogins looks the users up in TUser by their codes and logs in their names
-        string code1 = Api.Unique("c"), code2 = Api.Unique("c");
-        foreach (var code in new[] { code1, code2 })
-            Api.Sql("insert into TUser (usercode, username, password, enable) values (@code, @name, 'x', 'Y')", new { code, name = "名" + code });
+        string name1 = Api.Unique("名"), name2 = Api.Unique("名");
+        var (code1, _) = await Api.NewUser(name1, "x");
+        var (code2, _) = await Api.NewUser(name2, "x");
         var c = await Connect();
         await Call(c, "SendLogins", code1 + "," + code2 + ",nobody");
         var users = (JArray)(await Received(c)).Last()["args"][0];
-        Assert.Contains("名" + code1, users.Values<string>());
-        Assert.Contains("名" + code2, users.Values<string>());
+        Assert.Contains(name1, users.Values<string>());
+        Assert.Contains(name2, users.Values<string>());
         Assert.DoesNotContain("nobody", users.Values<string>());
     }
 

@@ -7,14 +7,7 @@ public class LoginTests
 {
     private readonly Api api = new();
 
-    /// <summary>A user of its own (no route of this area writes TUser), returns (usercode, id).</summary>
-    private static (string code, int id) NewUser(string password)
-    {
-        var code = Api.Unique("u");
-        Api.Sql("insert into TUser (usercode, username, password, enable) values (@code, @name, @password, 'Y')",
-            new { code, name = "用户" + code, password });
-        return (code, Convert.ToInt32(Api.Sql("select id from TUser where usercode=@code", new { code }).Rows[0]["id"]));
-    }
+    private static Task<(string code, int id)> NewUser(string password) => Api.NewUser(null, password);
 
     private Task<JToken> Login(string code, string password, string usertype = "PC") =>
         api.Get("api/Login/LoginSave?" + Api.Query(("username", code), ("password", password), ("usertype", usertype)));
@@ -25,7 +18,7 @@ public class LoginTests
     [Fact]
     public async Task PcLoginKeepsTheLoginChangesThePasswordAndLogsOut()
     {
-        var (code, id) = NewUser("pw1");
+        var (code, id) = await NewUser("pw1");
         var response = await api.Http.GetAsync("api/Login/LoginSave?" + Api.Query(("username", code), ("password", "pw1"), ("usertype", "PC")));
         var login = JToken.Parse(await api.Text(response));
         Assert.Equal("200", (string)login["code"]);
@@ -45,7 +38,7 @@ public class LoginTests
     [Fact]
     public async Task LoginRulesWrongPasswordSecondLoginOldPasswordAndLoggedOutToken()
     {
-        var (code, id) = NewUser("secret");
+        var (code, id) = await NewUser("secret");
         Assert.Equal("300", (string)(await Login(code, "wrong"))["code"]);
 
         var first = await Login(code, "secret");
@@ -74,14 +67,14 @@ public class LoginTests
         Assert.True(menu.Count > 1 && menu.All(m => m["children"].Any()));
         Assert.Contains(((JArray)(await api.Get("api/Login/LoginMenu?usertype=APP&usercode=admin"))["data"]), m => (string)m["name"] == "设备");
 
-        var (code, _) = NewUser("pw");
+        var (code, _) = await NewUser("pw");
         Assert.Empty((JArray)(await api.Get("api/Login/LoginMenu?usertype=PC&usercode=" + code))["data"]);
     }
 
     [Fact]
     public async Task AppLoginAndLogout()
     {
-        var (code, id) = NewUser("app");
+        var (code, id) = await NewUser("app");
         Assert.Equal("300", (string)(await api.Get("api/Login/LoginAppSave?" + Api.Query(("username", code), ("password", "bad"), ("usertype", "APP"))))["code"]);
         var login = await api.Get("api/Login/LoginAppSave?" + Api.Query(("username", code), ("password", "app"), ("usertype", "APP")));
         Assert.Equal("200", (string)login["code"]);
@@ -101,7 +94,7 @@ public class LoginTests
     [Fact]
     public async Task UserDataAnswersTheUsersOnlyWithTheLoginsToken()
     {
-        var (code, _) = NewUser("pw");
+        var (code, _) = await NewUser("pw");
         Assert.Equal("300", (string)(await api.Get("api/loaddata/UserData"))["code"]);
         api.Token = "VueWebApiLoginUserIDPC999999";
         Assert.Equal("300", (string)(await api.Get("api/loaddata/UserData"))["code"]);
