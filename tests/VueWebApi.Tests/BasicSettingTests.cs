@@ -134,7 +134,7 @@ public class BasicSettingTests
         await Refused(api, "UserGroupDelete?UserGrupCode=" + u + "G", null, "有关联的用户");
         await Ok(api, "DeleteUser?Userid=" + users[0]["id"]);
         Assert.Equal(new[] { u + "2" }, (await Users(api, u)).Select(x => (string)x["usercode"]));
-        Assert.Empty(Api.Sql("select * from TUserRoleRelation where user_code=@code", new { code = u + "1" }).Rows);
+        Assert.Equal("N", (string)Data(await api.Get(B + "UserAssociationRole?usercode=" + u + "1")).Single(t => (string)t["code"] == u + "T")["flag"]);
     }
 
     [Fact]
@@ -307,8 +307,8 @@ public class BasicSettingTests
         await Ok(api, "AddUpdateCurrentUnit", Unit(c + "1", "客户", "", "", "KH", (string)all[0]["id"], "Update"));
         Assert.Equal("客户", (string)Data(await api.Get(B + "CurrentUnitSearch?" + Page(("CuntUnitName", "客户"), ("UnitAttr", "KH"), ("CuntUnitCode", c))))!.Single()["name"]);
 
-        // an outsourced step of a route names the supplier (ProductModel's routes, issue 7)
-        Api.Sql("insert into TFlw_Rteqp (eqp_code, step_code, style) values (@code, 'S1', 'W')", new { code = c + "2" });
+        // an outsourced step names the supplier (api/ProductModel)
+        await Make.Step(api, c + "S", "电镀", "W", c + "2");
         await Refused(api, "DeleteCurrentUnit?unitcode=" + c + "2", null, "已关联外协工序");
         await Ok(api, "DeleteCurrentUnit?unitcode=" + c + "1");
         Assert.Equal(new[] { c + "2" }, Data(await api.Get(B + "CurrentUnitSearch?" + Page(("CuntUnitCode", c)))).Select(x => (string)x["code"]));

@@ -115,8 +115,9 @@ public static class Dev
     /// <summary>The numbering rules of the app's documents (api/SystemSetting), where they are not set yet.</summary>
     public static async Task CodeRules(Api api)
     {
+        var rules = Ok(await api.Get("api/SystemSetting/EncodingRules?" + Api.Query(("page", 1), ("rows", 100000), ("prop", "right_code"), ("order", "asc"))));
         foreach (var (right, prefix) in new[] { ("2040", "DJ"), ("2041", "BY"), ("2042", "BX"), ("2043", "WX") })
-            if (Api.Sql("select rightcode from T_CodeRules where rightcode=@right", new { right }).Rows.Count == 0)
+            if (rules.Single(r => (string)r["right_code"] == right)["prefix"].Type == JTokenType.Null)
                 Ok(await api.Post("api/SystemSetting/SaveEncodingRules", new { rightcode = right, rightname = "设备", prefix, filingdate = "年月日", incbit = "4" }));
     }
 
@@ -261,7 +262,7 @@ public class DeviceManagerTests
         Assert.Equal(new[] { d2 }, Dev.Codes(changed));
         Assert.Equal(lines[0], (string)changed[0]["Line_code"]);
 
-        Api.Sql("insert into TFlw_Rteqp (eqp_code, step_code) values (@d1, @step)", new { d1, step = Api.Unique("st") });
+        await Make.Step(api, Api.Unique("st"), "车削", "Z", d1);
         Dev.Refused(await api.Post("api/DeviceManager/DeleteDeviceManger?devicecode=" + d1), "已关联工序");
         Dev.Ok(await api.Post("api/DeviceManager/DeleteDeviceManger?devicecode=" + d2));
         Assert.Equal(new[] { d1 }, Dev.Codes(await Dev.Page(api, "DeviceMangerSearch", "code", ("DeviceCode", prefix))));

@@ -87,16 +87,14 @@ public class ErpSyncGridReportTests
         Assert.Equal(new[] { "NEW:30:0", "CREATING:10:4" }, orders.Select(o => $"{o["status"]}:{(decimal)o["qty"]:0}:{(decimal)o["relse_qty"]:0}"));
     }
 
-    /// <summary>A work order of two steps (the other areas' tables, through the stand-in), returns its code.</summary>
-    private static string NewOrder()
+    /// <summary>A work order of 30 on a route of two steps (api/ProductModel, api/ProductionManagement), returns its code.</summary>
+    private static async Task<string> NewOrder()
     {
-        var p = Api.Unique("g");
-        Api.Sql("insert into TMateriel_Info (partcode, partname, partspec, is_delete) values (@part, '齿轮', 'G-1', '0')", new { part = p + "P" });
-        Api.Sql("insert into TFlw_Rout (code, name) values (@route, '齿轮路线')", new { route = p + "R" });
-        Api.Sql("insert into TStep (stepcode, stepname) values (@s1, '下料'), (@s2, '车削')", new { s1 = p + "S1", s2 = p + "S2" });
-        Api.Sql("insert into TK_Wrk_Man (wo_code, plan_qty, materiel_code, m_po) values (@wo, 30, @part, @mo)", new { wo = p, part = p + "P", mo = p + "MO" });
-        Api.Sql("insert into TK_Wrk_Step (wo_code, seq, step_code, plan_qty, good_qty, ng_qty, route_code) values (@wo, 1, @s1, 30, 0, 0, @route), (@wo, 2, @s2, 30, 5, 1, @route)",
-            new { wo = p, s1 = p + "S1", s2 = p + "S2", route = p + "R" });
+        var api = await Dev.Pc(); var p = Api.Unique("g");
+        await Make.Part(api, p + "P", "齿轮", "G-1");
+        await Make.Step(api, p + "S1", "下料", "Z"); await Make.Step(api, p + "S2", "车削", "Z");
+        await Make.Route(api, p + "R", "齿轮路线", null, p + "S1", p + "S2");
+        Dev.Ok(await Make.Order(api, p, p + "P", 30, p + "R", "", p + "MO"));
         return p;
     }
 
@@ -104,7 +102,7 @@ public class ErpSyncGridReportTests
     public async Task OrderPrintDataListsTheOrdersStepsWithItsMaterialAndRoute()
     {
         var api = new Api();
-        var wo = NewOrder();
+        var wo = await NewOrder();
         var byQuery = await api.Post("api/GridReport/MesOrderPrintSearch?" + Api.Query(("username", "admin"), ("mesordercode", wo)));
         var byBody = await api.Post("api/GridReport/MesOrderPrintSearch1", new { username = "张三", mesordercode = wo });
         foreach (var (answer, user) in new[] { (byQuery, "admin"), (byBody, "张三") })
@@ -112,7 +110,7 @@ public class ErpSyncGridReportTests
             Assert.Equal("200", (string)answer["code"]);
             var rows = (JArray)answer["data"]["recordset"];
             Assert.Equal(new[] { $"1:{wo}S1:下料:{wo};{wo}S1", $"2:{wo}S2:车削:{wo};{wo}S2" },
-                rows.Select(r => $"{r["seq"]}:{r["stepcode"]}:{r["stepname"]}:{r["stepqrcode"]}"));
+                rows.OrderBy(r => (int)r["seq"]).Select(r => $"{r["seq"]}:{r["stepcode"]}:{r["stepname"]}:{r["stepqrcode"]}"));
             Assert.All(rows, r => Assert.Equal($"{wo}MO:{wo}P:齿轮:齿轮路线:30:{user}",
                 $"{r["m_po"]}:{r["partcode"]}:{r["partname"]}:{r["routename"]}:{(decimal)r["orderqty"]:0}:{r["lm_user"]}"));
         }
@@ -125,7 +123,7 @@ public class ErpSyncGridReportTests
     public async Task PrintOrderPrintsTheOrderWithRework_frxAndAnUnknownOrderPrintsNothing()
     {
         var api = new Api();
-        var wo = NewOrder();
+        var wo = await NewOrder();
         var print = await api.Http.PostAsync("api/GridReport/PrintOrder",
             new StringContent(new JObject { ["username"] = "admin", ["mesordercode"] = wo }.ToString(), System.Text.Encoding.UTF8, "application/json"));
         Assert.True(print.IsSuccessStatusCode);
@@ -133,8 +131,7 @@ public class ErpSyncGridReportTests
         Assert.Equal(4, lines.Length);
         Assert.StartsWith($"生产任务单\t工单号：{wo}\t工艺路线：齿轮路线\t工单数量：30.0000\t产品编码：{wo}P\t产品名称：齿轮\t产品规格：G-1\t打印人：admin\t", lines[0]);
         Assert.Equal("序号\t工序编码\t工序名称\t计划数量\t良品数量\t不良数量\t工序二维码", lines[1]);
-        Assert.Equal($"1\t{wo}S1\t下料\t30.0000\t\t\t{wo};{wo}S1", lines[2]);
-        Assert.Equal($"2\t{wo}S2\t车削\t30.0000\t\t\t{wo};{wo}S2", lines[3]);
+        Assert.Equal(new[] { $"1\t{wo}S1\t下料\t30.0000\t\t\t{wo};{wo}S1", $"2\t{wo}S2\t车削\t30.0000\t\t\t{wo};{wo}S2" }, lines[2..].OrderBy(l => l, StringComparer.Ordinal));
 
         var unknown = await api.Http.PostAsync("api/GridReport/PrintOrder",
             new StringContent(new JObject { ["username"] = "admin", ["mesordercode"] = wo + "x" }.ToString(), System.Text.Encoding.UTF8, "application/json"));

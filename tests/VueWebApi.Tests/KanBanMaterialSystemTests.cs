@@ -22,12 +22,7 @@ public class KanBanMaterialSystemTests
 
     private static JToken Row(JToken r, string field, string value) => Rows(r).Single(x => (string)x[field] == value);
 
-    private static async Task Workshop(Api api, string code) => Ok(await api.Post("api/BasicSetting/AddUpdateOrganization",
-        new { OrganType = "W", OrganCode = code, OrganName = "车间" + code, Operator = "admin", SupUnit = "0", RightCode = "", numvalue = "", OperType = "Add" }));
-
-    private static async Task Material(Api api, string code, string uom = "") => Ok(await api.Post("api/ProductModel/AddUpdateInventoryFile",
-        new { id = "", materialcode = code, materialname = "物料" + code, materialspec = "规格" + code, uomcode = uom, warehousecode = "", stocktypecode = "",
-              materialtypecode = "", minstockqty = "0", maxstockqty = "0", OperType = "Add" }));
+    private static Task Material(Api api, string code, string uom = "") => Make.Part(api, code, "物料" + code, "规格" + code, uom);
 
     // ------------------------------------------------------------------ kanban boards
 
@@ -35,45 +30,58 @@ public class KanBanMaterialSystemTests
     public async Task LineBoardShowsTheWorkshopsOpenOrdersStepsOutputAndDefects()
     {
         var api = await Admin();
-        string wa = Api.Unique("WA"), wb = Api.Unique("WB"), uom = Api.Unique("U"), ma = Api.Unique("MA"), mb = Api.Unique("MB"),
-            s1 = Api.Unique("S1"), s2 = Api.Unique("S2"), line = Api.Unique("EQ"), d1 = Api.Unique("D1"), d2 = Api.Unique("D2"), wx = Api.Unique("WX"), wo = Api.Unique("WO");
-        await Workshop(api, wa); await Workshop(api, wb);
-        Api.Sql("insert into TUom(code,name) values(@uom,'个'+@uom)", new { uom }); // UomAdd doesn't work on this branch yet
+        string wa = Api.Unique("WA"), wb = Api.Unique("WB"), uom = Api.Unique("U"), ma = Api.Unique("MA"), mb = Api.Unique("MB"), s1 = Api.Unique("S1"), s2 = Api.Unique("S2"),
+            sw = Api.Unique("SW"), ra = Api.Unique("RA"), rb = Api.Unique("RB"), line = Api.Unique("EQ"), d1 = Api.Unique("D1"), d2 = Api.Unique("D2"), wx = Api.Unique("WX"), wo = Api.Unique("WO");
+        await Make.Workshop(api, wa); await Make.Workshop(api, wb);
+        Ok(await api.Post("api/ProductModel/UomAdd", new[] { new { code = uom, name = "个" + uom, digdect = "0", r_ule = "R" } }));
         await Material(api, ma, uom); await Material(api, mb, uom);
-        foreach (var s in new[] { s1, s2 })
-            Ok(await api.Post("api/ProductModel/AddUpdateStep", new { id = "", stepcode = s, stepname = "工序" + s, steptypecode = "Z", enable = "Y", description = "", OperType = "Add" }));
         Ok(await api.Post("api/DeviceManager/AddUpdateDeviceManger", new { id = "", devicecode = line, devicename = "产线" + line, devicetypecode = "", devicegroupcode = "",
             importdate = "2024-01-01", workshopcode = wa, linecode = "", status = "Y", ratio = "1", OperType = "Add" }));
-        foreach (var d in new[] { d1, d2 })
-            Ok(await api.Post("api/QualityManagement/AddUpdateDedect", new { defectcode = d, defectname = "缺陷" + d, defectdescr = "", OperType = "Add" }));
-        Ok(await api.Post("api/BasicSetting/AddUpdateCurrentUnit", new { id = "", unitcode = wx, unitname = "外协" + wx, mtypecode = "", btypecode = "WX", htypecode = "",
-            person = "", contact = "", description = "", OperType = "Add" }));
-        // Orders 1 (due tomorrow) and 2 (in 10 days) are open; 3 has its final step done; 4 is closed.
-        Api.Sql(@"insert into TKimp_Ewo(wo,saleOrderCode,planstartdate,planenddate) values(@wo,'SO'+@wo,getdate()-2,getdate()+1),(@wo+'b','SO2'+@wo,getdate()-1,getdate()+10)
-            insert into TK_Wrk_Man(wo_code,plan_qty,materiel_code,m_po,sourceid,status,wkshp_code)
-              select @wo+v.n,v.q,v.m,E.wo,E.id,v.st,v.w from (values('1',100,@ma,@wo,'START',@wa),('2',50,@mb,@wo+'b','ALLO',@wb),('3',10,@ma,@wo,'START',@wa),('4',10,@ma,@wo,'CLOSED',@wa))
-              v(n,q,m,e,st,w) inner join TKimp_Ewo E on E.wo=v.e
-            insert into TK_Wrk_Step(wo_code,seq,step_code,plan_qty,good_qty,ng_qty,bad_qty,status,isend) values
-              (@wo+'1',1,@s1,100,60,0,0,'START','N'),(@wo+'1',2,@s2,100,30,1,2,'START','Y'),(@wo+'2',1,@s1,50,0,0,0,'START','Y'),(@wo+'3',1,@s1,10,10,0,0,'END','Y'),(@wo+'4',1,@s1,10,0,0,0,'START','Y')
-            insert into TK_Wrk_Record(wo_code,style,step_seq,step_code,materiel_code,eqp_code,good_qty,lm_date) values
-              (@wo+'1','S',1,@s1,@ma,@line,0,getdate()),(@wo+'2','S',1,@s1,@mb,@line,0,getdate()),(@wo+'3','S',1,@s1,@ma,@line,0,getdate()),(@wo+'4','S',1,@s1,@ma,@line,0,getdate()),
-              (@wo+'1','B',2,@s2,@ma,@line,900000,getdate()),(@wo+'1','B',2,@s2,@ma,@line,30,getdate())
-            insert into TK_Wrk_OutRecord(wo_code,step_code,materiel_code,sqty,wx_code,style,lm_date) values(@wo+'1',@s2,@ma,800000,@wx,'S',getdate())
-            insert into CSR_WorkRecord_Defect(defect_code,wo_code,lm_date) values(@d1,@wo+'1',getdate()),(@d1,@wo+'2',getdate()),(@d2,@wo+'1',getdate()),(@d2,@wo+'1',getdate()-10)",
-            new { wo, ma, mb, wa, wb, s1, s2, line, wx, d1, d2 });
+        foreach (var d in new[] { d1, d2 }) Ok(await Make.Defect(api, "Add", d, "缺陷" + d, ""));
+        await Make.Supplier(api, wx, "外协" + wx);
+        await Make.Step(api, s1, "工序" + s1, "Z", line); await Make.Step(api, s2, "工序" + s2, "Z", line); await Make.Step(api, sw, "工序" + sw, "W", wx);
+        await Make.Route(api, ra, "ra", null, s1, s2); await Make.Route(api, rb, "rb", null, s1, sw);
+
+        // ERP orders A (due tomorrow) and B (in 10 days), released as MES orders: A_1 and B_1 are open, A_2 has its final step done, A_3 is closed
+        Api.Sql("insert into TKimp_Ewo(wo,saleOrderCode,status,qty,relse_qty,planstartdate,planenddate) values(@wo+'A','SO'+@wo,'NEW',1000000,0,getdate()-2,getdate()+1),(@wo+'B','SO2'+@wo,'NEW',50,0,getdate()-1,getdate()+10)", new { wo });
+        async Task<string> Release(string erp, int n, string part, int qty, string ws)
+        {
+            var id = (string)Rows(await api.Get("api/ProductionManagement/ErpOrderSearch?" + Api.Query(("erpordercode", erp), ("page", 1), ("rows", 10), ("prop", "wo"), ("order", "asc"))))[0]["id"];
+            Ok(await api.Post("api/ProductionManagement/MarkSaveErpOrder", new
+                { erporderid = id, erpordercode = erp, partcode = part, wkshopcode = ws, warehousecode = "", erpqty = "0", markqty = qty.ToString(), ordernum = "1", relse_qty = "0" }));
+            Ok(await Make.Order(api, erp + "_" + n, part, qty, ra, ws, erp, "3", "Update"));
+            return erp + "_" + n;
+        }
+        string a1 = await Release(wo + "A", 1, ma, 100, wa), a2 = await Release(wo + "A", 2, ma, 900000, wa), a3 = await Release(wo + "A", 3, ma, 10, wa), b1 = await Release(wo + "B", 1, mb, 50, wb);
+        async Task Run(string o, string part, int seq, string step, int good, int ng = 0, string bad = "")
+        {
+            Ok(await Make.Start(api, o, part, seq, step, line));
+            Ok(await Make.Report(api, o, part, seq, step, line, "", "admin", good, ng, bad));
+        }
+        await Run(a1, ma, 1, s1, 60, 2, d1 + ";" + d2); await Run(a1, ma, 2, s2, 30, 1);
+        await Run(a2, ma, 1, s1, 900000); await Run(a2, ma, 2, s2, 900000);
+        Ok(await Make.Start(api, a3, ma, 1, s1, line));
+        Ok(await api.Post("api/ProductionManagement/ClosedMesOrder?" + Api.Query(("wocode", a3), ("m_po", wo + "A"))));
+        await Run(b1, mb, 1, s1, 0, 1, d1);
+        // an order of A's part whose last step is outsourced, and a defect of ten days ago (no route writes a past date)
+        var outs = Api.Unique("WO");
+        Ok(await Make.Order(api, outs, ma, 800000, rb, wa));
+        Ok(await Make.Out(api, outs, ma, 2, sw, wx, "admin", 800000));
+        Ok(await Make.In(api, outs, ma, 2, sw, wx, "admin", 800000));
+        Api.Sql("insert into CSR_WorkRecord_Defect(defect_code,wo_code,lm_date) values(@d2,@a1,getdate()-10)", new { d2, a1 });
 
         var shops = Rows(await api.Get("api/KanBanManagerent/ShopSearch")).Select(x => (string)x["org_code"]);
         Assert.Contains(wa, shops); Assert.Contains(wb, shops);
 
         var shopcode = Api.Query(("shopcode", wa + "," + wb));
         var orders = Rows(await api.Post("api/KanBanManagerent/LineSearchTopLeftData?" + shopcode));
-        Assert.Equal(new[] { wo + "1", wo + "2" }, orders.Select(x => (string)x["workcode"]).OrderBy(x => x));
-        var first = orders.Single(x => (string)x["workcode"] == wo + "1");
+        Assert.Equal(new[] { a1, b1 }, orders.Select(x => (string)x["workcode"]).OrderBy(x => x));
+        var first = orders.Single(x => (string)x["workcode"] == a1);
         Assert.Equal(("SO" + wo, "物料" + ma, "个" + uom), ((string)first["saleordercode"], (string)first["partname"], (string)first["uom"]));
         Assert.Equal(new[] { "工序" + s1, "工序" + s2 }, first["children"].OrderBy(x => (int)x["stepseq"]).Select(x => (string)x["stepname"]));
 
         var due = Rows(await api.Get("api/KanBanManagerent/LineSearchBottomLeftData?" + shopcode));
-        Assert.Equal(new[] { (wo + "1", 1), (wo + "2", 10) }, due.Select(x => ((string)x["wo_code"], (int)x["warning"])).OrderBy(x => x.Item1));
+        Assert.Equal(new[] { (a1, 1), (b1, 10) }, due.Select(x => ((string)x["wo_code"], (int)x["warning"])).OrderBy(x => x.Item1));
 
         var output = await api.Get("api/KanBanManagerent/LineSearchTopRightData?" + Api.Query(("shopcode", wa)));
         var inHouse = Row(output, "linename", "产线" + line);
@@ -147,7 +155,7 @@ public class KanBanMaterialSystemTests
     {
         var api = await Admin();
         string wa = Api.Unique("WA"), wb = Api.Unique("WB"), wc = Api.Unique("WC"), t = Api.Unique("T");
-        foreach (var w in new[] { wa, wb, wc }) await Workshop(api, w);
+        foreach (var w in new[] { wa, wb, wc }) await Make.Workshop(api, w);
         Ok(await Announce(api, new[] { wa, wb }, t, "停电" + t));
         Ok(await Announce(api, new[] { wc }, t, "检修" + t));
         var notice = await api.Post("api/KanBanManagerent/WkspReportNotice?" + Api.Query(("shopcode", wa + "," + wb)));
@@ -283,7 +291,7 @@ public class KanBanMaterialSystemTests
     {
         var api = await Admin();
         string wa = Api.Unique("WA"), wb = Api.Unique("WB"), t = Api.Unique("T");
-        await Workshop(api, wa); await Workshop(api, wb);
+        await Make.Workshop(api, wa); await Make.Workshop(api, wb);
         Ok(await Announce(api, new[] { wa, wb }, "停电" + t, "明天停电"));
         var found = await Search(api, "SystemSetting/SystemAnnouncementSearch", ("ancetitle", t), ("prop", "wksp_code"), ("order", "asc"));
         Assert.Equal(new[] { (wa, "车间" + wa, "N", "管理员"), (wb, "车间" + wb, "N", "管理员") },

@@ -100,10 +100,8 @@ public class ProductModelTests
     private static Task<JToken> SaveEqp(Api api, string step, string style, params string[] codes) =>
         api.Post(P + "SaveStepAssociationEqp?stepcode=" + step, codes.Select(c => new { code = c, name = style }));
 
-    /// <summary>A work order (TK_Wrk_Man): the production issue that writes it hasn't landed here.</summary>
-    private static void WorkOrder(string part, string route, int bom = 0) =>
-        Api.Sql("insert into TK_Wrk_Man (wo_code, materiel_code, route_code, bom_id, status) values (@wo, @part, @route, @bom, 'NEW')",
-            new { wo = Api.Unique("wo"), part, route, bom });
+    /// <summary>A work order on a route (api/ProductionManagement).</summary>
+    private static async Task WorkOrder(Api api, string part, string route) => Assert.Equal("200", Code(await Make.Order(api, Api.Unique("wo"), part, 100, route, "")));
 
     private static Task<JToken> AddBom(Api api, string parent, string version, string opertype = "Add", string bomid = "", string status = "Y", params (string code, string qty)[] lines) =>
         api.Post(P + "AddUpdateBoIventory", new
@@ -225,7 +223,8 @@ public class ProductModelTests
         Assert.Equal(7m, (decimal)Data(await api.Get(P + "BoIventorySelectView?bomid=" + v1)).Single()["base_quantity"]);
         Assert.Equal("N", (string)Data(await api.Get(P + "BoIventorySelect?" + Page + "id&status=N&version=V1&parentpartcode=" + parent)).Single()["status"]);
 
-        WorkOrder(parent, "", int.Parse(v2));
+        // a work order of the BOM: no route writes an order's bom_id
+        Api.Sql("insert into TK_Wrk_Man (wo_code, materiel_code, bom_id, status) values (@wo, @parent, @bom, 'NEW')", new { wo = Api.Unique("wo"), parent, bom = int.Parse(v2) });
         Assert.Equal("300", Code(await api.Get(P + "BoIventorySelectView?bomid=" + v2)));
         Assert.Equal("300", Code(await api.Post(P + "DeleteBoIventory?bomid=" + v2)));
         Assert.Equal("200", Code(await api.Post(P + "DeleteBoIventory?bomid=" + v1)));
@@ -258,7 +257,7 @@ public class ProductModelTests
         Assert.Equal("200", Code(await api.Post(P + "DeleteRoute?routecode=" + r2)));
         Assert.Empty((await api.Get(P + "ViewRoute?routecode=" + r2))["data"]);
         Assert.Equal(r1, (string)Data(await api.Get(P + "PartSelectRpute?partcode=" + part)).Single()["route_code"]);
-        WorkOrder(part, r1);
+        await WorkOrder(api, part, r1);
         Assert.Equal("300", Code(await api.Post(P + "DeleteRoute?routecode=" + r1)));
     }
 
@@ -324,7 +323,7 @@ public class ProductModelTests
         var row = Row(await api.Get(P + "StepSearch?" + Page + "stepcode&stepcode=" + step), "stepcode", step);
         Assert.Equal(("改" + step, "W", "N", "new"), ((string)row["stepname"], (string)row["flwtype"], (string)row["is_eqp"], (string)row["descr"]));
 
-        WorkOrder(await NewMaterial(api), await Route(api, step));
+        await WorkOrder(api, await NewMaterial(api), await Route(api, step));
         Assert.Equal("300", Code(await api.Post(P + "AddUpdateStep", Update("W", "N"))));
         Assert.Equal("Y", (string)Row(await api.Get(P + "StepSearch?" + Page + "stepcode&stepcode=" + step), "stepcode", step)["enable"]);
     }

@@ -12,9 +12,8 @@ public class ProductionManagementTests
 
     public ProductionManagementTests() => api.Http.DefaultRequestHeaders.Add("Cookie", "admin=admin"); // the front end's login cookie
 
-    /// <summary>Master data of other areas (organizations, materials, steps, routes, devices, defects, users,
-    /// check standards), whose issues haven't landed: a workshop with material P on route R of steps
-    /// S1 (in-house, first), S2 (in-house) and S3 (outsourced, last), devices E1/E2 of type ET on S1 and S2,
+    /// <summary>Master data of other areas, made through their routes: a workshop with material P on route R of steps
+    /// S1 (in-house, first), S2 (in-house) and S3 (outsourced, last), devices E1/E2 of type ET on S1 and E1 on S2,
     /// suppliers C1/C2 on S3, defects D1/D2 on S1, group G with users U1/U2, check standard CS of items I1/I2.</summary>
     private sealed record M(string X)
     {
@@ -25,28 +24,22 @@ public class ProductionManagementTests
         public string CS => X + "CS"; public string I1 => X + "I1"; public string I2 => X + "I2";
     }
 
-    private static M Master()
+    private static async Task<M> Master()
     {
-        var m = new M(Api.Unique("pm"));
-        Api.Sql(@"insert into TOrganization (org_code, org_name, description) values (@WS, N'车间' + @WS, 'W');
-            insert into TMateriel_Info (partcode, partname, partspec, default_route) values (@P, N'零件' + @P, N'规格', @R);
-            insert into TStep (stepcode, stepname, flwtype, enable, descr) values (@S1, N'下料', 'Z', 'Y', 'd1'), (@S2, N'机加', 'Z', 'Y', 'd2'), (@S3, N'电镀', 'W', 'Y', 'd3');
-            insert into TFlw_Rout (code, name, enable) values (@R, N'路线' + @R, 'Y');
-            insert into TMateriel_Route (materiel_code, route_code) values (@P, @R);
-            insert into TFlw_Rtdt (step_code, rout_code, seq, first_choke, last_choke) values (@S1, @R, 1, 'Y', 'N'), (@S2, @R, 2, 'N', 'N'), (@S3, @R, 3, 'N', 'Y');
-            insert into TEqpType (code, name) values (@ET, N'车床');
-            insert into TEqpInfo (code, name, wksp_code, eqptype_code, operation_ration, enable) values (@E1, N'车床一', @WS, @ET, 0.9, 'Y'), (@E2, N'车床二', @WS, @ET, 0.8, 'Y');
-            insert into TFlw_Rteqp (eqp_code, step_code, style) values (@E1, @S1, 'E'), (@E2, @S1, 'E'), (@E1, @S2, 'E'), (@C1, @S3, 'W'), (@C2, @S3, 'W');
-            insert into TPrteEqp_Stad (eqp_code, materiel_code, stand_value, route_code, unprice, step_code) values (@E1, @P, 60, @R, 1.5, @S1), (@E2, @P, 30, @R, 1.5, @S1);
-            insert into TCustomer (code, name) values (@C1, N'外协一'), (@C2, N'外协二');
-            insert into TDefect (code, name) values (@D1, N'划伤'), (@D2, N'变形');
-            insert into TDefect_Step (defect_code, step_code) values (@D1, @S1), (@D2, @S1);
-            insert into TGroup (group_code, group_name) values (@G, N'一组');
-            insert into TUser (usercode, username, password, usergroup_code) values (@U1, N'工人一', '1', @G), (@U2, N'工人二', '1', @G);
-            insert into TStepCheckItem (code, name, descr) values (@I1, N'尺寸', 'd'), (@I2, N'外观', 'd');
-            insert into TStepCheckStandard (code, name) values (@CS, N'标准');
-            insert into TStepCheckStandardSub (stepstaned_code, stepcheckitem_seq, stepcheckitem_code, stepcheckitem_desc) values (@CS, 1, @I1, N'量尺寸'), (@CS, 2, @I2, N'看外观')",
-            new { m.WS, m.P, m.R, m.S1, m.S2, m.S3, m.ET, m.E1, m.E2, m.C1, m.C2, m.D1, m.D2, m.G, m.U1, m.U2, m.CS, m.I1, m.I2 });
+        var api = await Dev.Pc(); var m = new M(Api.Unique("pm"));
+        await Make.Workshop(api, m.WS);
+        Dev.Ok(await api.Post("api/DeviceManager/AddUpdateDeviceType", new[] { new { code = m.ET, name = "车床", description = "" } }));
+        foreach (var e in new[] { m.E1, m.E2 }) Dev.Ok(await Dev.SaveDevice(api, "Add", e, m.WS, "", m.ET, ""));
+        await Make.Supplier(api, m.C1, "外协一"); await Make.Supplier(api, m.C2, "外协二");
+        await Make.Group(api, m.G, "一组", (m.U1, "工人一"), (m.U2, "工人二"));
+        await Make.Part(api, m.P, "零件" + m.P, "规格");
+        Dev.Ok(await Make.Defect(api, "Add", m.D1, "划伤", "")); Dev.Ok(await Make.Defect(api, "Add", m.D2, "变形", ""));
+        await Make.Step(api, m.S1, "下料", "Z", m.E1, m.E2); await Make.Step(api, m.S2, "机加", "Z", m.E1); await Make.Step(api, m.S3, "电镀", "W", m.C1, m.C2);
+        await Make.StepDefects(api, m.S1, m.D1, m.D2);
+        await Make.Route(api, m.R, "路线" + m.R, m.P, m.S1, m.S2, m.S3);
+        await Make.BeatRate(api, m.P, m.R, m.S1, m.E1, m.WS, "60", "1.5"); await Make.BeatRate(api, m.P, m.R, m.S1, m.E2, m.WS, "30", "1.5");
+        Dev.Ok(await Make.Item(api, "Add", m.I1, "尺寸", "d")); Dev.Ok(await Make.Item(api, "Add", m.I2, "外观", "d"));
+        Dev.Ok(await Make.Standard(api, "Add", m.CS, "标准", (m.I1, "量尺寸"), (m.I2, "看外观")));
         return m;
     }
 
@@ -57,6 +50,12 @@ public class ProductionManagementTests
     private static DataRow Row(string sql, object args) => Api.Sql(sql, args).Rows[0];
     private static DataRow Step(string wo, string step) => Row("select * from TK_Wrk_Step where wo_code=@wo and step_code=@step", new { wo, step });
     private static decimal Dec(DataRow r, string col) => Convert.ToDecimal(r[col]);
+    private async Task<string> Status(string wo) => (string)Ok(await Get("MesOrderSearch", Page("id", ("mesordercode", wo))))["data"].Single()["status"];
+    private async Task<(decimal, decimal)> Qty(string wo, string step)
+    {
+        var s = Ok(await Get("SearchWorkStep", ("wo_code", wo)))["data"].Single(x => (string)x["stepcode"] == step);
+        return ((decimal)s["good_qty"], (decimal)s["ng_qty"]);
+    }
     private static (string, object)[] Page(string prop, params (string, object)[] filters) =>
         filters.Concat(new (string, object)[] { ("page", 1), ("rows", 50), ("prop", prop), ("order", "asc") }).ToArray();
 
@@ -64,23 +63,14 @@ public class ProductionManagementTests
     private async Task<string> Order(M m, string wo = null)
     {
         wo ??= Api.Unique("WO");
-        Ok(await Post("AddUpdateMesOrder", new
-        {
-            mesorderstus = "", sourceorder = "", ordertype = "PO", mesordercode = wo, partcode = m.P, mesqty = "100", routecode = m.R,
-            wkshopcode = m.WS, planstartdate = "2024-05-01", planenddate = "2024-05-10", orderlev = "3", OperType = "Add"
-        }));
+        Ok(await Make.Order(api, wo, m.P, 100, m.R, m.WS));
         return wo;
     }
 
-    private Task<JToken> Start(M m, string wo, int seq, string step, string eqp) => Post("SavaMesOrderStepStart",
-        new { mesordercode = wo, partcode = m.P, stepseq = seq.ToString(), stepcode = step, eqpcode = eqp, taskqty = "100", startqty = "100" });
+    private Task<JToken> Start(M m, string wo, int seq, string step, string eqp) => Make.Start(api, wo, m.P, seq, step, eqp);
 
     private Task<JToken> Report(M m, string wo, int seq, string step, string eqp, int good, int ng = 0, string users = null, string bad = "") =>
-        Post("SavaMesOrderStepReport", new
-        {
-            mesordercode = wo, partcode = m.P, stepseq = seq.ToString(), stepcode = step, eqpcode = eqp, usergroupcode = m.G,
-            reportuser = users ?? m.U1, taskqty = "100", startqty = "100", reportqty = good.ToString(), ngqty = ng.ToString(), badcode = bad, remarks = "r"
-        });
+        Make.Report(api, wo, m.P, seq, step, eqp, m.G, users ?? m.U1, good, ng, bad);
 
     private Task<JToken> Scan(string wo, string step, string oper = "ZZ", string select = null) =>
         Get("MesOrderStepStart", ("OperType", oper), ("orderstepqrcode", wo + ";" + step), ("SelectType", select));
@@ -90,7 +80,7 @@ public class ProductionManagementTests
     [Fact]
     public async Task ErpOrderIsSplitIntoMesOrdersNumberedFromTheLastAndClosedWhenTheyAre()
     {
-        var m = Master();
+        var m = await Master();
         var erp = Api.Unique("MO");
         Api.Sql("insert into TKimp_Ewo (wo, status, materiel_code, qty, relse_qty, wkshp_code, planstartdate, planenddate, createuser, createdate) values (@erp, 'NEW', @P, 100, 0, @WS, '2024-05-01', '2024-05-10', 'erp', getdate())",
             new { erp, m.P, m.WS });
@@ -106,41 +96,41 @@ public class ProductionManagementTests
         });
         async Task<Dictionary<string, decimal>> Orders() => (await Get("MesOrderSearch", Page("wo_code", ("sourceorder", erp))))["data"]
             .ToDictionary(o => (string)o["wo_code"], o => (decimal)o["plan_qty"]);
-        DataRow Erp() => Row("select status, relse_qty from TKimp_Ewo where wo=@erp", new { erp });
+        async Task<(string, decimal)> Erp()
+        {
+            var o = Ok(await Get("ErpOrderSearch", Page("wo", ("erpordercode", erp))))["data"].Single();
+            return ((string)o["status"], (decimal)o["relse_qty"]);
+        }
 
         Ok(await Mark(50, 3, 0));
         Assert.Equal(new Dictionary<string, decimal> { [erp + "_1"] = 16, [erp + "_2"] = 16, [erp + "_3"] = 18 }, await Orders());
-        Assert.Equal(("CREATING", 50m), ((string)Erp()["status"], Dec(Erp(), "relse_qty")));
+        Assert.Equal(("CREATING", 50m), await Erp());
         Ok(await Mark(50, 2, 50));
         Assert.Equal(25, (await Orders())[erp + "_5"]);
-        Assert.Equal(("CREATED", 100m), ((string)Erp()["status"], Dec(Erp(), "relse_qty")));
+        Assert.Equal(("CREATED", 100m), await Erp());
 
         Refused(await Post("ClosedErpOrder", null, ("erporderid", id), ("erpordercode", erp)), "未关闭的MES工单");
         Ok(await Post("DeleteMesOrder", null, ("souceid", id), ("wocode", erp + "_5"), ("m_po", erp), ("orderqty", 25)));
-        Assert.Equal(("CREATING", 75m), ((string)Erp()["status"], Dec(Erp(), "relse_qty")));
+        Assert.Equal(("CREATING", 75m), await Erp());
         Ok(await Mark(25, 1, 75));
         Assert.Equal(new[] { "_1", "_2", "_3", "_4", "_6" }.Select(s => erp + s), (await Orders()).Keys);
 
         // an order split from the ERP gets its route and steps by editing it
-        Ok(await Post("AddUpdateMesOrder", new
-        {
-            mesorderstus = "", sourceorder = erp, ordertype = "PO", mesordercode = erp + "_6", partcode = m.P, mesqty = "25", routecode = m.R,
-            wkshopcode = m.WS, planstartdate = "2024-05-01", planenddate = "2024-05-10", orderlev = "1", OperType = "Update"
-        }));
+        Ok(await Make.Order(api, erp + "_6", m.P, 25, m.R, m.WS, erp, "1", "Update"));
         Assert.Equal(new[] { m.S1, m.S2, m.S3 }, Ok(await Get("SearchWorkStep", ("wo_code", erp + "_6")))["data"].Select(s => (string)s["stepcode"]));
 
         foreach (var n in new[] { 1, 2, 3, 4, 6 }) Ok(await Post("ClosedMesOrder", null, ("wocode", erp + "_" + n), ("m_po", erp)));
         Ok(await Post("ClosedErpOrder", null, ("erporderid", id), ("erpordercode", erp)));
-        Assert.Equal("CLOSED", (string)Erp()["status"]);
+        Assert.Equal("CLOSED", (await Erp()).Item1);
     }
 
     [Fact]
     public async Task MesOrdersAreMadeFromTheRouteOfTheirPartDeletedAndClosed()
     {
-        var m = Master();
+        var m = await Master();
         Assert.Equal(m.R, (string)Ok(await Get("PartSelectRoute", ("partcode", m.P)))["data"].Single()["code"]);
         Assert.Equal(m.WS, (string)Ok(await Get("RouteSelectWkshop", ("partcode", m.P), ("routecode", m.R)))["data"].Single()["org_code"]);
-        Assert.Equal(new[] { "Z", "Z", "W" }, Ok(await Get("SelectRouteStep", ("routecode", m.R)))["data"].Select(s => (string)s["flwtype"]));
+        Assert.Equal(new[] { "Z", "Z", "W" }, Ok(await Get("SelectRouteStep", ("routecode", m.R)))["data"].OrderBy(s => (int)s["seq"]).Select(s => (string)s["flwtype"]));
 
         var a = await Order(m); var b = await Order(m);
         var steps = Ok(await Get("SearchWorkStep", ("wo_code", a)))["data"];
@@ -152,10 +142,10 @@ public class ProductionManagementTests
 
         Ok(await Post("DeleteMesOrder", null, ("souceid", ""), ("wocode", b), ("m_po", ""), ("orderqty", 100)));
         Assert.Equal(0, (int)Ok(await Get("MesOrderSearch", Page("id", ("mesordercode", b))))["count"]);
-        Assert.Equal(0, Api.Sql("select id from TK_Wrk_Step where wo_code=@b", new { b }).Rows.Count);
+        Assert.Empty(Ok(await Get("SearchWorkStep", ("wo_code", b)))["data"]);
 
         Ok(await Post("ClosedMesOrder", null, ("wocode", a), ("m_po", "")));
-        Assert.Equal("CLOSED", (string)Ok(await Get("MesOrderSearch", Page("id", ("mesordercode", a))))["data"][0]["status"]);
+        Assert.Equal("CLOSED", await Status(a));
         Assert.Equal("CLOSED", (string)Step(a, m.S2)["status"]);
         Refused(await Post("DeleteMesOrder", null, ("souceid", ""), ("wocode", a), ("m_po", ""), ("orderqty", 100)), "不允许删除");
     }
@@ -163,7 +153,7 @@ public class ProductionManagementTests
     [Fact]
     public async Task StepsAreStartedOnADeviceAndReportedByAGroupWithTheirDefects()
     {
-        var m = Master(); var wo = await Order(m);
+        var m = await Master(); var wo = await Order(m);
         Refused(await Get("MesOrderStepSearch", Page("seq", ("orderstepqrcode", wo))), "请扫描工序二维码");
         Refused(await Get("MesOrderStepSearch", Page("seq", ("orderstepqrcode", wo + ";" + m.S3))), "外协工序");
         Assert.Equal(m.S1, (string)Ok(await Get("MesOrderStepSearch", Page("seq", ("orderstepqrcode", wo + ";" + m.S1))))["data"].Single()["stepcode"]);
@@ -179,9 +169,9 @@ public class ProductionManagementTests
 
         Ok(await Start(m, wo, 1, m.S1, m.E1));
         Refused(await Start(m, wo, 1, m.S1, m.E1), "已开工");
-        Assert.Equal(("START", "START"), ((string)Step(wo, m.S1)["status"], (string)Row("select status from TK_Wrk_Man where wo_code=@wo", new { wo })["status"]));
+        Assert.Equal(("START", "START"), ((string)Step(wo, m.S1)["status"], await Status(wo)));
         Assert.Equal(1, (int)Ok(await Scan(wo, m.S1))["count"]);
-        Refused(await Report(m, wo, 1, m.S1, m.E2, 10), "车床一");
+        Refused(await Report(m, wo, 1, m.S1, m.E2, 10), "设备" + m.E1);
 
         Ok(await Report(m, wo, 1, m.S1, m.E1, 60, 5, m.U1 + ";" + m.U2, m.D1 + ";" + m.D2));
         var subs = Api.Sql("select B.* from TK_Wrk_RecordSub B join TK_Wrk_Record A on A.id=B.m_id where A.wo_code=@wo and A.style='B'", new { wo });
@@ -191,7 +181,7 @@ public class ProductionManagementTests
         Ok(await Report(m, wo, 1, m.S1, m.E1, 20));
         scan = Ok(await Scan(wo, m.S1));
         Assert.Equal((15m, 85m), ((decimal)scan["data"]["noreportqty"], (decimal)scan["data"]["reportqty"]));
-        Assert.Equal((80m, 5m), (Dec(Step(wo, m.S1), "good_qty"), Dec(Step(wo, m.S1), "ng_qty")));
+        Assert.Equal((80m, 5m), await Qty(wo, m.S1));
 
         // the next step starts with the good quantity of all reports of the one before
         scan = Ok(await Scan(wo, m.S2));
@@ -201,7 +191,7 @@ public class ProductionManagementTests
     [Fact]
     public async Task OutsourcedStepSendsOutAndReceivesNoMoreThanWasSent()
     {
-        var m = Master(); var wo = await Order(m);
+        var m = await Master(); var wo = await Order(m);
         Ok(await Start(m, wo, 1, m.S1, m.E1)); Ok(await Report(m, wo, 1, m.S1, m.E1, 90));
         Ok(await Start(m, wo, 2, m.S2, m.E1)); Ok(await Report(m, wo, 2, m.S2, m.E1, 80));
         Refused(await Get("MesOrderWxStepSearch", Page("seq", ("orderstepqrcode", wo + ";" + m.S1))), "自制工序");
@@ -211,12 +201,8 @@ public class ProductionManagementTests
         var scan = Ok(await Scan(wo, m.S3, "WX", "OUT"));
         Assert.Equal((2, 80m), ((int)scan["count"], (decimal)scan["data"]["startqty"]));
 
-        Task<JToken> Out(int qty) => Post("SavaMesOrderStepOut", new { mesordercode = wo, partcode = m.P, stepseq = "3", stepcode = m.S3, wxcode = m.C1, outuser = m.U1, taskqty = "100", fqty = qty.ToString() });
-        Task<JToken> In(string supplier, int good, int ng = 0, string bad = "") => Post("SavaMesOrderStepIn", new
-        {
-            mesordercode = wo, partcode = m.P, stepseq = "3", stepcode = m.S3, wxcode = supplier, inuser = m.U2, taskqty = "100",
-            sqty = good.ToString(), ngqty = ng.ToString(), badcode = bad, remarks = "x"
-        });
+        Task<JToken> Out(int qty) => Make.Out(api, wo, m.P, 3, m.S3, m.C1, m.U1, qty);
+        Task<JToken> In(string supplier, int good, int ng = 0, string bad = "") => Make.In(api, wo, m.P, 3, m.S3, supplier, m.U2, good, ng, bad);
         Ok(await Out(20)); Ok(await Out(20));
         Assert.Equal(40, Dec(Row("select fqty from TK_Wrk_OutRecord where wo_code=@wo and style='F'", new { wo }), "fqty"));
         Assert.Equal(2, Api.Sql("select out_person from TK_Wrk_OutRecordSub where wx_code=@C1 and style='F' and out_person=@U1", new { m.C1, m.U1 }).Rows.Count);
@@ -228,23 +214,19 @@ public class ProductionManagementTests
         Refused(await In(m.C1, 10), "不能大于待收数量:5");
         Ok(await In(m.C1, 5));
         Refused(await Scan(wo, m.S3, "WX", "IN"), "无可收料数量");
-        Assert.Equal((35m, 5m), (Dec(Step(wo, m.S3), "good_qty"), Dec(Step(wo, m.S3), "ng_qty")));
+        Assert.Equal((35m, 5m), await Qty(wo, m.S3));
         Assert.Equal(m.D1, (string)Row("select defect_code from CSR_WorkRecord_Defect where wo_code=@wo and style='S'", new { wo })["defect_code"]);
     }
 
     [Fact]
     public async Task OutsourcedFirstStepSendsOutWhatIsLeftOfThePlan()
     {
-        var m = Master(); var route = m.X + "R2"; var wo = Api.Unique("WO");
-        Api.Sql("insert into TFlw_Rout (code, name, enable) values (@route, 'r2', 'Y'); insert into TFlw_Rtdt (step_code, rout_code, seq, first_choke, last_choke) values (@S3, @route, 1, 'Y', 'Y')", new { route, m.S3 });
-        Ok(await Post("AddUpdateMesOrder", new
-        {
-            mesorderstus = "", sourceorder = "", ordertype = "PO", mesordercode = wo, partcode = m.P, mesqty = "100", routecode = route,
-            wkshopcode = m.WS, planstartdate = "2024-05-01", planenddate = "2024-05-10", orderlev = "3", OperType = "Add"
-        }));
+        var m = await Master(); var route = m.X + "R2"; var wo = Api.Unique("WO");
+        await Make.Route(api, route, "r2", null, m.S3);
+        Ok(await Make.Order(api, wo, m.P, 100, route, m.WS));
         var scan = Ok(await Scan(wo, m.S3, "WX", "OUT"))["data"];
         Assert.Equal((100m, 0m), ((decimal)scan["startqty"], (decimal)scan["reportqty"]));
-        Ok(await Post("SavaMesOrderStepOut", new { mesordercode = wo, partcode = m.P, stepseq = "1", stepcode = m.S3, wxcode = m.C2, outuser = m.U1, taskqty = "100", fqty = "30" }));
+        Ok(await Make.Out(api, wo, m.P, 1, m.S3, m.C2, m.U1, 30));
         scan = Ok(await Scan(wo, m.S3, "WX", "OUT"))["data"];
         Assert.Equal((70m, 30m), ((decimal)scan["startqty"], (decimal)scan["reportqty"]));
         Refused(await Scan(wo, m.S3), "外协标签");
@@ -253,7 +235,7 @@ public class ProductionManagementTests
     [Fact]
     public async Task NonConformingGoodsAreRepairedOrScrapped()
     {
-        var m = Master(); var wo = await Order(m);
+        var m = await Master(); var wo = await Order(m);
         Ok(await Start(m, wo, 1, m.S1, m.E1));
         Ok(await Report(m, wo, 1, m.S1, m.E1, 60, 10, m.U1, m.D1));
         Assert.Equal("301", (string)(await Get("MesOrderNgStepSearch", Page("seq", ("orderstepqrcode", wo + ";" + m.S2))))["code"]);
@@ -278,7 +260,7 @@ public class ProductionManagementTests
     [Fact]
     public async Task StepIsInspectedAgainstTheItemsOfAStandard()
     {
-        var m = Master(); var wo = await Order(m);
+        var m = await Master(); var wo = await Order(m);
         Refused(await Get("MesOrderStepCheckSearch", ("orderstepqrcode", wo)), "请扫描工序条码");
         Refused(await Get("MesOrderStepCheckSearch", ("orderstepqrcode", "nope;" + m.S1)), "生产任务不存在");
         Assert.Equal("零件" + m.P, (string)Ok(await Get("MesOrderStepCheckSearch", ("orderstepqrcode", wo + ";" + m.S2)))["data"].Single()["partname"]);
@@ -301,7 +283,7 @@ public class ProductionManagementTests
     [Fact]
     public async Task ReportsAreEditedWithinTheirNeighboursJudgedAndDeletedGivingTheirQuantitiesBack()
     {
-        var m = Master(); var wo = await Order(m);
+        var m = await Master(); var wo = await Order(m);
         Ok(await Start(m, wo, 1, m.S1, m.E1)); Ok(await Report(m, wo, 1, m.S1, m.E1, 60, 5, m.U1, m.D1));
         Ok(await Start(m, wo, 2, m.S2, m.E1)); Ok(await Report(m, wo, 2, m.S2, m.E1, 40)); Ok(await Report(m, wo, 2, m.S2, m.E1, 10, 0, m.U2));
         var rows = Ok(await Get("MesOrderStepVerifySearch", Page("sbid", ("wo_code", wo), ("verify", "N"))))["data"]
@@ -328,7 +310,7 @@ public class ProductionManagementTests
 
         Refused(await Post("MesOrderStepDeleteSeave", Edit(rows[0], 60)), "下道工序已报工");
         Ok(await Post("MesOrderStepDeleteSeave", Edit(rows[2], 10)));
-        Assert.Equal(40, Dec(Step(wo, m.S2), "good_qty")); // 40 + 10 reported, the 10 given back
+        Assert.Equal(40, (await Qty(wo, m.S2)).Item1); // 40 + 10 reported, the 10 given back
         Assert.Equal(0, Api.Sql("select id from TK_Wrk_RecordSub where id=@sbid or m_id=@id", new { sbid = int.Parse(rows[2]["sbid"]), id = int.Parse(rows[2]["id"]) }).Rows.Count);
         Assert.Equal(2, (int)Ok(await Get("MesOrderStepVerifySearch", Page("sbid", ("wo_code", wo))))["count"]);
     }
@@ -336,7 +318,7 @@ public class ProductionManagementTests
     [Fact]
     public async Task OrdersAreClosedAndReopenedInBatches()
     {
-        var m = Master(); var a = await Order(m); var b = await Order(m);
+        var m = await Master(); var a = await Order(m); var b = await Order(m);
         Ok(await Start(m, a, 1, m.S1, m.E1)); Ok(await Report(m, a, 1, m.S1, m.E1, 30));
         var found = Ok(await Get("MesOrderBitchClosedSearch", Page("wo_code", ("partcode", m.P))))["data"];
         Assert.Equal(new[] { "START", "ALLO" }, new[] { a, b }.Select(w => (string)found.Single(o => (string)o["wo_code"] == w)["status"]));
@@ -344,7 +326,7 @@ public class ProductionManagementTests
         Assert.Equal(2, (int)Ok(await Get("MesOrderBitchClosedSearch", Page("id", ("partcode", m.P), ("mesorderstus", "CLOSED"))))["count"]);
         Refused(await Get("MesOrderStepSearch", Page("seq", ("orderstepqrcode", a + ";" + m.S1))), "已关闭");
         Ok(await Post("MesOrderBitchAntiClosedSeave", new[] { new { wo_code = a } }));
-        Assert.Equal(("START", "START", "CLOSED"), ((string)Row("select status from TK_Wrk_Man where wo_code=@a", new { a })["status"], (string)Step(a, m.S2)["status"], (string)Step(b, m.S1)["status"]));
+        Assert.Equal(("START", "START", "CLOSED"), (await Status(a), (string)Step(a, m.S2)["status"], (string)Step(b, m.S1)["status"]));
     }
 
     /// <summary>A capacity plan for the master's workshop and device type (CapacityPlanSubmit), returns its id.</summary>
@@ -361,7 +343,7 @@ public class ProductionManagementTests
     [Fact]
     public async Task CapacityIsPlannedWithAShiftForEachDay()
     {
-        var m = Master(); var d1 = DateTime.Today.AddDays(30); var d2 = d1.AddDays(1);
+        var m = await Master(); var d1 = DateTime.Today.AddDays(30); var d2 = d1.AddDays(1);
         var row = Ok(await Get("CapacityPlanningSearch", Page("CaptPlanId", ("workshop", m.WS))))["data"].Single();
         Assert.Equal((m.ET, (string)null), ((string)row["CaptPlanDeviceTypeid"], (string)row["CaptPlanId"]));
         var plan = await Plan(m);
@@ -384,11 +366,10 @@ public class ProductionManagementTests
     [Fact]
     public async Task OrderIsScheduledOnTheBottleneckDevicesOfItsPlannedDays()
     {
-        var m = Master(); var wo = Api.Unique("APS"); var d1 = DateTime.Today.AddDays(40); var d2 = d1.AddDays(1);
-        // scheduling takes the orders marked for it (isaps), which no route marks
-        Api.Sql(@"insert into TK_Wrk_Man (wo_code, status, isaps, route_code, wkshp_code, materiel_code, plan_qty, piroque) values (@wo, 'NEW', 'Y', @R, @WS, @P, 120, '1');
-            insert into TK_Wrk_Step (wo_code, seq, step_code, plan_qty, status, isbott, isend, route_code) values (@wo, 1, @S1, 120, 'NEW', 'Y', 'N', @R), (@wo, 2, @S2, 120, 'NEW', 'N', 'N', @R)",
-            new { wo, m.R, m.WS, m.P, m.S1, m.S2 });
+        var m = await Master(); var wo = Api.Unique("APS"); var d1 = DateTime.Today.AddDays(40); var d2 = d1.AddDays(1);
+        // scheduling takes the new orders marked for it (isaps), which no route marks or leaves new once it has steps
+        Ok(await Make.Order(api, wo, m.P, 120, m.R, m.WS, "", "1"));
+        Api.Sql("update TK_Wrk_Man set isaps='Y', status='NEW' where wo_code=@wo; update TK_Wrk_Step set status='NEW' where wo_code=@wo", new { wo });
         var plan = await Plan(m);
         Ok(await Days(m, plan, "BC01", (d1, "BC01"), (d2, "BC02")));
 
@@ -410,7 +391,7 @@ public class ProductionManagementTests
         Ok(await Submit());
         var bott = Step(wo, m.S1);
         Assert.Equal(("SCHED", 120m, d1.AddHours(8), d2.AddHours(18)), ((string)bott["status"], Dec(bott, "sched_qty"), (DateTime)bott["plan_startdate"], (DateTime)bott["plan_enddate"]));
-        Assert.Equal(("SCHED", d1, d2), ((string)Row("select status from TK_Wrk_Man where wo_code=@wo", new { wo })["status"], (DateTime)Step(wo, m.S2)["plan_startdate"], (DateTime)Step(wo, m.S2)["plan_enddate"]));
+        Assert.Equal(("SCHED", d1, d2), (await Status(wo), (DateTime)Step(wo, m.S2)["plan_startdate"], (DateTime)Step(wo, m.S2)["plan_enddate"]));
         var sums = Api.Sql("select eqp_code, qty, p_date, t_date from TK_Wrk_EqpApsSum where wo_code=@wo order by eqp_code", new { wo });
         Assert.Equal((80m, d1.AddHours(8), d2.AddHours(12)), (Dec(sums.Rows[0], "qty"), (DateTime)sums.Rows[0]["p_date"], (DateTime)sums.Rows[0]["t_date"]));
         Refused(await Submit(), "已经排程");

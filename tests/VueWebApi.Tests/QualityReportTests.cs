@@ -27,60 +27,27 @@ public class QualityReportTests
         var (ws, devices) = await Dev.Devices(api, 1);
         var s = new Shop(Api.Unique("qr"), ws, devices[0]);
         // users, group and supplier (api/BasicSetting)
-        Dev.Ok(await api.Post("api/BasicSetting/UserGroupAdd", new[] { new { code = s.G, name = "班组" + s.X, flag = "" } }));
-        foreach (var (u, n) in new[] { (s.U1, "工人一"), (s.U2, "工人二") })
-            Dev.Ok(await api.Post("api/BasicSetting/AddUpdateUser", new
-            {
-                id = "", UserCode = u, UserName = n + s.X, Password = "pw", Enable = "Y", StuOrg = "", groupcode = s.G,
-                wagetype = "JJ", Mobile = "", Email = "", Operator = "admin", OperType = "Add"
-            }));
-        Dev.Ok(await api.Post("api/BasicSetting/AddUpdateCurrentUnit", new
-        {
-            id = "", unitcode = s.C, unitname = "外协" + s.X, mtypecode = "", btypecode = "WX", htypecode = "", person = "", contact = "", description = "", OperType = "Add"
-        }));
+        await Make.Group(api, s.G, "班组" + s.X, (s.U1, "工人一" + s.X), (s.U2, "工人二" + s.X));
+        await Make.Supplier(api, s.C, "外协" + s.X);
         // part, steps with their devices and defects, route, piece prices (api/ProductModel)
-        const string PMod = "api/ProductModel/";
-        Dev.Ok(await api.Post(PMod + "AddUpdateInventoryFile", new
-        {
-            id = "", materialcode = s.P, materialname = "零件" + s.X, materialspec = "规格" + s.X, uomcode = "", warehousecode = "",
-            stocktypecode = "CP", materialtypecode = "", minstockqty = "0", maxstockqty = "0", OperType = "Add"
-        }));
-        Dev.Ok(await Defect(api, "Add", s.D1, "划伤" + s.X, ""));
-        Dev.Ok(await Defect(api, "Add", s.D2, "变形" + s.X, ""));
+        await Make.Part(api, s.P, "零件" + s.X, "规格" + s.X);
+        Dev.Ok(await Make.Defect(api, "Add", s.D1, "划伤" + s.X, ""));
+        Dev.Ok(await Make.Defect(api, "Add", s.D2, "变形" + s.X, ""));
         foreach (var (step, name, type, eqp) in new[] { (s.S1, "下料", "Z", s.E), (s.S2, "电镀", "W", s.C), (s.S3, "装配", "Z", s.E) })
-        {
-            Dev.Ok(await api.Post(PMod + "AddUpdateStep", new { id = "", stepcode = step, stepname = name + s.X, steptypecode = type, enable = "Y", description = "", OperType = "Add" }));
-            Dev.Ok(await api.Post(PMod + "SaveStepAssociationEqp?stepcode=" + step, new[] { new { code = eqp, name = type == "W" ? "W" : "E" } }));
-        }
-        Dev.Ok(await api.Post(PMod + "SaveStepAssociationDefect?stepcode=" + s.S1, new[] { new { code = s.D1, name = "" }, new { code = s.D2, name = "" } }));
-        Dev.Ok(await api.Post(PMod + "AddUpdateRoute?opertype=Add", new
-        {
-            code = s.Rt, name = "路线" + s.X, description = "", enable = "Y", Data = new[] { s.S1, s.S2, s.S3 }.Select((c, i) => new { seq = i + 1, stepcode = c, stepname = "" })
-        }));
-        Dev.Ok(await api.Post(PMod + "SaveInventoryFile?" + Api.Query(("partcode", s.P), ("defaultroute_code", s.Rt)), new[] { new { code = s.Rt, name = "" } }));
+            await Make.Step(api, step, name + s.X, type, eqp);
+        await Make.StepDefects(api, s.S1, s.D1, s.D2);
+        await Make.Route(api, s.Rt, "路线" + s.X, s.P, s.S1, s.S2, s.S3);
         foreach (var (step, price) in new[] { (s.S1, "1.5"), (s.S3, "2.5") })
-            Dev.Ok(await api.Post(PMod + "SaveBeatRate", new
-            {
-                partcode = s.P, routecode = s.Rt, stepcode = step, eqpcode = s.E, wkshopcode = s.Ws, eqp_value = "60", stand_value = "60", cavity_qty = "1", unprice = price
-            }));
+            await Make.BeatRate(api, s.P, s.Rt, step, s.E, s.Ws, "60", price);
         // inspection items and a standard (this area)
-        Dev.Ok(await Item(api, "Add", s.I1, "尺寸", ""));
-        Dev.Ok(await Item(api, "Add", s.I2, "外观", ""));
-        Dev.Ok(await Standard(api, "Add", s.CS, "标准" + s.X, (s.I1, "量尺寸"), (s.I2, "看外观")));
+        Dev.Ok(await Make.Item(api, "Add", s.I1, "尺寸", ""));
+        Dev.Ok(await Make.Item(api, "Add", s.I2, "外观", ""));
+        Dev.Ok(await Make.Standard(api, "Add", s.CS, "标准" + s.X, (s.I1, "量尺寸"), (s.I2, "看外观")));
 
         // the order, its steps reported, NG handled, outsourced and inspected (api/ProductionManagement)
-        Dev.Ok(await api.Post(PM + "AddUpdateMesOrder", new
-        {
-            mesorderstus = "", sourceorder = "", ordertype = "PO", mesordercode = s.Wo, partcode = s.P, mesqty = "100", routecode = s.Rt,
-            wkshopcode = s.Ws, planstartdate = "2024-05-01", planenddate = "2024-05-10", orderlev = "3", OperType = "Add"
-        }));
-        Task<JToken> Start(int seq, string step) => api.Post(PM + "SavaMesOrderStepStart",
-            new { mesordercode = s.Wo, partcode = s.P, stepseq = seq.ToString(), stepcode = step, eqpcode = s.E, taskqty = "100", startqty = "100" });
-        Task<JToken> Report(int seq, string step, int good, int ng, string users, string bad) => api.Post(PM + "SavaMesOrderStepReport", new
-        {
-            mesordercode = s.Wo, partcode = s.P, stepseq = seq.ToString(), stepcode = step, eqpcode = s.E, usergroupcode = s.G,
-            reportuser = users, taskqty = "100", startqty = "100", reportqty = good.ToString(), ngqty = ng.ToString(), badcode = bad, remarks = ""
-        });
+        Dev.Ok(await Make.Order(api, s.Wo, s.P, 100, s.Rt, s.Ws));
+        Task<JToken> Start(int seq, string step) => Make.Start(api, s.Wo, s.P, seq, step, s.E);
+        Task<JToken> Report(int seq, string step, int good, int ng, string users, string bad) => Make.Report(api, s.Wo, s.P, seq, step, s.E, s.G, users, good, ng, bad);
         Dev.Ok(await Start(1, s.S1));
         Dev.Ok(await Report(1, s.S1, 60, 4, s.U1, s.D1 + ";" + s.D2));
         Dev.Ok(await Report(1, s.S1, 30, 0, s.U1, ""));
@@ -91,12 +58,8 @@ public class QualityReportTests
             Dev.Ok(await api.Post(PM + "EditOrderNgStepSeave?username=admin", new { Data = lines }));
         }
         await Handle(s.S1, l => (string)l["defect_code"] == s.D1 ? (2, 1) : (1, 0));
-        foreach (var qty in new[] { 50, 40 })
-            Dev.Ok(await api.Post(PM + "SavaMesOrderStepOut", new { mesordercode = s.Wo, partcode = s.P, stepseq = "2", stepcode = s.S2, wxcode = s.C, outuser = s.U1, taskqty = "100", fqty = qty.ToString() }));
-        Dev.Ok(await api.Post(PM + "SavaMesOrderStepIn", new
-        {
-            mesordercode = s.Wo, partcode = s.P, stepseq = "2", stepcode = s.S2, wxcode = s.C, inuser = s.U2, taskqty = "100", sqty = "80", ngqty = "5", badcode = s.D1, remarks = ""
-        }));
+        foreach (var qty in new[] { 50, 40 }) Dev.Ok(await Make.Out(api, s.Wo, s.P, 2, s.S2, s.C, s.U1, qty));
+        Dev.Ok(await Make.In(api, s.Wo, s.P, 2, s.S2, s.C, s.U2, 80, 5, s.D1));
         await Handle(s.S2, l => (3, 2));
         Dev.Ok(await Start(3, s.S3));
         Dev.Ok(await Report(3, s.S3, 70, 0, s.U1 + ";" + s.U2, ""));
@@ -117,19 +80,6 @@ public class QualityReportTests
         Dev.Ok(await api.Post(PM + "MesOrderStepVerifySeave", reports));
         return s;
     }
-
-    static Task<JToken> Defect(Api api, string oper, string code, string name, string descr) =>
-        api.Post(Q + "AddUpdateDedect", new { defectcode = code, defectname = name, defectdescr = descr, OperType = oper });
-
-    static Task<JToken> Item(Api api, string oper, string code, string name, string descr) =>
-        api.Post(Q + "AddUpdateStepCheckItem", new { checkitemcode = code, checkitemname = name, checkitemdescr = descr, OperType = oper });
-
-    static Task<JToken> Standard(Api api, string oper, string code, string name, params (string item, string desc)[] items) =>
-        api.Post(Q + "AddUpdateStepCheckStaned?opertype=" + oper, new
-        {
-            code, name, description = "说明" + name,
-            Data = items.Select((i, n) => new { stepcheckitem_seq = n + 1, stepcheckitem_code = i.item, stepcheckitem_desc = i.desc })
-        });
 
     /// <summary>Rows of a paged search, all on one page.</summary>
     static async Task<JArray> Page(Api api, string route, string prop, params (string, object)[] args) =>
@@ -157,9 +107,9 @@ public class QualityReportTests
     public async Task DefectCodesAreKeptSearchedAndDeletedWhileNoReportNamesThem()
     {
         var api = await Dev.Pc(); var s = await shop.Value; var x = Api.Unique("df");
-        Dev.Ok(await Defect(api, "Add", x + "1", "划伤", "表面"));
-        Dev.Ok(await Defect(api, "Add", x + "2", "变形", "弯曲"));
-        Dev.Ok(await Defect(api, "Update", x + "2", "变形改", "弯曲改"));
+        Dev.Ok(await Make.Defect(api, "Add", x + "1", "划伤", "表面"));
+        Dev.Ok(await Make.Defect(api, "Add", x + "2", "变形", "弯曲"));
+        Dev.Ok(await Make.Defect(api, "Update", x + "2", "变形改", "弯曲改"));
         var rows = await Page(api, Q + "DedectSearch", "code", ("defectcode", x));
         Assert.Equal(new[] { x + "1", x + "2" }, Col(rows, "code"));
         Assert.Equal(("变形改", "弯曲改", "管理员"), ((string)rows[1]["name"], (string)rows[1]["descr"], (string)rows[1]["lm_user"]));
@@ -175,9 +125,9 @@ public class QualityReportTests
     public async Task InspectionItemsAreKeptAndDeletedFromSearchesAndStandardsWhileNoInspectionNamesThem()
     {
         var api = await Dev.Pc(); var s = await shop.Value; var x = Api.Unique("ci");
-        Dev.Ok(await Item(api, "Add", x + "1", "长度", "卡尺"));
-        Dev.Ok(await Item(api, "Add", x + "2", "宽度", "卡尺"));
-        Dev.Ok(await Item(api, "Update", x + "2", "宽度改", "千分尺"));
+        Dev.Ok(await Make.Item(api, "Add", x + "1", "长度", "卡尺"));
+        Dev.Ok(await Make.Item(api, "Add", x + "2", "宽度", "卡尺"));
+        Dev.Ok(await Make.Item(api, "Update", x + "2", "宽度改", "千分尺"));
         var rows = await Page(api, Q + "StepCheckItemSearch", "code", ("itemcode", x));
         Assert.Equal(new[] { x + "1", x + "2" }, Col(rows, "code"));
         Assert.Equal(("宽度改", "千分尺", "管理员"), ((string)rows[1]["name"], (string)rows[1]["descr"], (string)rows[1]["lm_user"]));
@@ -186,7 +136,7 @@ public class QualityReportTests
 
         Dev.Refused(await api.Post(Q + "DeleteStepCheckItem?checkitemcode=" + s.I2), "已生成检验记录");
         var std = Api.Unique("cs");
-        Dev.Ok(await Standard(api, "Add", std, "标准", (x + "1", "a"), (x + "2", "b")));
+        Dev.Ok(await Make.Standard(api, "Add", std, "标准", (x + "1", "a"), (x + "2", "b")));
         Dev.Ok(await api.Post(Q + "DeleteStepCheckItem?checkitemcode=" + x + "1"));
         Assert.Equal(new[] { x + "2" }, Col(await Page(api, Q + "StepCheckItemSearch", "code", ("itemcode", x)), "code"));
         Assert.DoesNotContain(x + "1", Col(Dev.Ok(await api.Get(Q + "StepCheckItemSelect")), "code"));
@@ -197,16 +147,16 @@ public class QualityReportTests
     public async Task InspectionStandardsKeepTheirItemsInOrderAndAreDeletedWhileNoInspectionUsesThem()
     {
         var api = await Dev.Pc(); var s = await shop.Value; var x = Api.Unique("cs");
-        foreach (var n in new[] { "1", "2" }) Dev.Ok(await Item(api, "Add", x + "I" + n, "项" + n, ""));
-        Dev.Ok(await Standard(api, "Add", x + "A", "甲" + x, (x + "I2", "先看"), (x + "I1", "后量")));
-        Dev.Ok(await Standard(api, "Add", x + "B", "乙" + x, (x + "I1", "量")));
+        foreach (var n in new[] { "1", "2" }) Dev.Ok(await Make.Item(api, "Add", x + "I" + n, "项" + n, ""));
+        Dev.Ok(await Make.Standard(api, "Add", x + "A", "甲" + x, (x + "I2", "先看"), (x + "I1", "后量")));
+        Dev.Ok(await Make.Standard(api, "Add", x + "B", "乙" + x, (x + "I1", "量")));
         Assert.Equal(new[] { x + "A", x + "B" }, Col(await Page(api, Q + "StepCheckStanedSearch", "code", ("stanedcode", x)), "code"));
         Assert.Equal(new[] { x + "B" }, Col(await Page(api, Q + "StepCheckStanedSearch", "code", ("stanedname", "乙" + x), ("staneddescr", "说明")), "code"));
 
         var edit = Dev.Ok(await api.Post(Q + "EditStepCheckStanedSearch?defectcode=" + x + "A"));
         Assert.Equal(("甲" + x, "说明甲" + x), ((string)edit["name"], (string)edit["description"]));
         Assert.Equal(new[] { x + "I2:先看", x + "I1:后量" }, edit["Data"].Select(i => (string)i["code"] + ":" + (string)i["stepcheckitem_desc"]));
-        Dev.Ok(await Standard(api, "Update", x + "A", "甲改", (x + "I1", "只量")));
+        Dev.Ok(await Make.Standard(api, "Update", x + "A", "甲改", (x + "I1", "只量")));
         edit = Dev.Ok(await api.Post(Q + "EditStepCheckStanedSearch?defectcode=" + x + "A"));
         Assert.Equal("甲改", (string)edit["name"]);
         Assert.Equal(new[] { "项1:只量" }, edit["Data"].Select(i => (string)i["name"] + ":" + (string)i["stepcheckitem_desc"]));
