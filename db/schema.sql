@@ -42,7 +42,14 @@ GO
 CREATE TABLE mes_tk_wms_stock (
     part_number nvarchar(100),
     tote_id nvarchar(100),
-    qty decimal(18,4)
+    qty decimal(18,4),
+    location_code nvarchar(100),
+    flow_card nvarchar(100),
+    barcode nvarchar(100),
+    lot_no nvarchar(100),
+    supplier_name nvarchar(200),
+    lm_user nvarchar(100),
+    lm_date datetime
 );
 GO
 
@@ -191,6 +198,16 @@ CREATE TABLE TBom_Main (
     lm_date datetime,
     startdate datetime,
     is_delete nvarchar(50) DEFAULT '0'
+);
+GO
+
+CREATE TABLE TContainer (
+    code nvarchar(100),
+    name nvarchar(200),
+    weight decimal(18,4),
+    containertype nvarchar(100),
+    lm_user nvarchar(100),
+    lm_date datetime
 );
 GO
 
@@ -828,6 +845,20 @@ CREATE TABLE TRoleType (
 );
 GO
 
+CREATE TABLE TStation (
+    code nvarchar(100),
+    name nvarchar(200),
+    stationtype nvarchar(100),
+    wksp_code nvarchar(100),
+    line_name nvarchar(200),
+    enable nvarchar(50),
+    datamark1 nvarchar(100),
+    datamark2 nvarchar(100),
+    lm_user nvarchar(100),
+    lm_date datetime
+);
+GO
+
 CREATE TABLE TStep (
     id int IDENTITY(1,1) PRIMARY KEY,
     stepcode nvarchar(100),
@@ -915,6 +946,58 @@ CREATE TABLE TSystemAnnouncement (
     cancel_date nvarchar(50),
     priority nvarchar(50),
     is_delete nvarchar(50) DEFAULT '0'
+);
+GO
+
+CREATE TABLE TTool (
+    code nvarchar(100),
+    name nvarchar(200),
+    tooltype nvarchar(100),
+    cavity_qty decimal(18,4),
+    life_qty decimal(18,4),
+    enable nvarchar(50),
+    lm_user nvarchar(100),
+    lm_date datetime
+);
+GO
+
+CREATE TABLE TToolchk_Deta (
+    seq int,
+    code nvarchar(100),
+    name nvarchar(200),
+    toolchk_main_code nvarchar(100),
+    chkdesc nvarchar(500),
+    cycle nvarchar(50),
+    lm_user nvarchar(100),
+    lm_date datetime
+);
+GO
+
+CREATE TABLE TToolchk_Main (
+    code nvarchar(100),
+    name nvarchar(200),
+    lm_user nvarchar(100),
+    lm_date datetime
+);
+GO
+
+CREATE TABLE TToolmai_Deta (
+    seq int,
+    code nvarchar(100),
+    name nvarchar(200),
+    toolmai_main_code nvarchar(100),
+    chk_desc nvarchar(500),
+    mai_grade nvarchar(50),
+    lm_user nvarchar(100),
+    lm_date datetime
+);
+GO
+
+CREATE TABLE TToolmai_Main (
+    code nvarchar(100),
+    name nvarchar(200),
+    lm_user nvarchar(100),
+    lm_date datetime
 );
 GO
 

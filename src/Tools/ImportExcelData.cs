@@ -2369,7 +2369,89 @@ namespace VueWebApi.Tools
             count = 0;
             string Sql = "";
             DataTable dt;
+            DynamicParameters parameters1 = new DynamicParameters();
             List<ExcelErro> Excel = new List<ExcelErro>();
+            DataTable excelTable = new DataTable();
+            HashSet<string> names = new HashSet<string>();
+            Excel = ImportExcel.ExcelToTableErro(FileCode);
+            excelTable = ImportExcel.ExcelToTable(FileCode);
+            for (int i = 0; i < excelTable.Rows.Count; i++)
+            {
+                if (excelTable.Rows[i][1].ToString().Trim() != "")
+                {
+                    Sql = "select code  from TStation where code=@code";
+                    parameters1.Add("@code", excelTable.Rows[i][1].ToString().Trim());
+                    dt = DapperHelper.selectdata(Sql, parameters1);
+                    if (dt.Rows.Count > 0)
+                    {
+                        ExcelErro exw = new ExcelErro();
+                        exw.RoeNumber = "/";
+                        exw.ErrorField = "{工位编号(唯一)}";
+                        exw.ErrorCont = "工位表:{工位编号(唯一)}字段" + excelTable.Rows[i][1].ToString().Trim() + "已存在";
+                        Excel.Add(exw);
+                    }
+                }
+
+                #region 验证工位名称
+                if (excelTable.Rows[i][2].ToString().Trim() != "")
+                {
+                    Sql = "select name  from TStation where name=@name";
+                    parameters1.Add("@name", excelTable.Rows[i][2].ToString().Trim());
+                    dt = DapperHelper.selectdata(Sql, parameters1);
+                    if (dt.Rows.Count > 0)
+                    {
+                        ExcelErro exn = new ExcelErro();
+                        exn.RoeNumber = "/";
+                        exn.ErrorField = "{工位名称（唯一）}";
+                        exn.ErrorCont = "工位表:{工位名称（唯一）}字段" + excelTable.Rows[i][2].ToString().Trim() + "已存在";
+                        Excel.Add(exn);
+                    }
+                    else if (!names.Add(excelTable.Rows[i][2].ToString().Trim()))
+                    {
+                        ExcelErro exn = new ExcelErro();
+                        exn.RoeNumber = (i + 2).ToString();
+                        exn.ErrorField = "{工位名称（唯一）}";
+                        exn.ErrorCont = excelTable.TableName + ":{工位名称（唯一）}字段" + excelTable.Rows[i][2].ToString().Trim() + "重复";
+                        Excel.Add(exn);
+                    }
+                }
+                #endregion
+
+                #region 验证所属车间只能是车间
+                if (excelTable.Rows[i][4].ToString().Trim() != "")
+                {
+                    Sql = "select *  from TOrganization where org_name=@code and description='W'";
+                    parameters1.Add("@code", excelTable.Rows[i][4].ToString().Trim());
+                    dt = DapperHelper.selectdata(Sql, parameters1);
+                    if (!(dt.Rows.Count > 0))
+                    {
+                        ExcelErro exs = new ExcelErro();
+                        exs.RoeNumber = "/";
+                        exs.ErrorField = "{所属车间}";
+                        exs.ErrorCont = "工位表:{所属车间}字段" + excelTable.Rows[i][4].ToString().Trim() + "不存在";
+                        Excel.Add(exs);
+                    }
+                }
+                #endregion
+            }
+
+            if (Excel.Count > 0)
+            {
+                int ikk = 0;
+                foreach (ExcelErro eg in Excel)
+                {
+                    ikk++;
+                    eg.Seq = ikk.ToString();
+                }
+                StuCode = "301";
+                message = "数据验证失败";
+            }
+            else
+            {
+                StuCode = "200";
+                message = "数据验证成功";
+                count = excelTable.Rows.Count;
+            }
             return Excel;
         }
 
@@ -2525,7 +2607,72 @@ namespace VueWebApi.Tools
             count = 0;
             string Sql = "";
             DataTable dt;
+            DynamicParameters parameters1 = new DynamicParameters();
             List<ExcelErro> Excel = new List<ExcelErro>();
+            DataTable excelTable = new DataTable();
+            HashSet<string> names = new HashSet<string>();
+            Excel = ImportExcel.ExcelToTableErro(FileCode);
+            excelTable = ImportExcel.ExcelToTable(FileCode);
+            for (int i = 0; i < excelTable.Rows.Count; i++)
+            {
+                if (excelTable.Rows[i][1].ToString().Trim() != "")
+                {
+                    Sql = "select code  from TContainer where code=@code";
+                    parameters1.Add("@code", excelTable.Rows[i][1].ToString().Trim());
+                    dt = DapperHelper.selectdata(Sql, parameters1);
+                    if (dt.Rows.Count > 0)
+                    {
+                        ExcelErro exw = new ExcelErro();
+                        exw.RoeNumber = "/";
+                        exw.ErrorField = "{容器编码(唯一)}";
+                        exw.ErrorCont = "容器表:{容器编码(唯一)}字段" + excelTable.Rows[i][1].ToString().Trim() + "已存在";
+                        Excel.Add(exw);
+                    }
+                }
+
+                #region 验证容器名称
+                if (excelTable.Rows[i][2].ToString().Trim() != "")
+                {
+                    Sql = "select name  from TContainer where name=@name";
+                    parameters1.Add("@name", excelTable.Rows[i][2].ToString().Trim());
+                    dt = DapperHelper.selectdata(Sql, parameters1);
+                    if (dt.Rows.Count > 0)
+                    {
+                        ExcelErro exn = new ExcelErro();
+                        exn.RoeNumber = "/";
+                        exn.ErrorField = "{容器名称（唯一）}";
+                        exn.ErrorCont = "容器表:{容器名称（唯一）}字段" + excelTable.Rows[i][2].ToString().Trim() + "已存在";
+                        Excel.Add(exn);
+                    }
+                    else if (!names.Add(excelTable.Rows[i][2].ToString().Trim()))
+                    {
+                        ExcelErro exn = new ExcelErro();
+                        exn.RoeNumber = (i + 2).ToString();
+                        exn.ErrorField = "{容器名称（唯一）}";
+                        exn.ErrorCont = excelTable.TableName + ":{容器名称（唯一）}字段" + excelTable.Rows[i][2].ToString().Trim() + "重复";
+                        Excel.Add(exn);
+                    }
+                }
+                #endregion
+            }
+
+            if (Excel.Count > 0)
+            {
+                int ikk = 0;
+                foreach (ExcelErro eg in Excel)
+                {
+                    ikk++;
+                    eg.Seq = ikk.ToString();
+                }
+                StuCode = "301";
+                message = "数据验证失败";
+            }
+            else
+            {
+                StuCode = "200";
+                message = "数据验证成功";
+                count = excelTable.Rows.Count;
+            }
             return Excel;
         }
 
@@ -2536,7 +2683,97 @@ namespace VueWebApi.Tools
             count = 0;
             string Sql = "";
             DataTable dt;
+            DynamicParameters parameters1 = new DynamicParameters();
             List<ExcelErro> Excel = new List<ExcelErro>();
+            DataTable excelTable = new DataTable();
+            Excel = ImportExcel.ExcelToTableErro(FileCode);
+            excelTable = ImportExcel.ExcelToTable(FileCode);
+            for (int i = 0; i < excelTable.Rows.Count; i++)
+            {
+                if (excelTable.Rows[i][1].ToString().Trim() != "")
+                {
+                    Sql = "select partcode  from TMateriel_Info where partcode=@code";
+                    parameters1.Add("@code", excelTable.Rows[i][1].ToString().Trim());
+                    dt = DapperHelper.selectdata(Sql, parameters1);
+                    if (dt.Rows.Count > 0)
+                    {
+                        ExcelErro exw = new ExcelErro();
+                        exw.RoeNumber = "/";
+                        exw.ErrorField = "{物料编码(唯一)}";
+                        exw.ErrorCont = "存货档案表:{物料编码(唯一)}字段" + excelTable.Rows[i][1].ToString().Trim() + "已存在";
+                        Excel.Add(exw);
+                    }
+                }
+
+                #region 验证主单位
+                if (excelTable.Rows[i][4].ToString().Trim() != "")
+                {
+                    Sql = "select code  from TUom where name=@name and is_delete<>'1'";
+                    parameters1.Add("@name", excelTable.Rows[i][4].ToString().Trim());
+                    dt = DapperHelper.selectdata(Sql, parameters1);
+                    if (!(dt.Rows.Count > 0))
+                    {
+                        ExcelErro exu = new ExcelErro();
+                        exu.RoeNumber = "/";
+                        exu.ErrorField = "{主单位}";
+                        exu.ErrorCont = "存货档案表:{主单位}字段" + excelTable.Rows[i][4].ToString().Trim() + "不存在";
+                        Excel.Add(exu);
+                    }
+                }
+                #endregion
+
+                #region 验证物料类别
+                if (excelTable.Rows[i][7].ToString().Trim() != "")
+                {
+                    Sql = "select code  from TMateriel_Type where name=@name and is_delete<>'1'";
+                    parameters1.Add("@name", excelTable.Rows[i][7].ToString().Trim());
+                    dt = DapperHelper.selectdata(Sql, parameters1);
+                    if (!(dt.Rows.Count > 0))
+                    {
+                        ExcelErro ext = new ExcelErro();
+                        ext.RoeNumber = "/";
+                        ext.ErrorField = "{物料类别}";
+                        ext.ErrorCont = "存货档案表:{物料类别}字段" + excelTable.Rows[i][7].ToString().Trim() + "不存在";
+                        Excel.Add(ext);
+                    }
+                }
+                #endregion
+
+                #region 验证仓库名称
+                if (excelTable.Rows[i][8].ToString().Trim() != "")
+                {
+                    Sql = "select code  from T_Sec_Stck where name=@name and is_delete<>'1'";
+                    parameters1.Add("@name", excelTable.Rows[i][8].ToString().Trim());
+                    dt = DapperHelper.selectdata(Sql, parameters1);
+                    if (!(dt.Rows.Count > 0))
+                    {
+                        ExcelErro exs = new ExcelErro();
+                        exs.RoeNumber = "/";
+                        exs.ErrorField = "{仓库名称}";
+                        exs.ErrorCont = "存货档案表:{仓库名称}字段" + excelTable.Rows[i][8].ToString().Trim() + "不存在";
+                        Excel.Add(exs);
+                    }
+                }
+                #endregion
+            }
+
+            if (Excel.Count > 0)
+            {
+                int ikk = 0;
+                foreach (ExcelErro eg in Excel)
+                {
+                    ikk++;
+                    eg.Seq = ikk.ToString();
+                }
+                StuCode = "301";
+                message = "数据验证失败";
+            }
+            else
+            {
+                StuCode = "200";
+                message = "数据验证成功";
+                count = excelTable.Rows.Count;
+            }
             return Excel;
         }
         #endregion
@@ -2746,7 +2983,76 @@ namespace VueWebApi.Tools
             count = 0;
             string Sql = "";
             DataTable dt;
+            DynamicParameters parameters1 = new DynamicParameters();
             List<ExcelErro> Excel = new List<ExcelErro>();
+            List<DataTable> excelTable = new List<DataTable>();
+            Excel = ImportExcel.ExcelToTableListErro(FileCode);
+            excelTable = ImportExcel.ExcelToTableList(FileCode);
+            #region 验证点检项目:第一个sheet为标准的点检项目
+            for (int i = 0; i < excelTable[0].Rows.Count; i++)
+            {
+                if (excelTable[0].Rows[i][1].ToString().Trim() != "")
+                {
+                    Sql = "select code  from TEqpchk_Item where code=@code and is_delete<>'1'";
+                    parameters1.Add("@code", excelTable[0].Rows[i][1].ToString().Trim());
+                    dt = DapperHelper.selectdata(Sql, parameters1);
+                    if (!(dt.Rows.Count > 0))
+                    {
+                        ExcelErro exd = new ExcelErro();
+                        exd.RoeNumber = "/";
+                        exd.ErrorField = "{点检项目编号(唯一)}";
+                        exd.ErrorCont = "设备点检项目表:{点检项目编号(唯一)}字段" + excelTable[0].Rows[i][1].ToString().Trim() + "不存在";
+                        Excel.Add(exd);
+                    }
+                }
+            }
+            #endregion
+
+            #region 验证点检标准:第二个sheet为点检标准,每个标准都含第一个sheet的点检项目
+            if (excelTable[1].Rows.Count == 0)
+            {
+                ExcelErro exe = new ExcelErro();
+                exe.RoeNumber = "/";
+                exe.ErrorField = "{点检标准编号(唯一)}";
+                exe.ErrorCont = "点检标准:{点检标准编号(唯一)}字段不能为空";
+                Excel.Add(exe);
+            }
+            for (int k = 0; k < excelTable[1].Rows.Count; k++)
+            {
+                if (excelTable[1].Rows[k][1].ToString().Trim() != "")
+                {
+                    Sql = "select code  from TEqpchk_Main where code=@code";
+                    parameters1.Add("@code", excelTable[1].Rows[k][1].ToString().Trim());
+                    dt = DapperHelper.selectdata(Sql, parameters1);
+                    if (dt.Rows.Count > 0)
+                    {
+                        ExcelErro exw = new ExcelErro();
+                        exw.RoeNumber = "/";
+                        exw.ErrorField = "{点检标准编号(唯一)}";
+                        exw.ErrorCont = "设备点检标准表:{点检标准编号(唯一)}字段" + excelTable[1].Rows[k][1].ToString().Trim() + "已存在";
+                        Excel.Add(exw);
+                    }
+                }
+            }
+            #endregion
+
+            if (Excel.Count > 0)
+            {
+                int ikk = 0;
+                foreach (ExcelErro eg in Excel)
+                {
+                    ikk++;
+                    eg.Seq = ikk.ToString();
+                }
+                StuCode = "301";
+                message = "数据验证失败";
+            }
+            else
+            {
+                StuCode = "200";
+                message = "数据验证成功";
+                count = excelTable[0].Rows.Count + excelTable[1].Rows.Count;
+            }
             return Excel;
         }
 
@@ -2807,7 +3113,76 @@ namespace VueWebApi.Tools
             count = 0;
             string Sql = "";
             DataTable dt;
+            DynamicParameters parameters1 = new DynamicParameters();
             List<ExcelErro> Excel = new List<ExcelErro>();
+            List<DataTable> excelTable = new List<DataTable>();
+            Excel = ImportExcel.ExcelToTableListErro(FileCode);
+            excelTable = ImportExcel.ExcelToTableList(FileCode);
+            #region 验证保养项目:第一个sheet为标准的保养项目
+            for (int i = 0; i < excelTable[0].Rows.Count; i++)
+            {
+                if (excelTable[0].Rows[i][1].ToString().Trim() != "")
+                {
+                    Sql = "select code  from TEqpmai_Item where code=@code and is_delete<>'1'";
+                    parameters1.Add("@code", excelTable[0].Rows[i][1].ToString().Trim());
+                    dt = DapperHelper.selectdata(Sql, parameters1);
+                    if (!(dt.Rows.Count > 0))
+                    {
+                        ExcelErro exd = new ExcelErro();
+                        exd.RoeNumber = "/";
+                        exd.ErrorField = "{保养项目编号(唯一)}";
+                        exd.ErrorCont = "设备保养项目表:{保养项目编号(唯一)}字段" + excelTable[0].Rows[i][1].ToString().Trim() + "不存在";
+                        Excel.Add(exd);
+                    }
+                }
+            }
+            #endregion
+
+            #region 验证保养标准:第二个sheet为保养标准,每个标准都含第一个sheet的保养项目
+            if (excelTable[1].Rows.Count == 0)
+            {
+                ExcelErro exe = new ExcelErro();
+                exe.RoeNumber = "/";
+                exe.ErrorField = "{保养标准编号(唯一)}";
+                exe.ErrorCont = "保养标准:{保养标准编号(唯一)}字段不能为空";
+                Excel.Add(exe);
+            }
+            for (int k = 0; k < excelTable[1].Rows.Count; k++)
+            {
+                if (excelTable[1].Rows[k][1].ToString().Trim() != "")
+                {
+                    Sql = "select code  from TEqpmai_Main where code=@code";
+                    parameters1.Add("@code", excelTable[1].Rows[k][1].ToString().Trim());
+                    dt = DapperHelper.selectdata(Sql, parameters1);
+                    if (dt.Rows.Count > 0)
+                    {
+                        ExcelErro exw = new ExcelErro();
+                        exw.RoeNumber = "/";
+                        exw.ErrorField = "{保养标准编号(唯一)}";
+                        exw.ErrorCont = "设备保养标准表:{保养标准编号(唯一)}字段" + excelTable[1].Rows[k][1].ToString().Trim() + "已存在";
+                        Excel.Add(exw);
+                    }
+                }
+            }
+            #endregion
+
+            if (Excel.Count > 0)
+            {
+                int ikk = 0;
+                foreach (ExcelErro eg in Excel)
+                {
+                    ikk++;
+                    eg.Seq = ikk.ToString();
+                }
+                StuCode = "301";
+                message = "数据验证失败";
+            }
+            else
+            {
+                StuCode = "200";
+                message = "数据验证成功";
+                count = excelTable[0].Rows.Count + excelTable[1].Rows.Count;
+            }
             return Excel;
         }
 
@@ -2818,7 +3193,72 @@ namespace VueWebApi.Tools
             count = 0;
             string Sql = "";
             DataTable dt;
+            DynamicParameters parameters1 = new DynamicParameters();
             List<ExcelErro> Excel = new List<ExcelErro>();
+            DataTable excelTable = new DataTable();
+            HashSet<string> names = new HashSet<string>();
+            Excel = ImportExcel.ExcelToTableErro(FileCode);
+            excelTable = ImportExcel.ExcelToTable(FileCode);
+            for (int i = 0; i < excelTable.Rows.Count; i++)
+            {
+                if (excelTable.Rows[i][1].ToString().Trim() != "")
+                {
+                    Sql = "select code  from TTool where code=@code";
+                    parameters1.Add("@code", excelTable.Rows[i][1].ToString().Trim());
+                    dt = DapperHelper.selectdata(Sql, parameters1);
+                    if (dt.Rows.Count > 0)
+                    {
+                        ExcelErro exw = new ExcelErro();
+                        exw.RoeNumber = "/";
+                        exw.ErrorField = "{工装编号(唯一)}";
+                        exw.ErrorCont = "工装表:{工装编号(唯一)}字段" + excelTable.Rows[i][1].ToString().Trim() + "已存在";
+                        Excel.Add(exw);
+                    }
+                }
+
+                #region 验证工装名称
+                if (excelTable.Rows[i][2].ToString().Trim() != "")
+                {
+                    Sql = "select name  from TTool where name=@name";
+                    parameters1.Add("@name", excelTable.Rows[i][2].ToString().Trim());
+                    dt = DapperHelper.selectdata(Sql, parameters1);
+                    if (dt.Rows.Count > 0)
+                    {
+                        ExcelErro exn = new ExcelErro();
+                        exn.RoeNumber = "/";
+                        exn.ErrorField = "{工装名称（唯一）}";
+                        exn.ErrorCont = "工装表:{工装名称（唯一）}字段" + excelTable.Rows[i][2].ToString().Trim() + "已存在";
+                        Excel.Add(exn);
+                    }
+                    else if (!names.Add(excelTable.Rows[i][2].ToString().Trim()))
+                    {
+                        ExcelErro exn = new ExcelErro();
+                        exn.RoeNumber = (i + 2).ToString();
+                        exn.ErrorField = "{工装名称（唯一）}";
+                        exn.ErrorCont = excelTable.TableName + ":{工装名称（唯一）}字段" + excelTable.Rows[i][2].ToString().Trim() + "重复";
+                        Excel.Add(exn);
+                    }
+                }
+                #endregion
+            }
+
+            if (Excel.Count > 0)
+            {
+                int ikk = 0;
+                foreach (ExcelErro eg in Excel)
+                {
+                    ikk++;
+                    eg.Seq = ikk.ToString();
+                }
+                StuCode = "301";
+                message = "数据验证失败";
+            }
+            else
+            {
+                StuCode = "200";
+                message = "数据验证成功";
+                count = excelTable.Rows.Count;
+            }
             return Excel;
         }
 
@@ -2829,7 +3269,120 @@ namespace VueWebApi.Tools
             count = 0;
             string Sql = "";
             DataTable dt;
+            DynamicParameters parameters1 = new DynamicParameters();
             List<ExcelErro> Excel = new List<ExcelErro>();
+            List<DataTable> excelTable = new List<DataTable>();
+            HashSet<string> names = new HashSet<string>();
+            HashSet<string> barcodes = new HashSet<string>();
+            Excel = ImportExcel.ExcelToTableListErro(FileCode);
+            excelTable = ImportExcel.ExcelToTableList(FileCode);
+            #region 验证点检标准
+            for (int i = 0; i < excelTable[0].Rows.Count; i++)
+            {
+                if (excelTable[0].Rows[i][1].ToString().Trim() != "")
+                {
+                    Sql = "select code  from TToolchk_Main where code=@code";
+                    parameters1.Add("@code", excelTable[0].Rows[i][1].ToString().Trim());
+                    dt = DapperHelper.selectdata(Sql, parameters1);
+                    if (dt.Rows.Count > 0)
+                    {
+                        ExcelErro exw = new ExcelErro();
+                        exw.RoeNumber = "/";
+                        exw.ErrorField = "{点检标准(唯一)}";
+                        exw.ErrorCont = "工装点检标准表:{点检标准(唯一)}字段" + excelTable[0].Rows[i][1].ToString().Trim() + "已存在";
+                        Excel.Add(exw);
+                    }
+                }
+                if (excelTable[0].Rows[i][2].ToString().Trim() != "")
+                {
+                    Sql = "select name  from TToolchk_Main where name=@name";
+                    parameters1.Add("@name", excelTable[0].Rows[i][2].ToString().Trim());
+                    dt = DapperHelper.selectdata(Sql, parameters1);
+                    if (dt.Rows.Count > 0)
+                    {
+                        ExcelErro exn = new ExcelErro();
+                        exn.RoeNumber = "/";
+                        exn.ErrorField = "{标准名称（唯一）}";
+                        exn.ErrorCont = "工装点检标准表:{标准名称（唯一）}字段" + excelTable[0].Rows[i][2].ToString().Trim() + "已存在";
+                        Excel.Add(exn);
+                    }
+                    else if (!names.Add(excelTable[0].Rows[i][2].ToString().Trim()))
+                    {
+                        ExcelErro exn = new ExcelErro();
+                        exn.RoeNumber = (i + 2).ToString();
+                        exn.ErrorField = "{标准名称（唯一）}";
+                        exn.ErrorCont = excelTable[0].TableName + ":{标准名称（唯一）}字段" + excelTable[0].Rows[i][2].ToString().Trim() + "重复";
+                        Excel.Add(exn);
+                    }
+                }
+            }
+            #endregion
+
+            #region 验证部位条码
+            for (int k = 0; k < excelTable[1].Rows.Count; k++)
+            {
+                if (excelTable[1].Rows[k][4].ToString().Trim() != "")
+                {
+                    Sql = "select code  from TToolchk_Deta where code=@code";
+                    parameters1.Add("@code", excelTable[1].Rows[k][4].ToString().Trim());
+                    dt = DapperHelper.selectdata(Sql, parameters1);
+                    if (dt.Rows.Count > 0)
+                    {
+                        ExcelErro exd = new ExcelErro();
+                        exd.RoeNumber = "/";
+                        exd.ErrorField = "{部位条码（唯一）}";
+                        exd.ErrorCont = "工装点检部位表:{部位条码（唯一）}字段" + excelTable[1].Rows[k][4].ToString().Trim() + "已存在";
+                        Excel.Add(exd);
+                    }
+                    else if (!barcodes.Add(excelTable[1].Rows[k][4].ToString().Trim()))
+                    {
+                        ExcelErro exd = new ExcelErro();
+                        exd.RoeNumber = (k + 2).ToString();
+                        exd.ErrorField = "{部位条码（唯一）}";
+                        exd.ErrorCont = excelTable[1].TableName + ":{部位条码（唯一）}字段" + excelTable[1].Rows[k][4].ToString().Trim() + "重复";
+                        Excel.Add(exd);
+                    }
+                }
+            }
+            #endregion
+
+            #region 验证部位所属点检标准
+            var Standarddif = excelTable[1].AsEnumerable()
+            .Where(r =>
+                !excelTable[0]
+                    .AsEnumerable()
+                    .Select(rr => rr.Field<string>("点检标准(唯一)"))
+                    .Contains(r.Field<string>("点检标准"))
+            );
+            List<DataRow> Standardlist = Standarddif.ToList();
+
+            if (Standardlist.Count > 0)
+            {
+                ExcelErro eie = new ExcelErro();
+                eie.RoeNumber = "/";
+                eie.ErrorField = "{点检标准}";
+                eie.ErrorCont = "点检部位表:{点检标准}字段中有值在点检标准表:{点检标准(唯一)}中不存在";
+                Excel.Add(eie);
+            }
+            #endregion
+
+            if (Excel.Count > 0)
+            {
+                int ikk = 0;
+                foreach (ExcelErro eg in Excel)
+                {
+                    ikk++;
+                    eg.Seq = ikk.ToString();
+                }
+                StuCode = "301";
+                message = "数据验证失败";
+            }
+            else
+            {
+                StuCode = "200";
+                message = "数据验证成功";
+                count = excelTable[0].Rows.Count + excelTable[1].Rows.Count;
+            }
             return Excel;
         }
 
@@ -2840,7 +3393,120 @@ namespace VueWebApi.Tools
             count = 0;
             string Sql = "";
             DataTable dt;
+            DynamicParameters parameters1 = new DynamicParameters();
             List<ExcelErro> Excel = new List<ExcelErro>();
+            List<DataTable> excelTable = new List<DataTable>();
+            HashSet<string> names = new HashSet<string>();
+            HashSet<string> barcodes = new HashSet<string>();
+            Excel = ImportExcel.ExcelToTableListErro(FileCode);
+            excelTable = ImportExcel.ExcelToTableList(FileCode);
+            #region 验证保养标准
+            for (int i = 0; i < excelTable[0].Rows.Count; i++)
+            {
+                if (excelTable[0].Rows[i][1].ToString().Trim() != "")
+                {
+                    Sql = "select code  from TToolmai_Main where code=@code";
+                    parameters1.Add("@code", excelTable[0].Rows[i][1].ToString().Trim());
+                    dt = DapperHelper.selectdata(Sql, parameters1);
+                    if (dt.Rows.Count > 0)
+                    {
+                        ExcelErro exw = new ExcelErro();
+                        exw.RoeNumber = "/";
+                        exw.ErrorField = "{保养标准(唯一)}";
+                        exw.ErrorCont = "工装保养标准表:{保养标准(唯一)}字段" + excelTable[0].Rows[i][1].ToString().Trim() + "已存在";
+                        Excel.Add(exw);
+                    }
+                }
+                if (excelTable[0].Rows[i][2].ToString().Trim() != "")
+                {
+                    Sql = "select name  from TToolmai_Main where name=@name";
+                    parameters1.Add("@name", excelTable[0].Rows[i][2].ToString().Trim());
+                    dt = DapperHelper.selectdata(Sql, parameters1);
+                    if (dt.Rows.Count > 0)
+                    {
+                        ExcelErro exn = new ExcelErro();
+                        exn.RoeNumber = "/";
+                        exn.ErrorField = "{标准名称（唯一）}";
+                        exn.ErrorCont = "工装保养标准表:{标准名称（唯一）}字段" + excelTable[0].Rows[i][2].ToString().Trim() + "已存在";
+                        Excel.Add(exn);
+                    }
+                    else if (!names.Add(excelTable[0].Rows[i][2].ToString().Trim()))
+                    {
+                        ExcelErro exn = new ExcelErro();
+                        exn.RoeNumber = (i + 2).ToString();
+                        exn.ErrorField = "{标准名称（唯一）}";
+                        exn.ErrorCont = excelTable[0].TableName + ":{标准名称（唯一）}字段" + excelTable[0].Rows[i][2].ToString().Trim() + "重复";
+                        Excel.Add(exn);
+                    }
+                }
+            }
+            #endregion
+
+            #region 验证部位条码
+            for (int k = 0; k < excelTable[1].Rows.Count; k++)
+            {
+                if (excelTable[1].Rows[k][4].ToString().Trim() != "")
+                {
+                    Sql = "select code  from TToolmai_Deta where code=@code";
+                    parameters1.Add("@code", excelTable[1].Rows[k][4].ToString().Trim());
+                    dt = DapperHelper.selectdata(Sql, parameters1);
+                    if (dt.Rows.Count > 0)
+                    {
+                        ExcelErro exd = new ExcelErro();
+                        exd.RoeNumber = "/";
+                        exd.ErrorField = "{部位条码（唯一）}";
+                        exd.ErrorCont = "工装保养部位表:{部位条码（唯一）}字段" + excelTable[1].Rows[k][4].ToString().Trim() + "已存在";
+                        Excel.Add(exd);
+                    }
+                    else if (!barcodes.Add(excelTable[1].Rows[k][4].ToString().Trim()))
+                    {
+                        ExcelErro exd = new ExcelErro();
+                        exd.RoeNumber = (k + 2).ToString();
+                        exd.ErrorField = "{部位条码（唯一）}";
+                        exd.ErrorCont = excelTable[1].TableName + ":{部位条码（唯一）}字段" + excelTable[1].Rows[k][4].ToString().Trim() + "重复";
+                        Excel.Add(exd);
+                    }
+                }
+            }
+            #endregion
+
+            #region 验证部位所属保养标准
+            var Standarddif = excelTable[1].AsEnumerable()
+            .Where(r =>
+                !excelTable[0]
+                    .AsEnumerable()
+                    .Select(rr => rr.Field<string>("保养标准(唯一)"))
+                    .Contains(r.Field<string>("保养标准"))
+            );
+            List<DataRow> Standardlist = Standarddif.ToList();
+
+            if (Standardlist.Count > 0)
+            {
+                ExcelErro eie = new ExcelErro();
+                eie.RoeNumber = "/";
+                eie.ErrorField = "{保养标准}";
+                eie.ErrorCont = "保养部位表:{保养标准}字段中有值在保养标准表:{保养标准(唯一)}中不存在";
+                Excel.Add(eie);
+            }
+            #endregion
+
+            if (Excel.Count > 0)
+            {
+                int ikk = 0;
+                foreach (ExcelErro eg in Excel)
+                {
+                    ikk++;
+                    eg.Seq = ikk.ToString();
+                }
+                StuCode = "301";
+                message = "数据验证失败";
+            }
+            else
+            {
+                StuCode = "200";
+                message = "数据验证成功";
+                count = excelTable[0].Rows.Count + excelTable[1].Rows.Count;
+            }
             return Excel;
         }
 
@@ -2851,7 +3517,72 @@ namespace VueWebApi.Tools
             count = 0;
             string Sql = "";
             DataTable dt;
+            DynamicParameters parameters1 = new DynamicParameters();
             List<ExcelErro> Excel = new List<ExcelErro>();
+            DataTable excelTable = new DataTable();
+            HashSet<string> names = new HashSet<string>();
+            Excel = ImportExcel.ExcelToTableErro(FileCode);
+            excelTable = ImportExcel.ExcelToTable(FileCode);
+            for (int i = 0; i < excelTable.Rows.Count; i++)
+            {
+                if (excelTable.Rows[i][1].ToString().Trim() != "")
+                {
+                    Sql = "select stepcode  from TStep where stepcode=@code";
+                    parameters1.Add("@code", excelTable.Rows[i][1].ToString().Trim());
+                    dt = DapperHelper.selectdata(Sql, parameters1);
+                    if (dt.Rows.Count > 0)
+                    {
+                        ExcelErro exw = new ExcelErro();
+                        exw.RoeNumber = "/";
+                        exw.ErrorField = "{工序编码(唯一)}";
+                        exw.ErrorCont = "工序表:{工序编码(唯一)}字段" + excelTable.Rows[i][1].ToString().Trim() + "已存在";
+                        Excel.Add(exw);
+                    }
+                }
+
+                #region 验证工序名称
+                if (excelTable.Rows[i][2].ToString().Trim() != "")
+                {
+                    Sql = "select stepname  from TStep where stepname=@name";
+                    parameters1.Add("@name", excelTable.Rows[i][2].ToString().Trim());
+                    dt = DapperHelper.selectdata(Sql, parameters1);
+                    if (dt.Rows.Count > 0)
+                    {
+                        ExcelErro exn = new ExcelErro();
+                        exn.RoeNumber = "/";
+                        exn.ErrorField = "{工序名称（唯一）}";
+                        exn.ErrorCont = "工序表:{工序名称（唯一）}字段" + excelTable.Rows[i][2].ToString().Trim() + "已存在";
+                        Excel.Add(exn);
+                    }
+                    else if (!names.Add(excelTable.Rows[i][2].ToString().Trim()))
+                    {
+                        ExcelErro exn = new ExcelErro();
+                        exn.RoeNumber = (i + 2).ToString();
+                        exn.ErrorField = "{工序名称（唯一）}";
+                        exn.ErrorCont = excelTable.TableName + ":{工序名称（唯一）}字段" + excelTable.Rows[i][2].ToString().Trim() + "重复";
+                        Excel.Add(exn);
+                    }
+                }
+                #endregion
+            }
+
+            if (Excel.Count > 0)
+            {
+                int ikk = 0;
+                foreach (ExcelErro eg in Excel)
+                {
+                    ikk++;
+                    eg.Seq = ikk.ToString();
+                }
+                StuCode = "301";
+                message = "数据验证失败";
+            }
+            else
+            {
+                StuCode = "200";
+                message = "数据验证成功";
+                count = excelTable.Rows.Count;
+            }
             return Excel;
         }
 
@@ -2862,7 +3593,99 @@ namespace VueWebApi.Tools
             count = 0;
             string Sql = "";
             DataTable dt;
+            DynamicParameters parameters1 = new DynamicParameters();
             List<ExcelErro> Excel = new List<ExcelErro>();
+            List<DataTable> excelTable = new List<DataTable>();
+            Excel = ImportExcel.ExcelToTableListErro(FileCode);
+            excelTable = ImportExcel.ExcelToTableList(FileCode);
+            #region 验证工艺路线
+            for (int i = 0; i < excelTable[0].Rows.Count; i++)
+            {
+                if (excelTable[0].Rows[i][1].ToString().Trim() != "")
+                {
+                    Sql = "select code  from TFlw_Rout where code=@code";
+                    parameters1.Add("@code", excelTable[0].Rows[i][1].ToString().Trim());
+                    dt = DapperHelper.selectdata(Sql, parameters1);
+                    if (dt.Rows.Count > 0)
+                    {
+                        ExcelErro exw = new ExcelErro();
+                        exw.RoeNumber = "/";
+                        exw.ErrorField = "{工艺路线(唯一)}";
+                        exw.ErrorCont = "工艺路线表:{工艺路线(唯一)}字段" + excelTable[0].Rows[i][1].ToString().Trim() + "已存在";
+                        Excel.Add(exw);
+                    }
+                }
+                if (excelTable[0].Rows[i][2].ToString().Trim() != "")
+                {
+                    Sql = "select partcode  from TMateriel_Info where partcode=@partcode and is_delete<>'1'";
+                    parameters1.Add("@partcode", excelTable[0].Rows[i][2].ToString().Trim());
+                    dt = DapperHelper.selectdata(Sql, parameters1);
+                    if (!(dt.Rows.Count > 0))
+                    {
+                        ExcelErro exm = new ExcelErro();
+                        exm.RoeNumber = "/";
+                        exm.ErrorField = "{物料编码}";
+                        exm.ErrorCont = "工艺路线表:{物料编码}字段" + excelTable[0].Rows[i][2].ToString().Trim() + "不存在";
+                        Excel.Add(exm);
+                    }
+                }
+            }
+            #endregion
+
+            #region 验证工序编码
+            for (int k = 0; k < excelTable[1].Rows.Count; k++)
+            {
+                Sql = "select stepcode  from TStep where stepcode=@stepcode and is_delete<>'1'";
+                parameters1.Add("@stepcode", excelTable[1].Rows[k][3].ToString().Trim());
+                dt = DapperHelper.selectdata(Sql, parameters1);
+                if (!(dt.Rows.Count > 0))
+                {
+                    ExcelErro exd = new ExcelErro();
+                    exd.RoeNumber = "/";
+                    exd.ErrorField = "{工序编码}";
+                    exd.ErrorCont = "工艺路线工序表:{工序编码}字段" + excelTable[1].Rows[k][3].ToString().Trim() + "不存在";
+                    Excel.Add(exd);
+                }
+            }
+            #endregion
+
+            #region 验证工序所属工艺路线
+            var Routedif = excelTable[1].AsEnumerable()
+            .Where(r =>
+                !excelTable[0]
+                    .AsEnumerable()
+                    .Select(rr => rr.Field<string>("工艺路线(唯一)"))
+                    .Contains(r.Field<string>("工艺路线"))
+            );
+            List<DataRow> Routelist = Routedif.ToList();
+
+            if (Routelist.Count > 0)
+            {
+                ExcelErro eie = new ExcelErro();
+                eie.RoeNumber = "/";
+                eie.ErrorField = "{工艺路线}";
+                eie.ErrorCont = "工艺路线工序表:{工艺路线}字段中有值在工艺路线表:{工艺路线(唯一)}中不存在";
+                Excel.Add(eie);
+            }
+            #endregion
+
+            if (Excel.Count > 0)
+            {
+                int ikk = 0;
+                foreach (ExcelErro eg in Excel)
+                {
+                    ikk++;
+                    eg.Seq = ikk.ToString();
+                }
+                StuCode = "301";
+                message = "数据验证失败";
+            }
+            else
+            {
+                StuCode = "200";
+                message = "数据验证成功";
+                count = excelTable[0].Rows.Count + excelTable[1].Rows.Count;
+            }
             return Excel;
         }
 
@@ -3013,7 +3836,120 @@ namespace VueWebApi.Tools
             count = 0;
             string Sql = "";
             DataTable dt;
+            DynamicParameters parameters1 = new DynamicParameters();
             List<ExcelErro> Excel = new List<ExcelErro>();
+            List<DataTable> excelTable = new List<DataTable>();
+            HashSet<string> codes = new HashSet<string>();
+            Excel = ImportExcel.ExcelToTableListErro(FileCode);
+            excelTable = ImportExcel.ExcelToTableList(FileCode);
+            #region 验证质检标准:物料编码_工序编码_检验类型为标准编码
+            for (int i = 0; i < excelTable[0].Rows.Count; i++)
+            {
+                string code = excelTable[0].Rows[i][1].ToString().Trim() + "_" + excelTable[0].Rows[i][5].ToString().Trim() + "_" + excelTable[0].Rows[i][3].ToString().Trim();
+                Sql = "select code  from TStepCheckStandard where code=@code";
+                parameters1.Add("@code", code);
+                dt = DapperHelper.selectdata(Sql, parameters1);
+                if (dt.Rows.Count > 0)
+                {
+                    ExcelErro exw = new ExcelErro();
+                    exw.RoeNumber = "/";
+                    exw.ErrorField = "{物料编码/工序编码/检验类型}";
+                    exw.ErrorCont = "质检标准表:{物料编码/工序编码/检验类型}字段" + code + "已存在";
+                    Excel.Add(exw);
+                }
+                else if (!codes.Add(code))
+                {
+                    ExcelErro exw = new ExcelErro();
+                    exw.RoeNumber = (i + 2).ToString();
+                    exw.ErrorField = "{物料编码/工序编码/检验类型}";
+                    exw.ErrorCont = excelTable[0].TableName + ":{物料编码/工序编码/检验类型}字段" + code + "重复";
+                    Excel.Add(exw);
+                }
+
+                Sql = "select partcode  from TMateriel_Info where partcode=@partcode and is_delete<>'1'";
+                parameters1.Add("@partcode", excelTable[0].Rows[i][1].ToString().Trim());
+                dt = DapperHelper.selectdata(Sql, parameters1);
+                if (!(dt.Rows.Count > 0))
+                {
+                    ExcelErro exm = new ExcelErro();
+                    exm.RoeNumber = "/";
+                    exm.ErrorField = "{物料编码}";
+                    exm.ErrorCont = "质检标准表:{物料编码}字段" + excelTable[0].Rows[i][1].ToString().Trim() + "不存在";
+                    Excel.Add(exm);
+                }
+
+                #region 工艺路线详情表
+                Sql = @"select step_code  from TFlw_Rtdt
+                        where rout_code=@routecode and step_code=@stepcode";
+                parameters1.Add("@routecode", excelTable[0].Rows[i][4].ToString().Trim());
+                parameters1.Add("@stepcode", excelTable[0].Rows[i][5].ToString().Trim());
+                dt = DapperHelper.selectdata(Sql, parameters1);
+                if (!(dt.Rows.Count > 0))
+                {
+                    ExcelErro eu = new ExcelErro();
+                    eu.RoeNumber = "/";
+                    eu.ErrorField = "{工艺路线/工序编码}";
+                    eu.ErrorCont = "工艺路线关联工序:{工艺路线}字段:【" + excelTable[0].Rows[i][4].ToString().Trim() + "】对应工序编码：【" + excelTable[0].Rows[i][5].ToString().Trim() + "】未关联";
+                    Excel.Add(eu);
+                }
+                #endregion
+            }
+            #endregion
+
+            #region 验证检验项目
+            for (int k = 0; k < excelTable[1].Rows.Count; k++)
+            {
+                Sql = "select code  from TStepCheckItem where code=@code and is_delete<>'1'";
+                parameters1.Add("@code", excelTable[1].Rows[k][3].ToString().Trim());
+                dt = DapperHelper.selectdata(Sql, parameters1);
+                if (!(dt.Rows.Count > 0))
+                {
+                    ExcelErro exd = new ExcelErro();
+                    exd.RoeNumber = "/";
+                    exd.ErrorField = "{检验项目}";
+                    exd.ErrorCont = "检验项目表:{检验项目}字段" + excelTable[1].Rows[k][3].ToString().Trim() + "不存在";
+                    Excel.Add(exd);
+                }
+            }
+            #endregion
+
+            #region 验证主表序列号
+            var Standarddif = excelTable[1].AsEnumerable()
+            .Where(r =>
+                !excelTable[0]
+                    .AsEnumerable()
+                    .Select(rr => rr.Field<string>("序号"))
+                    .Contains(r.Field<string>("主表序列号"))
+            );
+            List<DataRow> Standardlist = Standarddif.ToList();
+
+            if (Standardlist.Count > 0)
+            {
+                ExcelErro eie = new ExcelErro();
+                eie.RoeNumber = "/";
+                eie.ErrorField = "{主表序列号}";
+                eie.ErrorCont = "检验项目表:{主表序列号}字段中有值在质检标准表:{序号}中不存在";
+                Excel.Add(eie);
+            }
+            #endregion
+
+            if (Excel.Count > 0)
+            {
+                int ikk = 0;
+                foreach (ExcelErro eg in Excel)
+                {
+                    ikk++;
+                    eg.Seq = ikk.ToString();
+                }
+                StuCode = "301";
+                message = "数据验证失败";
+            }
+            else
+            {
+                StuCode = "200";
+                message = "数据验证成功";
+                count = excelTable[0].Rows.Count + excelTable[1].Rows.Count;
+            }
             return Excel;
         }
 
@@ -3074,7 +4010,76 @@ namespace VueWebApi.Tools
             count = 0;
             string Sql = "";
             DataTable dt;
+            DynamicParameters parameters1 = new DynamicParameters();
             List<ExcelErro> Excel = new List<ExcelErro>();
+            DataTable excelTable = new DataTable();
+            HashSet<string> orders = new HashSet<string>();
+            Excel = ImportExcel.ExcelToTableErro(FileCode);
+            excelTable = ImportExcel.ExcelToTable(FileCode);
+            for (int i = 0; i < excelTable.Rows.Count; i++)
+            {
+                if (excelTable.Rows[i][1].ToString().Trim() != "")
+                {
+                    Sql = "select partcode  from TMateriel_Info where partcode=@partcode and is_delete<>'1'";
+                    parameters1.Add("@partcode", excelTable.Rows[i][1].ToString().Trim());
+                    dt = DapperHelper.selectdata(Sql, parameters1);
+                    if (!(dt.Rows.Count > 0))
+                    {
+                        ExcelErro exm = new ExcelErro();
+                        exm.RoeNumber = "/";
+                        exm.ErrorField = "{产品编码}";
+                        exm.ErrorCont = "生产订单表:{产品编码}字段" + excelTable.Rows[i][1].ToString().Trim() + "不存在";
+                        Excel.Add(exm);
+                    }
+                }
+
+                #region 验证ERP订单号
+                ExcelErro exw = new ExcelErro();
+                exw.ErrorField = "{ERP订单号}";
+                if (excelTable.Rows[i][6].ToString().Trim() == "")
+                {
+                    exw.RoeNumber = (i + 2).ToString();
+                    exw.ErrorCont = excelTable.TableName + ":{ERP订单号}字段不能为空";
+                    Excel.Add(exw);
+                }
+                else if (!orders.Add(excelTable.Rows[i][6].ToString().Trim()))
+                {
+                    exw.RoeNumber = (i + 2).ToString();
+                    exw.ErrorCont = excelTable.TableName + ":{ERP订单号}字段" + excelTable.Rows[i][6].ToString().Trim() + "重复";
+                    Excel.Add(exw);
+                }
+                else
+                {
+                    Sql = "select wo  from TKimp_Ewo where wo=@wo";
+                    parameters1.Add("@wo", excelTable.Rows[i][6].ToString().Trim());
+                    dt = DapperHelper.selectdata(Sql, parameters1);
+                    if (dt.Rows.Count > 0)
+                    {
+                        exw.RoeNumber = "/";
+                        exw.ErrorCont = "生产订单表:{ERP订单号}字段" + excelTable.Rows[i][6].ToString().Trim() + "已存在";
+                        Excel.Add(exw);
+                    }
+                }
+                #endregion
+            }
+
+            if (Excel.Count > 0)
+            {
+                int ikk = 0;
+                foreach (ExcelErro eg in Excel)
+                {
+                    ikk++;
+                    eg.Seq = ikk.ToString();
+                }
+                StuCode = "301";
+                message = "数据验证失败";
+            }
+            else
+            {
+                StuCode = "200";
+                message = "数据验证成功";
+                count = excelTable.Rows.Count;
+            }
             return Excel;
         }
 
@@ -3085,7 +4090,83 @@ namespace VueWebApi.Tools
             count = 0;
             string Sql = "";
             DataTable dt;
+            DynamicParameters parameters1 = new DynamicParameters();
             List<ExcelErro> Excel = new List<ExcelErro>();
+            DataTable excelTable = new DataTable();
+            Excel = ImportExcel.ExcelToTableErro(FileCode);
+            excelTable = ImportExcel.ExcelToTable(FileCode);
+            for (int i = 0; i < excelTable.Rows.Count; i++)
+            {
+                if (excelTable.Rows[i][1].ToString().Trim() != "")
+                {
+                    Sql = "select code  from T_Sec_Loca where code=@code and is_delete<>'1'";
+                    parameters1.Add("@code", excelTable.Rows[i][1].ToString().Trim());
+                    dt = DapperHelper.selectdata(Sql, parameters1);
+                    if (!(dt.Rows.Count > 0))
+                    {
+                        ExcelErro exw = new ExcelErro();
+                        exw.RoeNumber = "/";
+                        exw.ErrorField = "{库位编码}";
+                        exw.ErrorCont = "库存表:{库位编码}字段" + excelTable.Rows[i][1].ToString().Trim() + "不存在";
+                        Excel.Add(exw);
+                    }
+                }
+
+                Sql = "select partcode  from TMateriel_Info where partcode=@partcode and is_delete<>'1'";
+                parameters1.Add("@partcode", excelTable.Rows[i][2].ToString().Trim());
+                dt = DapperHelper.selectdata(Sql, parameters1);
+                if (!(dt.Rows.Count > 0))
+                {
+                    ExcelErro exm = new ExcelErro();
+                    exm.RoeNumber = "/";
+                    exm.ErrorField = "{物料编码}";
+                    exm.ErrorCont = "库存表:{物料编码}字段" + excelTable.Rows[i][2].ToString().Trim() + "不存在";
+                    Excel.Add(exm);
+                }
+
+                #region 验证容器:容器须已定义,容器中已有库存时物料须相同
+                if (excelTable.Rows[i][5].ToString().Trim() != "")
+                {
+                    Sql = "select code  from TContainer where code=@tote";
+                    parameters1.Add("@tote", excelTable.Rows[i][5].ToString().Trim());
+                    dt = DapperHelper.selectdata(Sql, parameters1);
+                    if (!(dt.Rows.Count > 0))
+                    {
+                        ExcelErro ext = new ExcelErro();
+                        ext.RoeNumber = "/";
+                        ext.ErrorField = "{容器编码}";
+                        ext.ErrorCont = "库存表:{容器编码}字段" + excelTable.Rows[i][5].ToString().Trim() + "不存在";
+                        Excel.Add(ext);
+                    }
+                    else if (!getSamePNofTote(excelTable.Rows[i][2].ToString().Trim(), excelTable.Rows[i][5].ToString().Trim()))
+                    {
+                        ExcelErro ext = new ExcelErro();
+                        ext.RoeNumber = "/";
+                        ext.ErrorField = "{容器编码/物料编码}";
+                        ext.ErrorCont = "库存表:{容器编码}字段" + excelTable.Rows[i][5].ToString().Trim() + "中已有其他物料的库存,不能放入物料" + excelTable.Rows[i][2].ToString().Trim();
+                        Excel.Add(ext);
+                    }
+                }
+                #endregion
+            }
+
+            if (Excel.Count > 0)
+            {
+                int ikk = 0;
+                foreach (ExcelErro eg in Excel)
+                {
+                    ikk++;
+                    eg.Seq = ikk.ToString();
+                }
+                StuCode = "301";
+                message = "数据验证失败";
+            }
+            else
+            {
+                StuCode = "200";
+                message = "数据验证成功";
+                count = excelTable.Rows.Count;
+            }
             return Excel;
         }
 
@@ -3128,7 +4209,108 @@ namespace VueWebApi.Tools
             count = 0;
             string Sql = "";
             DataTable dt;
+            DynamicParameters parameters1 = new DynamicParameters();
             List<ExcelErro> Excel = new List<ExcelErro>();
+            List<DataTable> excelTable = new List<DataTable>();
+            HashSet<string> boms = new HashSet<string>();
+            Excel = ImportExcel.ExcelToTableListErro(FileCode);
+            excelTable = ImportExcel.ExcelToTableList(FileCode);
+            #region 验证母件编码和版本号
+            for (int i = 0; i < excelTable[0].Rows.Count; i++)
+            {
+                if (excelTable[0].Rows[i][1].ToString().Trim() != "")
+                {
+                    Sql = "select partcode  from TMateriel_Info where partcode=@partcode and is_delete<>'1'";
+                    parameters1.Add("@partcode", excelTable[0].Rows[i][1].ToString().Trim());
+                    dt = DapperHelper.selectdata(Sql, parameters1);
+                    if (!(dt.Rows.Count > 0))
+                    {
+                        ExcelErro exm = new ExcelErro();
+                        exm.RoeNumber = "/";
+                        exm.ErrorField = "{母件编码}";
+                        exm.ErrorCont = "物料清单表:{母件编码}字段" + excelTable[0].Rows[i][1].ToString().Trim() + "不存在";
+                        Excel.Add(exm);
+                    }
+
+                    string bom = excelTable[0].Rows[i][1].ToString().Trim() + "/" + excelTable[0].Rows[i][5].ToString().Trim();
+                    Sql = "select id  from TBom_Main where materiel_code=@materiel_code and version=@version";
+                    parameters1.Add("@materiel_code", excelTable[0].Rows[i][1].ToString().Trim());
+                    parameters1.Add("@version", excelTable[0].Rows[i][5].ToString().Trim());
+                    dt = DapperHelper.selectdata(Sql, parameters1);
+                    if (dt.Rows.Count > 0)
+                    {
+                        ExcelErro exw = new ExcelErro();
+                        exw.RoeNumber = "/";
+                        exw.ErrorField = "{母件编码/版本号}";
+                        exw.ErrorCont = "物料清单表:{母件编码/版本号}字段" + bom + "已存在";
+                        Excel.Add(exw);
+                    }
+                    else if (!boms.Add(bom))
+                    {
+                        ExcelErro exw = new ExcelErro();
+                        exw.RoeNumber = (i + 2).ToString();
+                        exw.ErrorField = "{母件编码/版本号}";
+                        exw.ErrorCont = excelTable[0].TableName + ":{母件编码/版本号}字段" + bom + "重复";
+                        Excel.Add(exw);
+                    }
+                }
+            }
+            #endregion
+
+            #region 验证子件编码
+            for (int k = 0; k < excelTable[1].Rows.Count; k++)
+            {
+                Sql = "select partcode  from TMateriel_Info where partcode=@partcode and is_delete<>'1'";
+                parameters1.Add("@partcode", excelTable[1].Rows[k][2].ToString().Trim());
+                dt = DapperHelper.selectdata(Sql, parameters1);
+                if (!(dt.Rows.Count > 0))
+                {
+                    ExcelErro exd = new ExcelErro();
+                    exd.RoeNumber = "/";
+                    exd.ErrorField = "{子件编码}";
+                    exd.ErrorCont = "子件表:{子件编码}字段" + excelTable[1].Rows[k][2].ToString().Trim() + "不存在";
+                    Excel.Add(exd);
+                }
+            }
+            #endregion
+
+            #region 验证主表序列号
+            var Bomdif = excelTable[1].AsEnumerable()
+            .Where(r =>
+                !excelTable[0]
+                    .AsEnumerable()
+                    .Select(rr => rr.Field<string>("序号"))
+                    .Contains(r.Field<string>("主表序列号"))
+            );
+            List<DataRow> Bomlist = Bomdif.ToList();
+
+            if (Bomlist.Count > 0)
+            {
+                ExcelErro eie = new ExcelErro();
+                eie.RoeNumber = "/";
+                eie.ErrorField = "{主表序列号}";
+                eie.ErrorCont = "子件表:{主表序列号}字段中有值在物料清单表:{序号}中不存在";
+                Excel.Add(eie);
+            }
+            #endregion
+
+            if (Excel.Count > 0)
+            {
+                int ikk = 0;
+                foreach (ExcelErro eg in Excel)
+                {
+                    ikk++;
+                    eg.Seq = ikk.ToString();
+                }
+                StuCode = "301";
+                message = "数据验证失败";
+            }
+            else
+            {
+                StuCode = "200";
+                message = "数据验证成功";
+                count = excelTable[0].Rows.Count + excelTable[1].Rows.Count;
+            }
             return Excel;
         }
         #endregion
@@ -3314,8 +4496,54 @@ namespace VueWebApi.Tools
         {
             string message = "";
             StuCode = "";
+            string Sql = "";
+            List<object> list = new List<object>();
+            DynamicParameters parameters = new DynamicParameters();
             try
             {
+                list.Clear();
+                DataTable excelTable = new DataTable();
+                excelTable = ImportExcel.ExcelToTable(FileCode);
+                for (int i = 0; i < excelTable.Rows.Count; i++)
+                {
+                    #region 车间编码:车间编码需要关联车间信息表获取
+                    string strSql = @"select org_code as code,org_name as name from TOrganization where org_name=@wkshp and description='W' and is_delete<>'1'";
+                    parameters.Add("@wkshp", excelTable.Rows[i][4].ToString().Trim());
+                    DataTable detedt = DapperHelper.selectdata(strSql, parameters);
+                    #endregion
+
+                    Sql = @"insert into TStation(code,name,stationtype,wksp_code,line_name,enable,datamark1,datamark2,lm_user,lm_date) 
+                            values(@code,@name,@stationtype,@wksp_code,@line_name,@enable,@datamark1,@datamark2,@Operator,@CreateDate)";
+                    list.Add(new
+                    {
+                        sql = Sql,
+                        parameters = new
+                        {
+                            code = excelTable.Rows[i][1].ToString().Trim(),
+                            name = excelTable.Rows[i][2].ToString().Trim(),
+                            stationtype = excelTable.Rows[i][3].ToString().Trim(),
+                            wksp_code = detedt.Rows.Count > 0 ? detedt.Rows[0]["code"].ToString() : "",
+                            line_name = excelTable.Rows[i][5].ToString().Trim(),
+                            enable = excelTable.Rows[i][6].ToString().Trim(),
+                            datamark1 = excelTable.Rows[i][7].ToString().Trim(),
+                            datamark2 = excelTable.Rows[i][8].ToString().Trim(),
+                            Operator = User,
+                            CreateDate = DateTime.Now.ToString()
+                        }
+                    });
+                }
+
+                bool flag = DapperHelper.DoTransaction(list);
+                if (flag)
+                {
+                    StuCode = "200";
+                    message = "导入成功！";
+                }
+                else
+                {
+                    StuCode = "300";
+                    message = "导入失败！";
+                }
             }
             catch (Exception e)
             {
@@ -3469,8 +4697,44 @@ namespace VueWebApi.Tools
         {
             string message = "";
             StuCode = "";
+            string Sql = "";
+            List<object> list = new List<object>();
+            DynamicParameters parameters = new DynamicParameters();
             try
             {
+                list.Clear();
+                DataTable excelTable = new DataTable();
+                excelTable = ImportExcel.ExcelToTable(FileCode);
+                for (int i = 0; i < excelTable.Rows.Count; i++)
+                {
+                    Sql = @"insert into TContainer(code,name,weight,containertype,lm_user,lm_date) 
+                            values(@code,@name,@weight,@containertype,@Operator,@CreateDate)";
+                    list.Add(new
+                    {
+                        sql = Sql,
+                        parameters = new
+                        {
+                            code = excelTable.Rows[i][1].ToString().Trim(),
+                            name = excelTable.Rows[i][2].ToString().Trim(),
+                            weight = excelTable.Rows[i][3].ToString().Trim(),
+                            containertype = excelTable.Rows[i][4].ToString().Trim(),
+                            Operator = User,
+                            CreateDate = DateTime.Now.ToString()
+                        }
+                    });
+                }
+
+                bool flag = DapperHelper.DoTransaction(list);
+                if (flag)
+                {
+                    StuCode = "200";
+                    message = "导入成功！";
+                }
+                else
+                {
+                    StuCode = "300";
+                    message = "导入失败！";
+                }
             }
             catch (Exception e)
             {
@@ -3484,8 +4748,63 @@ namespace VueWebApi.Tools
         {
             string message = "";
             StuCode = "";
+            string Sql = "";
+            List<object> list = new List<object>();
+            DynamicParameters parameters = new DynamicParameters();
             try
             {
+                list.Clear();
+                DataTable excelTable = new DataTable();
+                excelTable = ImportExcel.ExcelToTable(FileCode);
+                for (int i = 0; i < excelTable.Rows.Count; i++)
+                {
+                    #region 主单位、物料类别(及其库存类型)、仓库的编码:按名称获取
+                    Sql = @"select code from TUom where name=@uomname and is_delete<>'1'";
+                    parameters.Add("@uomname", excelTable.Rows[i][4].ToString().Trim());
+                    DataTable dt1 = DapperHelper.selectdata(Sql, parameters);
+
+                    Sql = @"select code,dict_code from TMateriel_Type where name=@typename and is_delete<>'1'";
+                    parameters.Add("@typename", excelTable.Rows[i][7].ToString().Trim());
+                    DataTable dt2 = DapperHelper.selectdata(Sql, parameters);
+
+                    Sql = @"select code from T_Sec_Stck where name=@stckname and is_delete<>'1'";
+                    parameters.Add("@stckname", excelTable.Rows[i][8].ToString().Trim());
+                    DataTable dt3 = DapperHelper.selectdata(Sql, parameters);
+                    #endregion
+
+                    Sql = @"insert into TMateriel_Info(partcode,partname,partspec,uom_code,stocktype_code,materieltype_code,stck_code,maxqty,minqty,lm_user,lm_date) 
+                            values(@materialcode,@materialname,@materialspec,@uomcode,@stocktypecode,@materialtypecode,@warehousecode,@maxstockqty,@minstockqty,@username,@CreateDate)";
+                    list.Add(new
+                    {
+                        sql = Sql,
+                        parameters = new
+                        {
+                            materialcode = excelTable.Rows[i][1].ToString().Trim(),
+                            materialname = excelTable.Rows[i][2].ToString().Trim(),
+                            materialspec = excelTable.Rows[i][3].ToString().Trim(),
+                            uomcode = dt1.Rows.Count > 0 ? dt1.Rows[0]["code"].ToString() : "",
+                            stocktypecode = dt2.Rows.Count > 0 ? dt2.Rows[0]["dict_code"].ToString() : "",
+                            materialtypecode = dt2.Rows.Count > 0 ? dt2.Rows[0]["code"].ToString() : "",
+                            warehousecode = dt3.Rows.Count > 0 ? dt3.Rows[0]["code"].ToString() : "",
+                            maxstockqty = excelTable.Rows[i][10].ToString().Trim(),
+                            minstockqty = excelTable.Rows[i][9].ToString().Trim(),
+                            username = User,
+                            CreateDate = DateTime.Now.ToString()
+                        }
+                    });
+                }
+
+                bool flag = DapperHelper.DoTransaction(list);
+                if (flag)
+                {
+                    StuCode = "200";
+                    message = "导入成功！";
+                }
+                else
+                {
+                    StuCode = "300";
+                    message = "导入失败！";
+                }
             }
             catch (Exception e)
             {
@@ -3696,8 +5015,105 @@ namespace VueWebApi.Tools
         {
             string message = "";
             StuCode = "";
+            string Sql = "";
+            List<object> list = new List<object>();
+            DynamicParameters parameters = new DynamicParameters();
             try
             {
+                list.Clear();
+                List<DataTable> excelTable = new List<DataTable>();
+                excelTable = ImportExcel.ExcelToTableList(FileCode);
+                //第二个sheet的每个点检标准,都含第一个sheet的点检项目
+                for (int k = 0; k < excelTable[1].Rows.Count; k++)
+                {
+                    Sql = @"insert into TEqpchk_Main(code,name,description,iscontr,lm_user,lm_date) values(@code,@name,@descr,@iscontr,@lm_user,@lm_date)";
+                    list.Add(new
+                    {
+                        sql = Sql,
+                        parameters = new
+                        {
+                            code = excelTable[1].Rows[k][1].ToString().Trim(),
+                            name = excelTable[1].Rows[k][2].ToString().Trim(),
+                            descr = excelTable[1].Rows[k][3].ToString().Trim(),
+                            iscontr = "Y",
+                            lm_user = User,
+                            lm_date = DateTime.Now.ToString()
+                        }
+                    });
+
+                    for (int i = 0; i < excelTable[0].Rows.Count; i++)
+                    {
+                        #region 点检周期
+                        string cycle = "";
+                        string isscan = "";
+                        switch (excelTable[0].Rows[i][3].ToString().Trim())
+                        {
+                            case "年":
+                                cycle = "Y";
+                                break;
+                            case "季":
+                                cycle = "S";
+                                break;
+                            case "月":
+                                cycle = "M";
+                                break;
+                            case "周":
+                                cycle = "W";
+                                break;
+                            case "日":
+                                cycle = "D";
+                                break;
+                            default:
+
+                                break;
+                        }
+
+                        switch (excelTable[0].Rows[i][4].ToString().Trim())
+                        {
+                            case "是":
+                                isscan = "Y";
+                                break;
+                            case "否":
+                                isscan = "N";
+                                break;
+                            default:
+
+                                break;
+                        }
+                        #endregion
+
+                        Sql = @"insert TEqpchk_Deta (seq,code,name,eqpchk_main_code,cycle,chkdesc,isscan,lm_user,lm_date) 
+                                values(@checkitem_seq,@checkitem_code,@checkitem_name,@code,@cycle,@chkdesc,@isscan,@lm_user,@lm_date)";
+                        list.Add(new
+                        {
+                            sql = Sql,
+                            parameters = new
+                            {
+                                checkitem_seq = Convert.ToInt32(excelTable[0].Rows[i][0].ToString().Trim()),
+                                checkitem_code = excelTable[0].Rows[i][1].ToString().Trim(),
+                                checkitem_name = excelTable[0].Rows[i][2].ToString().Trim(),
+                                code = excelTable[1].Rows[k][1].ToString().Trim(),
+                                cycle = cycle,
+                                chkdesc = excelTable[0].Rows[i][5].ToString().Trim(),
+                                isscan = isscan,
+                                lm_user = User,
+                                lm_date = DateTime.Now.ToString()
+                            }
+                        });
+                    }
+                }
+
+                bool flag = DapperHelper.DoTransaction(list);
+                if (flag)
+                {
+                    StuCode = "200";
+                    message = "导入成功！";
+                }
+                else
+                {
+                    StuCode = "300";
+                    message = "导入失败！";
+                }
             }
             catch (Exception e)
             {
@@ -3777,8 +5193,78 @@ namespace VueWebApi.Tools
         {
             string message = "";
             StuCode = "";
+            string Sql = "";
+            List<object> list = new List<object>();
+            DynamicParameters parameters = new DynamicParameters();
             try
             {
+                list.Clear();
+                List<DataTable> excelTable = new List<DataTable>();
+                excelTable = ImportExcel.ExcelToTableList(FileCode);
+                //第二个sheet的每个保养标准,都含第一个sheet的保养项目
+                for (int k = 0; k < excelTable[1].Rows.Count; k++)
+                {
+                    Sql = @"insert into TEqpmai_Main(code,name,description,main_cycle,lm_user,lm_date) values(@code,@name,@descr,@main_cycle,@lm_user,@lm_date)";
+                    list.Add(new
+                    {
+                        sql = Sql,
+                        parameters = new
+                        {
+                            code = excelTable[1].Rows[k][1].ToString().Trim(),
+                            name = excelTable[1].Rows[k][2].ToString().Trim(),
+                            main_cycle = excelTable[1].Rows[k][3].ToString().Trim(),
+                            descr = excelTable[1].Rows[k][4].ToString().Trim(),
+                            lm_user = User,
+                            lm_date = DateTime.Now.ToString()
+                        }
+                    });
+
+                    for (int i = 0; i < excelTable[0].Rows.Count; i++)
+                    {
+                        string isscan = "";
+                        switch (excelTable[0].Rows[i][3].ToString().Trim())
+                        {
+                            case "是":
+                                isscan = "Y";
+                                break;
+                            case "否":
+                                isscan = "N";
+                                break;
+                            default:
+
+                                break;
+                        }
+                        Sql = @"insert TEqpmai_Deta (seq,code,name,eapmai_code,chk_desc,isscan,lm_user,lm_date) 
+                                values(@repairitem_seq,@repairitem_code,@repairitem_name,@code,@chk_desc,@isscan,@lm_user,@lm_date)";
+                        list.Add(new
+                        {
+                            sql = Sql,
+                            parameters = new
+                            {
+                                repairitem_seq = Convert.ToInt32(excelTable[0].Rows[i][0].ToString().Trim()),
+                                repairitem_code = excelTable[0].Rows[i][1].ToString().Trim(),
+                                repairitem_name = excelTable[0].Rows[i][2].ToString().Trim(),
+                                code = excelTable[1].Rows[k][1].ToString().Trim(),
+                                chk_desc = excelTable[0].Rows[i][4].ToString().Trim(),
+                                isscan = isscan,
+                                lm_user = User,
+                                lm_date = DateTime.Now.ToString()
+                            }
+                        });
+                    }
+                }
+
+                bool flag = DapperHelper.DoTransaction(list);
+                if (flag)
+                {
+                    StuCode = "200";
+                    message = "导入成功！";
+                }
+                else
+                {
+                    StuCode = "300";
+                    message = "导入失败！";
+                }
             }
             catch (Exception e)
             {
@@ -3792,8 +5278,46 @@ namespace VueWebApi.Tools
         {
             string message = "";
             StuCode = "";
+            string Sql = "";
+            List<object> list = new List<object>();
+            DynamicParameters parameters = new DynamicParameters();
             try
             {
+                list.Clear();
+                DataTable excelTable = new DataTable();
+                excelTable = ImportExcel.ExcelToTable(FileCode);
+                for (int i = 0; i < excelTable.Rows.Count; i++)
+                {
+                    Sql = @"insert into TTool(code,name,tooltype,cavity_qty,life_qty,enable,lm_user,lm_date) 
+                            values(@code,@name,@tooltype,@cavity_qty,@life_qty,@enable,@Operator,@CreateDate)";
+                    list.Add(new
+                    {
+                        sql = Sql,
+                        parameters = new
+                        {
+                            code = excelTable.Rows[i][1].ToString().Trim(),
+                            name = excelTable.Rows[i][2].ToString().Trim(),
+                            tooltype = excelTable.Rows[i][3].ToString().Trim(),
+                            cavity_qty = excelTable.Rows[i][4].ToString().Trim(),
+                            life_qty = excelTable.Rows[i][5].ToString().Trim(),
+                            enable = excelTable.Rows[i][6].ToString().Trim(),
+                            Operator = User,
+                            CreateDate = DateTime.Now.ToString()
+                        }
+                    });
+                }
+
+                bool flag = DapperHelper.DoTransaction(list);
+                if (flag)
+                {
+                    StuCode = "200";
+                    message = "导入成功！";
+                }
+                else
+                {
+                    StuCode = "300";
+                    message = "导入失败！";
+                }
             }
             catch (Exception e)
             {
@@ -3807,8 +5331,63 @@ namespace VueWebApi.Tools
         {
             string message = "";
             StuCode = "";
+            string Sql = "";
+            List<object> list = new List<object>();
+            DynamicParameters parameters = new DynamicParameters();
             try
             {
+                list.Clear();
+                List<DataTable> excelTable = new List<DataTable>();
+                excelTable = ImportExcel.ExcelToTableList(FileCode);
+                for (int i = 0; i < excelTable[0].Rows.Count; i++)
+                {
+                    Sql = @"insert into TToolchk_Main(code,name,lm_user,lm_date) 
+                            values(@code,@name,@Operator,@CreateDate)";
+                    list.Add(new
+                    {
+                        sql = Sql,
+                        parameters = new
+                        {
+                            code = excelTable[0].Rows[i][1].ToString().Trim(),
+                            name = excelTable[0].Rows[i][2].ToString().Trim(),
+                            Operator = User,
+                            CreateDate = DateTime.Now.ToString()
+                        }
+                    });
+                }
+
+                for (int i = 0; i < excelTable[1].Rows.Count; i++)
+                {
+                    Sql = @"insert into TToolchk_Deta(seq,code,name,toolchk_main_code,chkdesc,cycle,lm_user,lm_date) 
+                            values(@seq,@code,@name,@toolchk_main_code,@chkdesc,@cycle,@Operator,@CreateDate)";
+                    list.Add(new
+                    {
+                        sql = Sql,
+                        parameters = new
+                        {
+                            seq = Convert.ToInt32(excelTable[1].Rows[i][3].ToString().Trim()),
+                            code = excelTable[1].Rows[i][4].ToString().Trim(),
+                            name = excelTable[1].Rows[i][5].ToString().Trim(),
+                            toolchk_main_code = excelTable[1].Rows[i][1].ToString().Trim(),
+                            chkdesc = excelTable[1].Rows[i][6].ToString().Trim(),
+                            cycle = excelTable[1].Rows[i][7].ToString().Trim(),
+                            Operator = User,
+                            CreateDate = DateTime.Now.ToString()
+                        }
+                    });
+                }
+
+                bool flag = DapperHelper.DoTransaction(list);
+                if (flag)
+                {
+                    StuCode = "200";
+                    message = "导入成功！";
+                }
+                else
+                {
+                    StuCode = "300";
+                    message = "导入失败！";
+                }
             }
             catch (Exception e)
             {
@@ -3822,8 +5401,63 @@ namespace VueWebApi.Tools
         {
             string message = "";
             StuCode = "";
+            string Sql = "";
+            List<object> list = new List<object>();
+            DynamicParameters parameters = new DynamicParameters();
             try
             {
+                list.Clear();
+                List<DataTable> excelTable = new List<DataTable>();
+                excelTable = ImportExcel.ExcelToTableList(FileCode);
+                for (int i = 0; i < excelTable[0].Rows.Count; i++)
+                {
+                    Sql = @"insert into TToolmai_Main(code,name,lm_user,lm_date) 
+                            values(@code,@name,@Operator,@CreateDate)";
+                    list.Add(new
+                    {
+                        sql = Sql,
+                        parameters = new
+                        {
+                            code = excelTable[0].Rows[i][1].ToString().Trim(),
+                            name = excelTable[0].Rows[i][2].ToString().Trim(),
+                            Operator = User,
+                            CreateDate = DateTime.Now.ToString()
+                        }
+                    });
+                }
+
+                for (int i = 0; i < excelTable[1].Rows.Count; i++)
+                {
+                    Sql = @"insert into TToolmai_Deta(seq,code,name,toolmai_main_code,chk_desc,mai_grade,lm_user,lm_date) 
+                            values(@seq,@code,@name,@toolmai_main_code,@chk_desc,@mai_grade,@Operator,@CreateDate)";
+                    list.Add(new
+                    {
+                        sql = Sql,
+                        parameters = new
+                        {
+                            seq = Convert.ToInt32(excelTable[1].Rows[i][3].ToString().Trim()),
+                            code = excelTable[1].Rows[i][4].ToString().Trim(),
+                            name = excelTable[1].Rows[i][5].ToString().Trim(),
+                            toolmai_main_code = excelTable[1].Rows[i][1].ToString().Trim(),
+                            chk_desc = excelTable[1].Rows[i][6].ToString().Trim(),
+                            mai_grade = excelTable[1].Rows[i][7].ToString().Trim(),
+                            Operator = User,
+                            CreateDate = DateTime.Now.ToString()
+                        }
+                    });
+                }
+
+                bool flag = DapperHelper.DoTransaction(list);
+                if (flag)
+                {
+                    StuCode = "200";
+                    message = "导入成功！";
+                }
+                else
+                {
+                    StuCode = "300";
+                    message = "导入失败！";
+                }
             }
             catch (Exception e)
             {
@@ -3837,8 +5471,43 @@ namespace VueWebApi.Tools
         {
             string message = "";
             StuCode = "";
+            string Sql = "";
+            List<object> list = new List<object>();
+            DynamicParameters parameters = new DynamicParameters();
             try
             {
+                list.Clear();
+                DataTable excelTable = new DataTable();
+                excelTable = ImportExcel.ExcelToTable(FileCode);
+                for (int i = 0; i < excelTable.Rows.Count; i++)
+                {
+                    Sql = @"insert into TStep(stepcode,stepname,enable,lm_user,lm_date) 
+                            values(@stepcode,@stepname,@enable,@username,@CreateDate)";
+                    list.Add(new
+                    {
+                        sql = Sql,
+                        parameters = new
+                        {
+                            stepcode = excelTable.Rows[i][1].ToString().Trim(),
+                            stepname = excelTable.Rows[i][2].ToString().Trim(),
+                            enable = excelTable.Rows[i][3].ToString().Trim() == "启用" ? "Y" : "N",
+                            username = User,
+                            CreateDate = DateTime.Now.ToString()
+                        }
+                    });
+                }
+
+                bool flag = DapperHelper.DoTransaction(list);
+                if (flag)
+                {
+                    StuCode = "200";
+                    message = "导入成功！";
+                }
+                else
+                {
+                    StuCode = "300";
+                    message = "导入失败！";
+                }
             }
             catch (Exception e)
             {
@@ -3852,8 +5521,63 @@ namespace VueWebApi.Tools
         {
             string message = "";
             StuCode = "";
+            string Sql = "";
+            List<object> list = new List<object>();
+            DynamicParameters parameters = new DynamicParameters();
             try
             {
+                list.Clear();
+                List<DataTable> excelTable = new List<DataTable>();
+                excelTable = ImportExcel.ExcelToTableList(FileCode);
+                for (int i = 0; i < excelTable[0].Rows.Count; i++)
+                {
+                    string routecode = excelTable[0].Rows[i][1].ToString().Trim();
+                    #region  新增工艺路线主表
+                    Sql = @"insert into TFlw_Rout(code,name,enable,lm_user,lm_date) values(@code,@name,@enable,@lm_user,@lm_date)";
+                    list.Add(new { sql = Sql, parameters = new { code = routecode, name = routecode, enable = "Y", lm_user = User, lm_date = DateTime.Now.ToString() } });
+                    #endregion
+
+                    #region 物料关联工艺路线
+                    if (excelTable[0].Rows[i][2].ToString().Trim() != "")
+                    {
+                        Sql = @"insert into TMateriel_Route(materiel_code,route_code,lm_user,lm_date) values(@materiel_code,@route_code,@lm_user,@lm_date)";
+                        list.Add(new { sql = Sql, parameters = new { materiel_code = excelTable[0].Rows[i][2].ToString().Trim(), route_code = routecode, lm_user = User, lm_date = DateTime.Now.ToString() } });
+                        Sql = @"update TMateriel_Info set proute_id='Y' where partcode=@partcode";
+                        list.Add(new { sql = Sql, parameters = new { partcode = excelTable[0].Rows[i][2].ToString().Trim() } });
+                    }
+                    #endregion
+
+                    #region 新增工艺路线子表
+                    List<DataRow> steps = excelTable[1].AsEnumerable().Where(r => r[1].ToString().Trim() == routecode).ToList();
+                    for (int j = 0; j < steps.Count; j++)
+                    {
+                        string by = "N";
+                        string bn = "N";
+                        if (steps[j][2].ToString().Trim() == "1")
+                        {
+                            by = "Y";
+                        }
+                        else if (Convert.ToInt32(steps[j][2].ToString().Trim()) == steps.Count)
+                        {
+                            bn = "Y";
+                        }
+                        Sql = @"insert TFlw_Rtdt (rout_code,seq,step_code,first_choke,last_choke,lm_user,lm_date) values(@rout_code,@seq,@step_code,@first_choke,@last_choke,@lm_user,@lm_date)";
+                        list.Add(new { sql = Sql, parameters = new { rout_code = routecode, seq = Convert.ToInt32(steps[j][2].ToString().Trim()), step_code = steps[j][3].ToString().Trim(), first_choke = by, last_choke = bn, lm_user = User, lm_date = DateTime.Now.ToString() } });
+                    }
+                    #endregion
+                }
+
+                bool flag = DapperHelper.DoTransaction(list);
+                if (flag)
+                {
+                    StuCode = "200";
+                    message = "导入成功！";
+                }
+                else
+                {
+                    StuCode = "300";
+                    message = "导入失败！";
+                }
             }
             catch (Exception e)
             {
@@ -4031,8 +5755,63 @@ namespace VueWebApi.Tools
         {
             string message = "";
             StuCode = "";
+            string Sql = "";
+            List<object> list = new List<object>();
+            DynamicParameters parameters = new DynamicParameters();
             try
             {
+                list.Clear();
+                List<DataTable> excelTable = new List<DataTable>();
+                excelTable = ImportExcel.ExcelToTableList(FileCode);
+                for (int i = 0; i < excelTable[0].Rows.Count; i++)
+                {
+                    //标准编码:物料编码_工序编码_检验类型,标准名称:物料名称_工序名称_检验类型
+                    string code = excelTable[0].Rows[i][1].ToString().Trim() + "_" + excelTable[0].Rows[i][5].ToString().Trim() + "_" + excelTable[0].Rows[i][3].ToString().Trim();
+                    Sql = @"insert into TStepCheckStandard(code,name,lm_user,lm_date) values(@code,@name,@lm_user,@lm_date)";
+                    list.Add(new
+                    {
+                        sql = Sql,
+                        parameters = new
+                        {
+                            code = code,
+                            name = excelTable[0].Rows[i][2].ToString().Trim() + "_" + excelTable[0].Rows[i][6].ToString().Trim() + "_" + excelTable[0].Rows[i][3].ToString().Trim(),
+                            lm_user = User,
+                            lm_date = DateTime.Now.ToString()
+                        }
+                    });
+
+                    List<DataRow> items = excelTable[1].AsEnumerable().Where(r => r[1].ToString().Trim() == excelTable[0].Rows[i][0].ToString().Trim()).ToList();
+                    for (int j = 0; j < items.Count; j++)
+                    {
+                        Sql = @"insert TStepCheckStandardSub (stepstaned_code,stepcheckitem_seq,stepcheckitem_code,stepcheckitem_desc,lm_user,lm_date) 
+                                values(@stepstaned_code,@stepcheckitem_seq,@stepcheckitem_code,@stepcheckitem_desc,@lm_user,@lm_date)";
+                        list.Add(new
+                        {
+                            sql = Sql,
+                            parameters = new
+                            {
+                                stepstaned_code = code,
+                                stepcheckitem_seq = Convert.ToInt32(items[j][2].ToString().Trim()),
+                                stepcheckitem_code = items[j][3].ToString().Trim(),
+                                stepcheckitem_desc = items[j][6].ToString().Trim(),
+                                lm_user = User,
+                                lm_date = DateTime.Now.ToString()
+                            }
+                        });
+                    }
+                }
+
+                bool flag = DapperHelper.DoTransaction(list);
+                if (flag)
+                {
+                    StuCode = "200";
+                    message = "导入成功！";
+                }
+                else
+                {
+                    StuCode = "300";
+                    message = "导入失败！";
+                }
             }
             catch (Exception e)
             {
@@ -4097,8 +5876,46 @@ namespace VueWebApi.Tools
         {
             string message = "";
             StuCode = "";
+            string Sql = "";
+            List<object> list = new List<object>();
+            DynamicParameters parameters = new DynamicParameters();
             try
             {
+                list.Clear();
+                DataTable excelTable = new DataTable();
+                excelTable = ImportExcel.ExcelToTable(FileCode);
+                for (int i = 0; i < excelTable.Rows.Count; i++)
+                {
+                    Sql = @"insert into TKimp_Ewo(status,wo,materiel_code,qty,relse_qty,planenddate,createuser,createdate) 
+                            values(@status,@wo,@materiel_code,@qty,@relse_qty,@planenddate,@createuser,@createdate)";
+                    list.Add(new
+                    {
+                        sql = Sql,
+                        parameters = new
+                        {
+                            status = "NEW",
+                            wo = excelTable.Rows[i][6].ToString().Trim(),
+                            materiel_code = excelTable.Rows[i][1].ToString().Trim(),
+                            qty = excelTable.Rows[i][4].ToString().Trim(),
+                            relse_qty = 0,
+                            planenddate = excelTable.Rows[i][5].ToString().Trim(),
+                            createuser = User,
+                            createdate = DateTime.Now.ToString()
+                        }
+                    });
+                }
+
+                bool flag = DapperHelper.DoTransaction(list);
+                if (flag)
+                {
+                    StuCode = "200";
+                    message = "导入成功！";
+                }
+                else
+                {
+                    StuCode = "300";
+                    message = "导入失败！";
+                }
             }
             catch (Exception e)
             {
@@ -4112,8 +5929,48 @@ namespace VueWebApi.Tools
         {
             string message = "";
             StuCode = "";
+            string Sql = "";
+            List<object> list = new List<object>();
+            DynamicParameters parameters = new DynamicParameters();
             try
             {
+                list.Clear();
+                DataTable excelTable = new DataTable();
+                excelTable = ImportExcel.ExcelToTable(FileCode);
+                for (int i = 0; i < excelTable.Rows.Count; i++)
+                {
+                    Sql = @"insert into mes_tk_wms_stock(location_code,part_number,flow_card,tote_id,barcode,lot_no,supplier_name,qty,lm_user,lm_date) 
+                            values(@location_code,@part_number,@flow_card,@tote_id,@barcode,@lot_no,@supplier_name,@qty,@Operator,@CreateDate)";
+                    list.Add(new
+                    {
+                        sql = Sql,
+                        parameters = new
+                        {
+                            location_code = excelTable.Rows[i][1].ToString().Trim(),
+                            part_number = excelTable.Rows[i][2].ToString().Trim(),
+                            flow_card = excelTable.Rows[i][4].ToString().Trim(),
+                            tote_id = excelTable.Rows[i][5].ToString().Trim(),
+                            barcode = excelTable.Rows[i][6].ToString().Trim(),
+                            lot_no = excelTable.Rows[i][7].ToString().Trim(),
+                            supplier_name = excelTable.Rows[i][8].ToString().Trim(),
+                            qty = excelTable.Rows[i][9].ToString().Trim(),
+                            Operator = User,
+                            CreateDate = DateTime.Now.ToString()
+                        }
+                    });
+                }
+
+                bool flag = DapperHelper.DoTransaction(list);
+                if (flag)
+                {
+                    StuCode = "200";
+                    message = "导入成功！";
+                }
+                else
+                {
+                    StuCode = "300";
+                    message = "导入失败！";
+                }
             }
             catch (Exception e)
             {
@@ -4127,8 +5984,71 @@ namespace VueWebApi.Tools
         {
             string message = "";
             StuCode = "";
+            string Sql = "";
+            List<object> list = new List<object>();
+            DynamicParameters parameters = new DynamicParameters();
             try
             {
+                list.Clear();
+                List<DataTable> excelTable = new List<DataTable>();
+                excelTable = ImportExcel.ExcelToTableList(FileCode);
+                for (int i = 0; i < excelTable[0].Rows.Count; i++)
+                {
+                    string materiel_code = excelTable[0].Rows[i][1].ToString().Trim();
+                    string version = excelTable[0].Rows[i][5].ToString().Trim();
+                    Sql = @"insert into TBom_Main(materiel_code,quantity,status,version,lm_user,lm_date) 
+                            values(@materiel_code,@quantity,@status,@version,@username,@CreateDate)";
+                    list.Add(new
+                    {
+                        sql = Sql,
+                        parameters = new
+                        {
+                            materiel_code = materiel_code,
+                            quantity = excelTable[0].Rows[i][3].ToString().Trim(),
+                            status = excelTable[0].Rows[i][4].ToString().Trim() == "启用" ? "Y" : "N",
+                            version = version,
+                            username = User,
+                            CreateDate = DateTime.Now.ToString()
+                        }
+                    });
+
+                    //子件:主表序列号对应母件的序号,子表m_id取刚新增的母件id
+                    List<DataRow> subs = excelTable[1].AsEnumerable().Where(r => r[1].ToString().Trim() == excelTable[0].Rows[i][0].ToString().Trim()).ToList();
+                    for (int j = 0; j < subs.Count; j++)
+                    {
+                        decimal base_quantity = Convert.ToDecimal(subs[j][5].ToString().Trim());
+                        decimal loss_quantity = subs[j][6].ToString().Trim() == "" ? 0 : Convert.ToDecimal(subs[j][6].ToString().Trim());
+                        Sql = @"insert into TBom_Deta(m_id,seq,smateriel_code,base_quantity,loss_quantity,total_quantity,pn_type) 
+                            select id,@seq,@smateriel_code,@base_quantity,@loss_quantity,@total_quantity,@pn_type from TBom_Main where materiel_code=@materiel_code and version=@version";
+                        list.Add(new
+                        {
+                            sql = Sql,
+                            parameters = new
+                            {
+                                seq = j + 1,
+                                smateriel_code = subs[j][2].ToString().Trim(),
+                                base_quantity = base_quantity,
+                                loss_quantity = loss_quantity,
+                                total_quantity = base_quantity * (1 + loss_quantity / 100),
+                                pn_type = subs[j][7].ToString().Trim(),
+                                materiel_code = materiel_code,
+                                version = version
+                            }
+                        });
+                    }
+                }
+
+                bool flag = DapperHelper.DoTransaction(list);
+                if (flag)
+                {
+                    StuCode = "200";
+                    message = "导入成功！";
+                }
+                else
+                {
+                    StuCode = "300";
+                    message = "导入失败！";
+                }
             }
             catch (Exception e)
             {

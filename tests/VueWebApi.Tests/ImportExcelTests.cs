@@ -1,3 +1,4 @@
+using System.Data;
 using Newtonsoft.Json.Linq;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
@@ -87,6 +88,20 @@ public class ImportExcelTests
         Assert.Empty((JArray)data["list"]);
         var submit = await Submit(api, code, fileName);
         Assert.Equal("导入成功！", (string)submit["Message"]);
+    }
+
+    /// <summary>Import of the template filled with rows written "sheet|cell|cell...".</summary>
+    private static async Task Imp(Api api, string code, string fileName, params string[] rows) =>
+        await Import(api, code, fileName, Fill(await Template(api, code), false, rows.Select(r => r.Split('|')).ToArray()));
+
+    /// <summary>The row check's ErrorCont list for the template filled with rows ("sheet|cell|cell...").</summary>
+    private static async Task<string[]> Errors(Api api, string code, string fileName, params string[] rows)
+    {
+        var check = await Upload(api, code, fileName, Fill(await Template(api, code), false, rows.Select(r => r.Split('|')).ToArray()));
+        Assert.Equal("200", (string)check["json3"]["code"]);
+        var data = await CheckData(api, code, fileName);
+        Assert.Equal("301", (string)data["code"]);
+        return data["list"].Select(e => (string)e["ErrorCont"]).ToArray();
     }
 
     private static async Task<JArray> Search(Api api, string path, params (string, object)[] args)
@@ -249,5 +264,137 @@ public class ImportExcelTests
         // the refused file is deleted: nothing is imported
         Assert.Equal("300", (string)(await Submit(api, "6", file))["code"]);
         Assert.Empty(await Search(api, "api/MaterialManager/WareHouseDefSearch", ("warehousecode", p), ("prop", "code")));
+    }
+
+    [Fact]
+    public async Task ProductWorkbooksImportMaterialsStepsRoutesBomsInspectionStandardsAndErpOrders()
+    {
+        var api = await Admin();
+        var p = Api.Unique("P");
+        Api.Sql("insert into TUom(code,name) values(@code,@name)", new { code = p + "U", name = p + "个" }); // UomAdd doesn't run yet
+        Assert.Equal("200", (string)(await api.Post("api/ProductModel/AddUpdateMaterialType",
+            new { id = "", materialtypecode = p + "T", materialtypename = p + "成品", stocktypecode = "CP", OperType = "Add" }))["code"]);
+        await Imp(api, "6", p + "w.xls", $"0|1|{p}WH|{p}仓|");
+
+        // materials: unit, type (with its stock type) and warehouse found by their names
+        await Imp(api, "8", p + "m.xls", $"0|1|{p}1|齿轮|M2|{p}个|||{p}成品|{p}仓|5|100",
+            $"0|2|{p}2|钢坯|Q235|{p}个|||{p}成品|{p}仓|0|50.5", $"0|3|{p}3|油|L|{p}个|||{p}成品|{p}仓|1|9");
+        var parts = await Search(api, "api/ProductModel/InventoryFileSelect", ("partcode", p), ("prop", "partcode"));
+        Assert.Equal(new[] { p + "1", p + "2", p + "3" }, parts.Select(m => (string)m["partcode"]));
+        Assert.All(parts, m => Assert.Equal((p + "U", "CP", p + "T", p + "WH"),
+            ((string)m["uom_code"], (string)m["stocktypecode"], (string)m["materialtypecode"], (string)m["stck_code"])));
+        Assert.Equal(new[] { 100m, 50.5m, 9m }, parts.Select(m => (decimal)m["maxqty"]));
+
+        // steps, then a route of them for material 1: first and last step marked as AddUpdateRoute marks them
+        await Imp(api, "15", p + "s.xls", $"0|1|{p}S1|{p}车削|启用", $"0|2|{p}S2|{p}检验|未启用");
+        var steps = await Search(api, "api/ProductModel/StepSearch", ("stepcode", p), ("prop", "stepcode"));
+        Assert.Equal(new[] { (p + "车削", "Y"), (p + "检验", "N") }, steps.Select(s => ((string)s["stepname"], (string)s["enable"])));
+        await Imp(api, "16", p + "r.xls", $"0|1|{p}R|{p}1|齿轮|3|是", $"1|1|{p}R|1|{p}S1|车削|否|30|1|1", $"1|2|{p}R|2|{p}S2|检验|是|10|1|0");
+        var route = (await api.Get("api/ProductModel/ViewRoute?routecode=" + p + "R"))["data"].Single();
+        Assert.Equal((p + "R", "Y"), ((string)route["name"], (string)route["enable"]));
+        Assert.Equal(new[] { p + "S1", p + "S2" }, route["Data"].Select(s => (string)s["stepcode"]));
+        Assert.Equal(new[] { "Y|N", "N|Y" }, Api.Sql("select first_choke+'|'+last_choke from TFlw_Rtdt where rout_code=@r order by seq", new { r = p + "R" })
+            .AsEnumerable().Select(r => (string)r[0]));
+        var linked = (await api.Get("api/ProductModel/InventoryFileAssociationRoute?partcode=" + p + "1"))["data"].Single(r => (string)r["code"] == p + "R");
+        Assert.Equal("Y", (string)linked["flag"]);
+
+        // a BOM: its lines go to the BOM with the line's 主表序列号, total = base * (1 + loss %)
+        await Imp(api, "21", p + "b.xls", $"0|1|{p}1|齿轮|1|启用|V1", $"1|1|1|{p}2|钢坯|{p}仓|2|10|外购", $"1|2|1|{p}3|油|{p}仓|0.5||外购");
+        var bom = (await Search(api, "api/ProductModel/BoIventorySelect", ("parentpartcode", p), ("prop", "partcode"))).Single();
+        Assert.Equal(("Y", "V1"), ((string)bom["status"], (string)bom["version"]));
+        var lines = (await api.Get("api/ProductModel/BoIventorySelectView?bomid=" + bom["id"]))["data"];
+        Assert.Equal(new[] { (p + "2", 2.2m), (p + "3", 0.5m) }, lines.OrderBy(l => (int)l["seq"]).Select(l => ((string)l["partcode"], (decimal)l["total_quantity"])));
+
+        // an inspection standard for material 1 at step 1 of its route, coded 物料编码_工序编码_检验类型
+        foreach (var q in new[] { "Q1", "Q2" })
+            Assert.Equal("200", (string)(await api.Post("api/QualityManagement/AddUpdateStepCheckItem",
+                new { checkitemcode = p + q, checkitemname = "项" + q, checkitemdescr = "", OperType = "Add" }))["code"]);
+        await Imp(api, "17", p + "q.xls", $"0|1|{p}1|齿轮|首检|{p}R|{p}S1|车削|是", $"1|1|1|2|{p}Q2|B|目测|无毛刺||", $"1|2|1|1|{p}Q1|A|卡尺|外径20|19.9|20.1");
+        var std = (await Search(api, "api/QualityManagement/StepCheckStanedSearch", ("stanedcode", p), ("prop", "code"))).Single();
+        Assert.Equal(($"{p}1_{p}S1_首检", "齿轮_车削_首检"), ((string)std["code"], (string)std["name"]));
+        var items = (await api.Post("api/QualityManagement/EditStepCheckStanedSearch?defectcode=" + Uri.EscapeDataString((string)std["code"])))["data"]["Data"];
+        Assert.Equal(new[] { (p + "Q1", "外径20"), (p + "Q2", "无毛刺") }, items.Select(i => ((string)i["code"], (string)i["stepcheckitem_desc"])));
+
+        // ERP orders, new and not yet released
+        await Imp(api, "19", p + "o.xls", $"0|1|{p}1|齿轮|M2|100|2024-06-30|{p}MO1", $"0|2|{p}2|钢坯|Q235|40|2024-07-15|{p}MO2");
+        var orders = await Search(api, "api/ProductionManagement/ErpOrderSearch", ("erpordercode", p), ("prop", "wo"));
+        Assert.Equal(new[] { (p + "MO1", p + "1", 100m), (p + "MO2", p + "2", 40m) }, orders.Select(o => ((string)o["wo"], (string)o["partcode"], (decimal)o["qty"])));
+        Assert.All(orders, o => Assert.Equal(("NEW", 0m), ((string)o["status"], (decimal)o["relse_qty"])));
+        Assert.Equal("2024-07-15 00:00:00", (string)orders[1]["planenddate"]);
+    }
+
+    [Fact]
+    public async Task StationContainerToolingAndStockWorkbooksFillTheirOwnTables()
+    {
+        var api = await Admin();
+        var p = Api.Unique("O");
+        await Workshop(api, p);
+        string[] Rows(string sql) => Api.Sql(sql, new { p = p + "%" }).AsEnumerable().Select(r => string.Join("|", r.ItemArray)).ToArray();
+
+        await Imp(api, "3", p + "s.xls", $"0|1|{p}S1|{p}工位一|装配|{p}车间|线一|Y|D1|D2", $"0|2|{p}S2|{p}工位二|检验|{p}车间|线二|N|D3|D4");
+        Assert.Equal(new[] { $"{p}S1|装配|{p}W|线一|Y|D1|D2", $"{p}S2|检验|{p}W|线二|N|D3|D4" }, // the workshop's code, found by its name
+            Rows("select code,stationtype,wksp_code,line_name,enable,datamark1,datamark2 from TStation where code like @p order by code"));
+        await Imp(api, "7", p + "c.xls", $"0|1|{p}C1|{p}箱一|1.5|周转箱", $"0|2|{p}C2|{p}箱二|2|托盘");
+        Assert.Equal(new[] { $"{p}C1|1.5000|周转箱", $"{p}C2|2.0000|托盘" }, Rows("select code,weight,containertype from TContainer where code like @p order by code"));
+        await Imp(api, "12", p + "t.xls", $"0|1|{p}T1|{p}模一|注塑模|4|100000|Y", $"0|2|{p}T2|{p}模二|冲压模|1|5000|N");
+        Assert.Equal(new[] { $"{p}T1|注塑模|4.0000|100000.0000|Y", $"{p}T2|冲压模|1.0000|5000.0000|N" },
+            Rows("select code,tooltype,cavity_qty,life_qty,enable from TTool where code like @p order by code"));
+        await Imp(api, "13", p + "k.xls", $"0|1|{p}K1|{p}点检一", $"0|2|{p}K2|{p}点检二",
+            $"1|1|{p}K1|点检一|1|{p}B1|型腔|无毛刺|日", $"1|2|{p}K1|点检一|2|{p}B2|顶针|顺畅|周", $"1|3|{p}K2|点检二|1|{p}B3|导柱|润滑|月");
+        Assert.Equal(new[] { $"{p}K1|1|{p}B1|型腔|无毛刺|日", $"{p}K1|2|{p}B2|顶针|顺畅|周", $"{p}K2|1|{p}B3|导柱|润滑|月" },
+            Rows("select toolchk_main_code,seq,code,name,chkdesc,cycle from TToolchk_Deta where code like @p order by code"));
+        Assert.Equal(2, Rows("select code from TToolchk_Main where code like @p").Length);
+        await Imp(api, "14", p + "m.xls", $"0|1|{p}M1|{p}保养一", $"0|2|{p}M2|{p}保养二",
+            $"1|1|{p}M1|保养一|1|{p}N1|型腔|清洁|一级", $"1|2|{p}M2|保养二|1|{p}N2|导柱|加油|二级");
+        Assert.Equal(new[] { $"{p}M1|{p}保养一|{p}N1|清洁|一级", $"{p}M2|{p}保养二|{p}N2|加油|二级" },
+            Rows("select M.code,M.name,D.code,D.chk_desc,D.mai_grade from TToolmai_Main M join TToolmai_Deta D on D.toolmai_main_code=M.code where M.code like @p order by M.code"));
+
+        // stock in those containers, at a location of the warehouse workbook
+        await Imp(api, "6", p + "w.xls", $"0|1|{p}WH|{p}仓|", $"1|1|{p}L|{p}位|{p}WH|");
+        foreach (var n in new[] { "1", "2" }) Api.Sql("insert into TMateriel_Info(partcode,partname) values(@c,@c)", new { c = p + "P" + n });
+        await Imp(api, "20", p + "k.xls", $"0|1|{p}L|{p}P1|x|F1|{p}C1|B1|L1|宝钢|20", $"0|2|{p}L|{p}P2|x|F2|{p}C2|B2|L2|自制|7.5");
+        Assert.Equal(new[] { $"{p}L|{p}P1|F1|{p}C1|B1|L1|宝钢|20.0000", $"{p}L|{p}P2|F2|{p}C2|B2|L2|自制|7.5000" },
+            Rows("select location_code,part_number,flow_card,tote_id,barcode,lot_no,supplier_name,qty from mes_tk_wms_stock where part_number like @p order by part_number"));
+        // a container that holds one material takes no other (getSamePNofTote)
+        Assert.Equal(new[] { $"库存表:{{容器编码}}字段{p}C1中已有其他物料的库存,不能放入物料{p}P2" },
+            await Errors(api, "20", p + "x.xls", $"0|1|{p}L|{p}P2|x|F3|{p}C1|B3|L3|宝钢|1"));
+    }
+
+    [Fact]
+    public async Task DeviceStandardWorkbooksGiveEachStandardOfTheSecondSheetTheItemsOfTheFirst()
+    {
+        var api = await Admin();
+        var p = Api.Unique("D");
+        await Imp(api, "10", p + "i.xls", $"0|1|{p}I1|油位|日|是|油位正常", $"0|2|{p}I2|噪音|周|否|无异响");
+        await Imp(api, "22", p + "c.xls", $"0|1|{p}I1|油位|日|是|看油标", $"0|2|{p}I2|噪音|周|否|听", $"1|1|{p}A|冲床点检|说明", $"1|2|{p}B|车床点检|");
+        var checks = await Search(api, "api/DeviceManager/DeviceCheckStandArdSearch", ("checkstandcode", p), ("prop", "code"));
+        Assert.Equal(new[] { (p + "A", "冲床点检", "Y"), (p + "B", "车床点检", "Y") }, checks.Select(c => ((string)c["code"], (string)c["name"], (string)c["iscontr"])));
+        foreach (var c in checks)
+        {
+            var view = (await api.Post("api/DeviceManager/ViewDeviceCheckStanedSearch?checkstand_code=" + c["code"]))["data"]["Data"];
+            Assert.Equal(new[] { $"{p}I1|看油标|Y|D", $"{p}I2|听|N|W" }, view.Select(i => $"{i["code"]}|{i["chkdesc"]}|{i["isscan"]}|{i["cycle"]}"));
+        }
+
+        await Imp(api, "11", p + "j.xls", $"0|1|{p}M1|换油|是|更换机油", $"0|2|{p}M2|紧固|否|紧固螺栓");
+        await Imp(api, "23", p + "r.xls", $"0|1|{p}M1|换油|是|放净旧油", $"0|2|{p}M2|紧固|否|全部螺栓", $"1|1|{p}A|冲床保养|月|说明", $"1|2|{p}B|车床保养|季|");
+        var repairs = await Search(api, "api/DeviceManager/DeviceRepairStandArdSearch", ("repairstandcode", p), ("prop", "code"));
+        Assert.Equal(new[] { (p + "A", "月"), (p + "B", "季") }, repairs.Select(r => ((string)r["code"], (string)r["main_cycle"])));
+        var items = (await api.Post("api/DeviceManager/ViewDeviceRepairStanedSearch?repairstand_code=" + p + "B"))["data"]["Data"];
+        Assert.Equal(new[] { $"{p}M1|放净旧油|Y", $"{p}M2|全部螺栓|N" }, items.Select(i => $"{i["code"]}|{i["chk_desc"]}|{i["isscan"]}"));
+    }
+
+    [Fact]
+    public async Task RowChecksReportUnknownReferencesUnlinkedStepsAndAMissingStandard()
+    {
+        var api = await Admin();
+        var p = Api.Unique("E");
+        Assert.Equal(new[] { $"工艺路线表:{{物料编码}}字段{p}X不存在", $"工艺路线工序表:{{工序编码}}字段{p}S不存在",
+            "工艺路线工序表:{工艺路线}字段中有值在工艺路线表:{工艺路线(唯一)}中不存在" },
+            await Errors(api, "16", p + "r.xls", $"0|1|{p}R|{p}X|x|1|是", $"1|1|{p}Q|1|{p}S|x|否|1|1|1"));
+        Assert.Equal(new[] { $"质检标准表:{{物料编码}}字段{p}X不存在", $"工艺路线关联工序:{{工艺路线}}字段:【{p}R】对应工序编码：【{p}S】未关联",
+            $"检验项目表:{{检验项目}}字段{p}Q不存在" },
+            await Errors(api, "17", p + "q.xls", $"0|1|{p}X|x|首检|{p}R|{p}S|x|是", $"1|1|1|1|{p}Q|A|x|x||"));
+        Assert.Equal(new[] { $"设备点检项目表:{{点检项目编号(唯一)}}字段{p}I不存在", "点检标准:{点检标准编号(唯一)}字段不能为空" },
+            await Errors(api, "22", p + "c.xls", $"0|1|{p}I|x|日|是|x"));
     }
 }
