@@ -271,7 +271,7 @@ public class ImportExcelTests
     {
         var api = await Admin();
         var p = Api.Unique("P");
-        Api.Sql("insert into TUom(code,name) values(@code,@name)", new { code = p + "U", name = p + "个" }); // UomAdd doesn't run yet
+        Assert.Equal("200", (string)(await api.Post("api/ProductModel/UomAdd", new[] { new { code = p + "U", name = p + "个", digdect = "0", r_ule = "R" } }))["code"]);
         Assert.Equal("200", (string)(await api.Post("api/ProductModel/AddUpdateMaterialType",
             new { id = "", materialtypecode = p + "T", materialtypename = p + "成品", stocktypecode = "CP", OperType = "Add" }))["code"]);
         await Imp(api, "6", p + "w.xls", $"0|1|{p}WH|{p}仓|");
@@ -351,7 +351,12 @@ public class ImportExcelTests
 
         // stock in those containers, at a location of the warehouse workbook
         await Imp(api, "6", p + "w.xls", $"0|1|{p}WH|{p}仓|", $"1|1|{p}L|{p}位|{p}WH|");
-        foreach (var n in new[] { "1", "2" }) Api.Sql("insert into TMateriel_Info(partcode,partname) values(@c,@c)", new { c = p + "P" + n });
+        foreach (var n in new[] { "1", "2" })
+            Assert.Equal("200", (string)(await api.Post("api/ProductModel/AddUpdateInventoryFile", new
+            {
+                id = "", materialcode = p + "P" + n, materialname = "料", materialspec = "", uomcode = "", warehousecode = "",
+                stocktypecode = "", materialtypecode = "", minstockqty = "0", maxstockqty = "0", OperType = "Add"
+            }))["code"]);
         await Imp(api, "20", p + "k.xls", $"0|1|{p}L|{p}P1|x|F1|{p}C1|B1|L1|宝钢|20", $"0|2|{p}L|{p}P2|x|F2|{p}C2|B2|L2|自制|7.5");
         Assert.Equal(new[] { $"{p}L|{p}P1|F1|{p}C1|B1|L1|宝钢|20.0000", $"{p}L|{p}P2|F2|{p}C2|B2|L2|自制|7.5000" },
             Rows("select location_code,part_number,flow_card,tote_id,barcode,lot_no,supplier_name,qty from mes_tk_wms_stock where part_number like @p order by part_number"));
