@@ -79,7 +79,7 @@ public class ErpSyncGridReportTests
         ErpMo(p + "1", "A", 10, "W");
         ErpMo(p + "2", "A", 10, "W");
         Assert.Equal("200", (string)(await Sync(api, "SeaveSearchErpOrder"))["code"]);
-        Api.Sql("update TKimp_Ewo set status = 'CREATING', relse_qty = 4 where wo = @wo", new { wo = p + "2" });
+        await Make.Release(await Dev.Pc(), p + "2", "A", "", 4);
         Api.Sql("update T8ERP_MO set mo_qty = 30 where mo_code like @p", new { p = p + "%" });
         Assert.Equal("200", (string)(await Sync(api, "SeaveSearchErpOrder"))["code"]);
 

@@ -46,9 +46,7 @@ public class KanBanMaterialSystemTests
         Api.Sql("insert into TKimp_Ewo(wo,saleOrderCode,status,qty,relse_qty,planstartdate,planenddate) values(@wo+'A','SO'+@wo,'NEW',1000000,0,getdate()-2,getdate()+1),(@wo+'B','SO2'+@wo,'NEW',50,0,getdate()-1,getdate()+10)", new { wo });
         async Task<string> Release(string erp, int n, string part, int qty, string ws)
         {
-            var id = (string)Rows(await api.Get("api/ProductionManagement/ErpOrderSearch?" + Api.Query(("erpordercode", erp), ("page", 1), ("rows", 10), ("prop", "wo"), ("order", "asc"))))[0]["id"];
-            Ok(await api.Post("api/ProductionManagement/MarkSaveErpOrder", new
-                { erporderid = id, erpordercode = erp, partcode = part, wkshopcode = ws, warehousecode = "", erpqty = "0", markqty = qty.ToString(), ordernum = "1", relse_qty = "0" }));
+            await Make.Release(api, erp, part, ws, qty);
             Ok(await Make.Order(api, erp + "_" + n, part, qty, ra, ws, erp, "3", "Update"));
             return erp + "_" + n;
         }

@@ -78,6 +78,17 @@ public static class Make
             Data = items.Select((i, n) => new { stepcheckitem_seq = n + 1, stepcheckitem_code = i.item, stepcheckitem_desc = i.desc })
         });
 
+    /// <summary>A quantity of an ERP order (TKimp_Ewo) released as one new MES order, erp_n (MarkSaveErpOrder, as the front end sends its row).</summary>
+    public static async Task Release(Api api, string erp, string part, string ws, int qty)
+    {
+        var o = Dev.Ok(await api.Get(PM + "ErpOrderSearch?" + Api.Query(("erpordercode", erp), ("page", 1), ("rows", 10), ("prop", "wo"), ("order", "asc")))).Single();
+        Dev.Ok(await api.Post(PM + "MarkSaveErpOrder", new
+        {
+            erporderid = (string)o["id"], erpordercode = erp, partcode = part, wkshopcode = ws, warehousecode = "",
+            erpqty = (string)o["qty"], markqty = qty.ToString(), ordernum = "1", relse_qty = (string)o["relse_qty"]
+        }));
+    }
+
     /// <summary>A MES order with the steps of its route (Add), or an order split from the ERP given its route and steps (Update).</summary>
     public static Task<JToken> Order(Api api, string wo, string part, int qty, string route, string ws, string source = "", string lev = "3", string oper = "Add") =>
         api.Post(PM + "AddUpdateMesOrder", new
