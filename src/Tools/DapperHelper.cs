@@ -415,15 +415,8 @@ namespace VueWebApi.Tools
 
                 for (int i = 0; i < sqlList.Count; i++)
                 {
-                    // Each element carries the SQL text as its first property and its parameters
-                    // as its second, whatever their names (new { str = ..., parm = ... },
-                    // new { sql = ..., parameters = ... }, Item<string, object>), or else as its
-                    // other properties (new { strsql, partcode, routecode }). A failing
-                    // statement rolls back the whole batch.
-                    System.Reflection.PropertyInfo[] item = sqlList[i].GetType().GetProperties();
-                    object parm = item[1].GetValue(sqlList[i], null);
-                    if (item.Length > 2 || parm is string || (parm != null && parm.GetType().IsValueType)) parm = sqlList[i];
-                    conn.Execute(item[0].GetValue(sqlList[i], null).ToString(), parm, transaction);
+                    // A failing statement rolls back the whole batch.
+                    ExecuteItem(conn, sqlList[i], transaction);
                 }
                 transaction.Commit();
 
@@ -447,6 +440,20 @@ namespace VueWebApi.Tools
         }
 
         /// <summary>
+        /// Runs one element of a transaction list. The element carries the SQL text as its first
+        /// property and its parameters as its second, whatever their names (new { str = ..., parm = ... },
+        /// new { sql = ..., parameters = ... }, DLL.Models.Item), or else as its other properties
+        /// (new { strsql, partcode, routecode }).
+        /// </summary>
+        private static int ExecuteItem(IDbConnection conn, object item, IDbTransaction transaction)
+        {
+            System.Reflection.PropertyInfo[] props = item.GetType().GetProperties();
+            object parm = props[1].GetValue(item, null);
+            if (props.Length > 2 || parm is string || (parm != null && parm.GetType().IsValueType)) parm = item;
+            return conn.Execute(props[0].GetValue(item, null).ToString(), parm, transaction);
+        }
+
+        /// <summary>
         /// 增删改批量执行返回影响行数总和
         /// </summary>
         public static int DoTransactionCont(List<Object> sqlList)
@@ -463,8 +470,7 @@ namespace VueWebApi.Tools
                     for (int i = 0; i < sqlList.Count; i++)
                     {
                         // Sums the rows affected across statements. An empty list returns 0.
-                        System.Reflection.PropertyInfo[] item = sqlList[i].GetType().GetProperties();
-                        result += conn.Execute(item[0].GetValue(sqlList[i], null).ToString(), item[1].GetValue(sqlList[i], null), transaction);
+                        result += ExecuteItem(conn, sqlList[i], transaction);
                     }
                     transaction.Commit();
                 }
