@@ -68,8 +68,16 @@ public class Api
         return JToken.Parse(await Text(await Http.PostAsync(path, form)));
     }
 
-    /// <summary>A client logged in as the first administrator (admin / 123456), with its token.</summary>
-    public static async Task<Api> Admin() => new Api { Token = await adminToken.Value };
+    /// <summary>
+    /// A client logged in as the first administrator (admin / 123456), with its token and the cookie
+    /// "admin" (the operator's user code) that the front end sends and the routes read.
+    /// </summary>
+    public static async Task<Api> Admin()
+    {
+        var api = new Api { Token = await adminToken.Value };
+        api.Http.DefaultRequestHeaders.Add("Cookie", "admin=admin");
+        return api;
+    }
 
     // one login for the whole run: LoginDAL keeps its query parameters in static fields, so
     // logins at the same moment can spoil each other

@@ -42,7 +42,7 @@ public class AppDeviceManageTests
     [Fact]
     public async Task CheckByScanShowsTheStandardsItemsAndSavesTheCheck()
     {
-        var api = await Dev.Pc();
+        var api = await Api.Admin();
         var (ws, devices) = await Dev.Devices(api);
         var (std, items) = await Dev.Standard(api, true, devices[0]);
         var scan = ((JArray)Dev.Ok(await App(api, "CheckScanDeviceQrCodeData", devices[0]))).Single();
@@ -65,7 +65,7 @@ public class AppDeviceManageTests
     [Fact]
     public async Task MaintenanceByScanShowsTheStandardsItemsAndSavesTheMaintenance()
     {
-        var api = await Dev.Pc();
+        var api = await Api.Admin();
         var (ws, devices) = await Dev.Devices(api);
         var (std, items) = await Dev.Standard(api, false, devices[0]);
         var scan = ((JArray)Dev.Ok(await App(api, "RepairScanDeviceQrCodeData", devices[0]))).Single();
@@ -87,7 +87,7 @@ public class AppDeviceManageTests
     [Fact]
     public async Task ChecksAndMaintenancesGetANewNumberEachTime()
     {
-        var api = await Dev.Pc();
+        var api = await Api.Admin();
         var (_, devices) = await Dev.Devices(api, 1);
         var (check, checkItems) = await Dev.Standard(api, true, devices);
         var (maint, maintItems) = await Dev.Standard(api, false, devices);
@@ -104,7 +104,7 @@ public class AppDeviceManageTests
     [Fact]
     public async Task RepairRequestIsTakenOncePerDevice()
     {
-        var api = await Dev.Pc();
+        var api = await Api.Admin();
         var (ws, devices) = await Dev.Devices(api);
         await Dev.CodeRules(api);
         foreach (var d in devices)
@@ -124,7 +124,7 @@ public class AppDeviceManageTests
     [Fact]
     public async Task RepairClosesTheRequestAndAwaitsVerification()
     {
-        var api = await Dev.Pc();
+        var api = await Api.Admin();
         var (ws, devices) = await Dev.Devices(api);
         await Dev.CodeRules(api);
         foreach (var d in devices)
@@ -141,7 +141,7 @@ public class AppDeviceManageTests
     [Fact]
     public async Task VerificationShowsTheRepairAndClosesIt()
     {
-        var api = await Dev.Pc();
+        var api = await Api.Admin();
         var (ws, devices) = await Dev.Devices(api);
         await Dev.CodeRules(api);
         foreach (var d in devices)
@@ -168,7 +168,7 @@ public class AppDeviceManageTests
     [Fact]
     public async Task AndonCallIsRefusedTwiceForOneTypeAndReachesTheResponder()
     {
-        var api = await Dev.Pc();
+        var api = await Api.Admin();
         var (ws, devices) = await Dev.Devices(api);
         var andon = await Andon(api, ws);
         string t1 = andon[0].type, t2 = andon[1].type;
@@ -194,7 +194,7 @@ public class AppDeviceManageTests
     [Fact]
     public async Task AndonResponseClosesTheCallAndRecordsHowLongItTook()
     {
-        var api = await Dev.Pc();
+        var api = await Api.Admin();
         var (ws, devices) = await Dev.Devices(api, 1);
         var andon = await Andon(api, ws);
         string d = devices[0], t1 = andon[0].type, t2 = andon[1].type;

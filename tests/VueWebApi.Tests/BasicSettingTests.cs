@@ -8,13 +8,6 @@ public class BasicSettingTests
 {
     private const string B = "api/BasicSetting/";
 
-    /// <summary>Logged in as admin, with the cookie "admin" (the operator's usercode) that the front end sends.</summary>
-    private static async Task<Api> Admin()
-    {
-        var api = await Api.Admin();
-        api.Http.DefaultRequestHeaders.Add("Cookie", "admin=admin");
-        return api;
-    }
 
     private static JArray Data(JToken answer)
     {
@@ -59,7 +52,7 @@ public class BasicSettingTests
     [Fact]
     public async Task OrganizationsAreATreeOfUnitsWithTheirParents()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         var f = Api.Unique("F");
         await Ok(api, "AddUpdateOrganization", Org("F", f, "工厂" + f, 0, "Add"));
         await Refused(api, "AddUpdateOrganization", Org("F", f, "again", 0, "Add"), "编码重复");
@@ -88,7 +81,7 @@ public class BasicSettingTests
     [Fact]
     public async Task ParentUnitsAreTheLevelAboveTheChosenType()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         var code = Api.Unique("P");
         await Ok(api, "AddUpdateOrganization", Org("D", code + "D", "部门", 0, "Add"));
         await Ok(api, "AddUpdateOrganization", Org("W", code + "W", "车间", 0, "Add"));
@@ -103,7 +96,7 @@ public class BasicSettingTests
     [Fact]
     public async Task UsersWithOrganizationGroupAndRoles()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         var u = Api.Unique("us");
         var org = u + "D";
         await Ok(api, "AddUpdateOrganization", Org("D", org, "部门" + u, 0, "Add"));
@@ -140,7 +133,7 @@ public class BasicSettingTests
     [Fact]
     public async Task ImportUsersFromAnExcelWorkbook()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         var u = Api.Unique("xl");
         var book = new XSSFWorkbook();
         var sheet = book.CreateSheet("Sheet1");
@@ -179,7 +172,7 @@ public class BasicSettingTests
     [Fact]
     public async Task UserGroupsAreAddedListedAndDeleted()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         var g = Api.Unique("G");
         await Ok(api, "UserGroupAdd", new[] { new { code = g + "1", name = "组1", flag = "白班" }, new { code = g + "2", name = "组2", flag = "夜班" } });
         await Refused(api, "UserGroupAdd", new[] { new { code = g + "3", name = "组3", flag = "" }, new { code = g + "1", name = "重复", flag = "" } }, "编码重复");
@@ -196,7 +189,7 @@ public class BasicSettingTests
     [Fact]
     public async Task RoleTypesAreAddedListedAndDeletedWithTheirRoles()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         var t = Api.Unique("T");
         await Ok(api, "RoleTypeAdd", new[] { new { code = t + "1", name = "类型1" }, new { code = t + "2", name = "类型2" } });
         await Refused(api, "RoleTypeAdd", new[] { new { code = t + "1", name = "重复" } }, "编码重复");
@@ -215,7 +208,7 @@ public class BasicSettingTests
     [Fact]
     public async Task RolesGetUsersAndRightsThatShowInTheUsersMenu()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         var r = Api.Unique("R");
         await Ok(api, "RoleTypeAdd", new[] { new { code = r + "T", name = "类型" } });
         await Ok(api, "AddUpdateRole", new { RoleId = "", RoleCode = r + "1", RoleName = "角色1", RoleTypeCode = r + "T", description = "d1", OperType = "Add" });
@@ -263,7 +256,7 @@ public class BasicSettingTests
     [Fact]
     public async Task EmptySavesUnlinkRolesUsersAndRights()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         var r = Api.Unique("E");
         await Ok(api, "AddUpdateRole", new { RoleId = "", RoleCode = r, RoleName = "角色", RoleTypeCode = "", description = "", OperType = "Add" });
         await Ok(api, "AddUpdateUser", User(r + "u", "用户", "", ""));
@@ -288,7 +281,7 @@ public class BasicSettingTests
     [Fact]
     public async Task PartnersAreAddedFilteredByKindAndDeletedWhenUnused()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         var c = Api.Unique("C");
         object Unit(string code, string name, string m, string b, string h, string id = "", string op = "Add") => new
         {
@@ -317,7 +310,7 @@ public class BasicSettingTests
     [Fact]
     public async Task AndonTypesAreAddedAndDeletedWhenNotConfigured()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         var a = Api.Unique("A");
         await Ok(api, "AddUpdateAnDengType", new[] { new { code = a + "1", name = "缺料" }, new { code = a + "2", name = "设备故障" } });
         Assert.Equal(new[] { "缺料", "设备故障" }, Data(await api.Get(B + "AnDengTypeSearch")).Where(x => ((string)x["code"]).StartsWith(a)).Select(x => (string)x["name"]));
@@ -331,7 +324,7 @@ public class BasicSettingTests
     [Fact]
     public async Task AndonRespondersPerWorkshopAndCallType()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         var w = Api.Unique("W");
         foreach (var n in new[] { "1", "2", "3" })
             await Ok(api, "AddUpdateUser", User(w + "u" + n, "响应" + n, "", ""));

@@ -6,14 +6,6 @@ namespace VueWebApi.Tests;
 /// <summary>Devices and their data, made through api/DeviceManager, api/BasicSetting and api/AppDeviceManage.</summary>
 public static class Dev
 {
-    /// <summary>Admin with its token and the "admin" cookie that the PC front end sets (read as the operator).</summary>
-    public static async Task<Api> Pc()
-    {
-        var api = await Api.Admin();
-        api.Http.DefaultRequestHeaders.Add("Cookie", "admin=admin");
-        return api;
-    }
-
     public static JToken Ok(JToken r)
     {
         Assert.True((string)r["code"] == "200", (string)r["Message"]);
@@ -190,7 +182,7 @@ public class DeviceManagerTests
     [Fact]
     public async Task DeviceTypesAreListedAndATypeWithGroupsIsKept()
     {
-        var api = await Dev.Pc();
+        var api = await Api.Admin();
         var (type, _) = await Dev.TypeWithGroups(api);
         var other = Api.Unique("dt");
         Dev.Ok(await api.Post("api/DeviceManager/AddUpdateDeviceType", new[] { new { code = other, name = "类型2", description = "备注2" } }));
@@ -210,7 +202,7 @@ public class DeviceManagerTests
     [Fact]
     public async Task DeviceGroupsFollowTheirTypeAndAGroupWithDevicesIsKept()
     {
-        var api = await Dev.Pc();
+        var api = await Api.Admin();
         var (ws, lines) = await Dev.Workshop(api);
         var (type, groups) = await Dev.TypeWithGroups(api);
         var rows = await Dev.Page(api, "DeviceGroupSearch", "code");
@@ -227,7 +219,7 @@ public class DeviceManagerTests
     [Fact]
     public async Task WorkshopsAndTheirLines()
     {
-        var api = await Dev.Pc();
+        var api = await Api.Admin();
         var (ws, lines) = await Dev.Workshop(api);
         var (other, _) = await Dev.Workshop(api);
         var shops = Dev.Ok(await api.Get("api/DeviceManager/WorkShopSelect"));
@@ -244,7 +236,7 @@ public class DeviceManagerTests
     [Fact]
     public async Task DevicesAreSavedSearchedAndDeletedUnlessAStepUsesThem()
     {
-        var api = await Dev.Pc();
+        var api = await Api.Admin();
         var (ws, lines) = await Dev.Workshop(api);
         var (type, groups) = await Dev.TypeWithGroups(api);
         string prefix = Api.Unique("eq"), d1 = prefix + "a", d2 = prefix + "b";
@@ -271,7 +263,7 @@ public class DeviceManagerTests
     [Fact]
     public async Task CheckItemsAreSavedSearchedAndKeptWhileAStandardUsesThem()
     {
-        var api = await Dev.Pc();
+        var api = await Api.Admin();
         var items = await Dev.Items(api, true);
         var rows = await Dev.Page(api, "DeviceCheckItemSearch", "code", ("checkitemcode", items[0][..^1]));
         Assert.Equal("看" + items[1], (string)rows.Single(r => (string)r["code"] == items[1])["description"]);
@@ -293,7 +285,7 @@ public class DeviceManagerTests
     [Fact]
     public async Task MaintenanceItemsAreSavedSearchedAndKeptWhileAStandardUsesThem()
     {
-        var api = await Dev.Pc();
+        var api = await Api.Admin();
         var items = await Dev.Items(api, false);
         var rows = await Dev.Page(api, "DeviceMaiItemSearch", "code", ("maiitemname", "养" + items[0][..^1]));
         Assert.Equal(new[] { "擦" + items[0], "擦" + items[1] }, Dev.Codes(rows.Where(r => items.Contains((string)r["code"])), "description"));
@@ -313,7 +305,7 @@ public class DeviceManagerTests
     [Fact]
     public async Task CheckStandardsHoldTheirItemsAndDevicesAndAreKeptOnceUsed()
     {
-        var api = await Dev.Pc();
+        var api = await Api.Admin();
         var (ws, devices) = await Dev.Devices(api);
         var items = await Dev.Items(api, true);
         var std = Api.Unique("sd");
@@ -348,7 +340,7 @@ public class DeviceManagerTests
     [Fact]
     public async Task MaintenanceStandardsHoldTheirItemsAndDevicesAndAreKeptOnceUsed()
     {
-        var api = await Dev.Pc();
+        var api = await Api.Admin();
         var (ws, devices) = await Dev.Devices(api);
         var items = await Dev.Items(api, false);
         var std = Api.Unique("sd");
@@ -381,7 +373,7 @@ public class DeviceManagerTests
     [Fact]
     public async Task ADeviceLinkedToOneStandardIsNotOfferedToAnotherAndAnEmptySaveUnlinks()
     {
-        var api = await Dev.Pc();
+        var api = await Api.Admin();
         var (ws, devices) = await Dev.Devices(api);
         var (first, _) = await Dev.Standard(api, true, devices[0]);
         var (second, _) = await Dev.Standard(api, true);
@@ -397,7 +389,7 @@ public class DeviceManagerTests
     [Fact]
     public async Task CheckLedgerListsTheAppsChecksWithTheirItemsAndExportsThem()
     {
-        var api = await Dev.Pc();
+        var api = await Api.Admin();
         var (ws, devices) = await Dev.Devices(api);
         var (std, items) = await Dev.Standard(api, true, devices);
         await Dev.CodeRules(api);
@@ -426,7 +418,7 @@ public class DeviceManagerTests
     [Fact]
     public async Task MaintenanceLedgerListsTheAppsMaintenanceWithItsItemsAndExportsIt()
     {
-        var api = await Dev.Pc();
+        var api = await Api.Admin();
         var (ws, devices) = await Dev.Devices(api);
         var (std, items) = await Dev.Standard(api, false, devices);
         await Dev.CodeRules(api);
@@ -453,7 +445,7 @@ public class DeviceManagerTests
     [Fact]
     public async Task RepairLedgerFollowsRequestRepairAndVerificationAndExportsIt()
     {
-        var api = await Dev.Pc();
+        var api = await Api.Admin();
         var (ws, devices) = await Dev.Devices(api);
         await Dev.CodeRules(api);
         var repairs = new List<string>();

@@ -8,13 +8,7 @@ public class ErpSyncGridReportTests
     private static readonly string[] Syncs =
         { "SeaveSearchUnit", "SeaveSearchInventoryClass", "SeaveSearchInventory", "SeaveSearchWhareHouseLocation", "SeaveSearchPartner", "SeaveSearchErpOrder" };
 
-    /// <summary>A sync as the front end sends it: the token, and the operator in the cookie "admin".</summary>
-    private static async Task<JToken> Sync(Api api, string route)
-    {
-        var request = new HttpRequestMessage(HttpMethod.Post, "api/ErpSyncMes/" + route) { Content = new StringContent("") };
-        request.Headers.Add("Cookie", "admin=admin");
-        return JToken.Parse(await api.Text(await api.Http.SendAsync(request)));
-    }
+    private static Task<JToken> Sync(Api api, string route) => api.Post("api/ErpSyncMes/" + route);
 
     private static async Task SyncAll(Api api)
     {
@@ -79,7 +73,7 @@ public class ErpSyncGridReportTests
         ErpMo(p + "1", "A", 10, "W");
         ErpMo(p + "2", "A", 10, "W");
         Assert.Equal("200", (string)(await Sync(api, "SeaveSearchErpOrder"))["code"]);
-        await Make.Release(await Dev.Pc(), p + "2", "A", "", 4);
+        await Make.Release(await Api.Admin(), p + "2", "A", "", 4);
         Api.Sql("update T8ERP_MO set mo_qty = 30 where mo_code like @p", new { p = p + "%" });
         Assert.Equal("200", (string)(await Sync(api, "SeaveSearchErpOrder"))["code"]);
 
@@ -90,7 +84,7 @@ public class ErpSyncGridReportTests
     /// <summary>A work order of 30 on a route of two steps (api/ProductModel, api/ProductionManagement), returns its code.</summary>
     private static async Task<string> NewOrder()
     {
-        var api = await Dev.Pc(); var p = Api.Unique("g");
+        var api = await Api.Admin(); var p = Api.Unique("g");
         await Make.Part(api, p + "P", "齿轮", "G-1");
         await Make.Step(api, p + "S1", "下料", "Z"); await Make.Step(api, p + "S2", "车削", "Z");
         await Make.Route(api, p + "R", "齿轮路线", null, p + "S1", p + "S2");

@@ -20,13 +20,6 @@ public class ImportExcelTests
         ("24", "节拍工价"), ("17", "质检标准"), ("18", "缺陷定义"), ("19", "生产订单"), ("20", "库存查询"), ("21", "物料清单")
     };
 
-    /// <summary>Logged in as admin, with the cookie "admin" (the operator's usercode) that the front end sends.</summary>
-    private static async Task<Api> Admin()
-    {
-        var api = await Api.Admin();
-        api.Http.DefaultRequestHeaders.Add("Cookie", "admin=admin");
-        return api;
-    }
 
     /// <summary>The template as DownLoadExcel hands out its address.</summary>
     private static async Task<byte[]> Template(Api api, string code)
@@ -124,7 +117,7 @@ public class ImportExcelTests
     [Fact]
     public async Task EveryTemplateIsServedAtItsAddressAndPassesItsOwnTemplateCheck()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         foreach (var (code, name) in Templates)
         {
             var check = await Upload(api, code, Api.Unique("t") + ".xls", await Template(api, code));
@@ -138,7 +131,7 @@ public class ImportExcelTests
     [Fact]
     public async Task EquipmentWorkbookImportsTypesGroupsAndEquipmentAndRefusesItsCodesTheSecondTime()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         var p = Api.Unique("X");
         await Workshop(api, p);
         var bytes = Fill(await Template(api, "9"), true,
@@ -168,7 +161,7 @@ public class ImportExcelTests
     [Fact]
     public async Task ImportedColumnsLandWhereTheSearchesReadThem()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         var p = Api.Unique("C");
         // partners: each kind in its own column (mtype WG, btype WX, htype KH)
         await Import(api, "4", p + ".xls", Fill(await Template(api, "4"), false,
@@ -189,7 +182,7 @@ public class ImportExcelTests
     [Fact]
     public async Task BeatAndPriceImportAddsNewRowsAndUpdatesExistingOnes()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         var p = Api.Unique("B");
         await Workshop(api, p);
         Api.Sql("insert into TMateriel_Info(partcode,partname) values(@code,@name)", new { code = p + "P", name = p + "产品" });
@@ -218,7 +211,7 @@ public class ImportExcelTests
     [Fact]
     public async Task WrongFilesAndTemplatesAreRefusedBeforeTheRowCheck()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         var roles = Fill(await Template(api, "1"), false, new[] { "0", "1", Api.Unique("r"), "类型" });
 
         var text = await Upload(api, "1", Api.Unique("f") + ".txt", "序号,角色类型编号(唯一)"u8.ToArray());
@@ -243,7 +236,7 @@ public class ImportExcelTests
     [Fact]
     public async Task RowCheckReportsEmptyDuplicateAndUnknownCodesInExcelErroForm()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         var p = Api.Unique("S");
         var file = p + ".xls";
         var check = await Upload(api, "6", file, Fill(await Template(api, "6"), false,
@@ -269,7 +262,7 @@ public class ImportExcelTests
     [Fact]
     public async Task ProductWorkbooksImportMaterialsStepsRoutesBomsInspectionStandardsAndErpOrders()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         var p = Api.Unique("P");
         Assert.Equal("200", (string)(await api.Post("api/ProductModel/UomAdd", new[] { new { code = p + "U", name = p + "个", digdect = "0", r_ule = "R" } }))["code"]);
         Assert.Equal("200", (string)(await api.Post("api/ProductModel/AddUpdateMaterialType",
@@ -326,7 +319,7 @@ public class ImportExcelTests
     [Fact]
     public async Task StationContainerToolingAndStockWorkbooksFillTheirOwnTables()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         var p = Api.Unique("O");
         await Workshop(api, p);
         string[] Rows(string sql) => Api.Sql(sql, new { p = p + "%" }).AsEnumerable().Select(r => string.Join("|", r.ItemArray)).ToArray();
@@ -368,7 +361,7 @@ public class ImportExcelTests
     [Fact]
     public async Task DeviceStandardWorkbooksGiveEachStandardOfTheSecondSheetTheItemsOfTheFirst()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         var p = Api.Unique("D");
         await Imp(api, "10", p + "i.xls", $"0|1|{p}I1|油位|日|是|油位正常", $"0|2|{p}I2|噪音|周|否|无异响");
         await Imp(api, "22", p + "c.xls", $"0|1|{p}I1|油位|日|是|看油标", $"0|2|{p}I2|噪音|周|否|听", $"1|1|{p}A|冲床点检|说明", $"1|2|{p}B|车床点检|");
@@ -391,7 +384,7 @@ public class ImportExcelTests
     [Fact]
     public async Task RowChecksReportUnknownReferencesUnlinkedStepsAndAMissingStandard()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         var p = Api.Unique("E");
         Assert.Equal(new[] { $"工艺路线表:{{物料编码}}字段{p}X不存在", $"工艺路线工序表:{{工序编码}}字段{p}S不存在",
             "工艺路线工序表:{工艺路线}字段中有值在工艺路线表:{工艺路线(唯一)}中不存在" },

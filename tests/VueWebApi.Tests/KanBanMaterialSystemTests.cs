@@ -8,13 +8,6 @@ namespace VueWebApi.Tests;
 /// encoding rules, announcements and SOP files (api/SystemSetting).</summary>
 public class KanBanMaterialSystemTests
 {
-    /// <summary>Admin with the "admin" cookie that the front end sets and these routes read as the user.</summary>
-    private static async Task<Api> Admin()
-    {
-        var api = await Api.Admin();
-        api.Http.DefaultRequestHeaders.Add("Cookie", "admin=admin");
-        return api;
-    }
 
     private static void Ok(JToken r) => Assert.True((string)r["code"] == "200", (string)r["Message"]);
 
@@ -29,7 +22,7 @@ public class KanBanMaterialSystemTests
     [Fact]
     public async Task LineBoardShowsTheWorkshopsOpenOrdersStepsOutputAndDefects()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         string wa = Api.Unique("WA"), wb = Api.Unique("WB"), uom = Api.Unique("U"), ma = Api.Unique("MA"), mb = Api.Unique("MB"), s1 = Api.Unique("S1"), s2 = Api.Unique("S2"),
             sw = Api.Unique("SW"), ra = Api.Unique("RA"), rb = Api.Unique("RB"), line = Api.Unique("EQ"), d1 = Api.Unique("D1"), d2 = Api.Unique("D2"), wx = Api.Unique("WX"), wo = Api.Unique("WO");
         await Make.Workshop(api, wa); await Make.Workshop(api, wb);
@@ -151,7 +144,7 @@ public class KanBanMaterialSystemTests
     [Fact]
     public async Task WorkshopReportNoticeListsTheAnnouncementsOfTheChosenWorkshops()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         string wa = Api.Unique("WA"), wb = Api.Unique("WB"), wc = Api.Unique("WC"), t = Api.Unique("T");
         foreach (var w in new[] { wa, wb, wc }) await Make.Workshop(api, w);
         Ok(await Announce(api, new[] { wa, wb }, t, "停电" + t));
@@ -176,7 +169,7 @@ public class KanBanMaterialSystemTests
     [Fact]
     public async Task WarehousesAreAddedSearchedRenamedAndDeletedOnlyWithoutLocations()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         string p = Api.Unique("WH"), a = p + "a", b = p + "b";
         Ok(await Warehouse(api, a, "成品仓")); Ok(await Warehouse(api, b, "原料仓"));
         var found = await Search(api, "MaterialManager/WareHouseDefSearch", ("warehousecode", p), ("prop", "code"), ("order", "desc"));
@@ -199,7 +192,7 @@ public class KanBanMaterialSystemTests
     [Fact]
     public async Task LocationsAreAddedToAWarehouseMovedAndDeleted()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         string p = Api.Unique("LC"), a = p + "WA", b = p + "WB";
         Ok(await Warehouse(api, a, "仓A")); Ok(await Warehouse(api, b, "仓B"));
         Ok(await Location(api, p + "1", a)); Ok(await Location(api, p + "2", a));
@@ -217,7 +210,7 @@ public class KanBanMaterialSystemTests
     [Fact]
     public async Task SearchesRefuseAnUnknownSortColumnOrDirection()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         var r = await Search(api, "MaterialManager/WareHouseDefSearch", ("prop", "password"), ("order", "asc"));
         Assert.Equal(("300", "排序字段无效!"), ((string)r["code"], (string)r["Message"]));
         r = await Search(api, "MaterialManager/StorageDefSearch", ("prop", "code"), ("order", "sideways"));
@@ -249,7 +242,7 @@ public class KanBanMaterialSystemTests
     [Fact]
     public async Task EncodingRuleIsSavedListedAndHandsOutTheNextNumberOnEachCall()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         var right = Right();
         Ok(await SaveRule(api, right, "DJ", "年月日", 4));
         var listed = Rows(await Search(api, "SystemSetting/EncodingRules", ("rightname", "权限" + right), ("prop", "right_code"), ("order", "asc"))).Single();
@@ -265,7 +258,7 @@ public class KanBanMaterialSystemTests
     [Fact]
     public async Task EncodingRuleDatePartsCounterWideningAndResaveKeepingTheCounter()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         string month = Right(), year = Right();
         Ok(await SaveRule(api, month, "GD", "年月", 3));
         Assert.Equal("GD" + DateTime.Now.ToString("yyMM") + "001", await Next(api, month));
@@ -287,7 +280,7 @@ public class KanBanMaterialSystemTests
     [Fact]
     public async Task AnnouncementsArePostedToWorkshopsSearchedCancelledAndDeleted()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         string wa = Api.Unique("WA"), wb = Api.Unique("WB"), t = Api.Unique("T");
         await Make.Workshop(api, wa); await Make.Workshop(api, wb);
         Ok(await Announce(api, new[] { wa, wb }, "停电" + t, "明天停电"));
@@ -327,7 +320,7 @@ public class KanBanMaterialSystemTests
     [Fact]
     public async Task SopFilesAreVersionedUploadedServedBackAndDeleted()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         string t1 = Api.Unique("ET"), t2 = Api.Unique("ET"), part = Api.Unique("P");
         Ok(await api.Post("api/DeviceManager/AddUpdateDeviceType", new[] { new { code = t1, name = "类型" + t1, description = "" }, new { code = t2, name = "类型" + t2, description = "" } }));
         await Material(api, part);

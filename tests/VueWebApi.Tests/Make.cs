@@ -3,7 +3,7 @@ using Newtonsoft.Json.Linq;
 namespace VueWebApi.Tests;
 
 /// <summary>Master data, orders and their production, made through the routes of api/BasicSetting, api/ProductModel,
-/// api/QualityManagement and api/ProductionManagement for the tests that read them (the client of Dev.Pc()).</summary>
+/// api/QualityManagement and api/ProductionManagement for the tests that read them (the client of Api.Admin()).</summary>
 public static class Make
 {
     const string PMod = "api/ProductModel/", Q = "api/QualityManagement/", PM = "api/ProductionManagement/";

@@ -11,15 +11,12 @@ public class ProductModelTests
 
     /// <summary>A client with the "admin" cookie (the user code) that the front end sends; the routes of
     /// this area want no token.</summary>
-    private static Api Client(Api api = null)
+    private static Api Client()
     {
-        api ??= new Api();
+        var api = new Api();
         api.Http.DefaultRequestHeaders.Add("Cookie", "admin=admin");
         return api;
     }
-
-    /// <summary>Also logged in, for the other areas' routes (token).</summary>
-    private static async Task<Api> Admin() => Client(await Api.Admin());
 
     private static string Code(JToken r) => (string)r["code"];
     private static JArray Data(JToken r) => (JArray)r["data"];
@@ -162,7 +159,7 @@ public class ProductModelTests
     [Fact]
     public async Task MaterialsAreFiledWithTheirNamesAndRoutes()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         var type = await MaterialType(api);
         var uom = await Uom(api);
         var wh = Api.Unique("wh");
@@ -264,7 +261,7 @@ public class ProductModelTests
     [Fact]
     public async Task StepsAreKeptWithTheirDevicesPartnersAndDefects()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         var s1 = await Step(api);
         var s2 = await Step(api, "W");
         Assert.Equal("300", Code(await api.Post(P + "AddUpdateStep", new { id = "", stepcode = s1, stepname = "x", steptypecode = "Z", enable = "Y", description = "", OperType = "Add" })));
@@ -309,7 +306,7 @@ public class ProductModelTests
     [Fact]
     public async Task StepUpdateClearsDevicesOnATypeChangeAndStaysEnabledForOpenWorkOrders()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         var step = await Step(api);
         var dev = await Device(api, await Workshop(api));
         Assert.Equal("200", Code(await SaveEqp(api, step, "E", dev)));
@@ -331,7 +328,7 @@ public class ProductModelTests
     [Fact]
     public async Task BeatRatesAndPiecePricesAreSetPerPartRouteStepAndDevice()
     {
-        var api = await Admin();
+        var api = await Api.Admin();
         var ws = await Workshop(api);
         var e1 = await Device(api, ws);
         var e2 = await Device(api, ws);

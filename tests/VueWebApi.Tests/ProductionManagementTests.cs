@@ -26,7 +26,7 @@ public class ProductionManagementTests
 
     private static async Task<M> Master()
     {
-        var api = await Dev.Pc(); var m = new M(Api.Unique("pm"));
+        var api = await Api.Admin(); var m = new M(Api.Unique("pm"));
         await Make.Workshop(api, m.WS);
         Dev.Ok(await api.Post("api/DeviceManager/AddUpdateDeviceType", new[] { new { code = m.ET, name = "车床", description = "" } }));
         foreach (var e in new[] { m.E1, m.E2 }) Dev.Ok(await Dev.SaveDevice(api, "Add", e, m.WS, "", m.ET, ""));

@@ -23,7 +23,7 @@ public class QualityReportTests
 
     static async Task<Shop> MakeShop()
     {
-        var api = await Dev.Pc();
+        var api = await Api.Admin();
         var (ws, devices) = await Dev.Devices(api, 1);
         var s = new Shop(Api.Unique("qr"), ws, devices[0]);
         // users, group and supplier (api/BasicSetting)
@@ -106,7 +106,7 @@ public class QualityReportTests
     [Fact]
     public async Task DefectCodesAreKeptSearchedAndDeletedWhileNoReportNamesThem()
     {
-        var api = await Dev.Pc(); var s = await shop.Value; var x = Api.Unique("df");
+        var api = await Api.Admin(); var s = await shop.Value; var x = Api.Unique("df");
         Dev.Ok(await Make.Defect(api, "Add", x + "1", "划伤", "表面"));
         Dev.Ok(await Make.Defect(api, "Add", x + "2", "变形", "弯曲"));
         Dev.Ok(await Make.Defect(api, "Update", x + "2", "变形改", "弯曲改"));
@@ -124,7 +124,7 @@ public class QualityReportTests
     [Fact]
     public async Task InspectionItemsAreKeptAndDeletedFromSearchesAndStandardsWhileNoInspectionNamesThem()
     {
-        var api = await Dev.Pc(); var s = await shop.Value; var x = Api.Unique("ci");
+        var api = await Api.Admin(); var s = await shop.Value; var x = Api.Unique("ci");
         Dev.Ok(await Make.Item(api, "Add", x + "1", "长度", "卡尺"));
         Dev.Ok(await Make.Item(api, "Add", x + "2", "宽度", "卡尺"));
         Dev.Ok(await Make.Item(api, "Update", x + "2", "宽度改", "千分尺"));
@@ -146,7 +146,7 @@ public class QualityReportTests
     [Fact]
     public async Task InspectionStandardsKeepTheirItemsInOrderAndAreDeletedWhileNoInspectionUsesThem()
     {
-        var api = await Dev.Pc(); var s = await shop.Value; var x = Api.Unique("cs");
+        var api = await Api.Admin(); var s = await shop.Value; var x = Api.Unique("cs");
         foreach (var n in new[] { "1", "2" }) Dev.Ok(await Make.Item(api, "Add", x + "I" + n, "项" + n, ""));
         Dev.Ok(await Make.Standard(api, "Add", x + "A", "甲" + x, (x + "I2", "先看"), (x + "I1", "后量")));
         Dev.Ok(await Make.Standard(api, "Add", x + "B", "乙" + x, (x + "I1", "量")));
@@ -171,7 +171,7 @@ public class QualityReportTests
     [Fact]
     public async Task InspectionResultsAreSearchedWithTheirItemsAndExported()
     {
-        var api = await Dev.Pc(); var s = await shop.Value;
+        var api = await Api.Admin(); var s = await shop.Value;
         var rows = await Page(api, Q + "StepCheckTableSearch", "id", ("wocode", s.Wo));
         Assert.Equal(new[] { "下料" + s.X + ":FirstCheck:OK", "装配" + s.X + ":EndCheck:NG" }, rows.Select(r => $"{r["stepname"]}:{r["check_type"]}:{r["check_result"]}"));
         Assert.Equal(("零件" + s.X, "规格" + s.X, "标准" + s.X, "工人一" + s.X), ((string)rows[0]["partname"], (string)rows[0]["partspec"], (string)rows[0]["checkstaned_name"], (string)rows[0]["lm_user"]));
@@ -192,7 +192,7 @@ public class QualityReportTests
     [Fact]
     public async Task OutsourcingReportListsSendingsAndReceiptsByTheirOwnDates()
     {
-        var api = await Dev.Pc(); var s = await shop.Value;
+        var api = await Api.Admin(); var s = await shop.Value;
         var rows = await Page(api, R + "OutSourceReportSearch", "out_time", ("wocode", s.Wo));
         Same(new[] { "发料", "发料", "收料" }, Col(rows, "style"));
         var received = rows.Single(r => (string)r["style"] == "收料");
@@ -212,7 +212,7 @@ public class QualityReportTests
     [Fact]
     public async Task TeamPayReportPaysTheLastStepsGoodQuantityAtItsPiecePrice()
     {
-        var api = await Dev.Pc(); var s = await shop.Value;
+        var api = await Api.Admin(); var s = await shop.Value;
         var row = (await Page(api, R + "GroupSalaryReportSearch", "id", ("wocode", s.Wo))).Single();
         Assert.Equal((s.S3, "班组" + s.X, 70m, 2.5m, 175m), ((string)row["stepcode"], (string)row["group_name"], (decimal)row["good_qty"], (decimal)row["unprice"], (decimal)row["usermoney"]));
         Assert.Single(await Page(api, R + "GroupSalaryReportSearch", "id", ("partcode", s.P), ("partspec", s.X), ("stepname", "装配"), ("groupcode", s.G), ("username", "管理员"), ("operdate", Days)));
@@ -228,7 +228,7 @@ public class QualityReportTests
     [Fact]
     public async Task PersonalPayReportPaysEachVerifiedReport()
     {
-        var api = await Dev.Pc(); var s = await shop.Value;
+        var api = await Api.Admin(); var s = await shop.Value;
         var rows = await Page(api, R + "PeopleSalaryReportSearch", "stepcode", ("wocode", s.Wo));
         Same(new[] { "下料:工人一:45", "装配:工人一:175", "装配:工人二:175" },
             rows.Select(r => $"{((string)r["stepname"]).Replace(s.X, "")}:{((string)r["username"]).Replace(s.X, "")}:{(decimal)r["moneys"]:0}"));
@@ -241,7 +241,7 @@ public class QualityReportTests
     [Fact]
     public async Task DefectReportsListEachDefectOfReportsAndReceiptsAndCountThem()
     {
-        var api = await Dev.Pc(); var s = await shop.Value;
+        var api = await Api.Admin(); var s = await shop.Value;
         var rows = await Page(api, R + "DefectDetailsReportSearch", "defect_code", ("wocode", s.Wo));
         Same(new[] { s.D1 + ":B:4", s.D1 + ":S:5", s.D2 + ":B:4" }, rows.Select(r => $"{r["defect_code"]}:{r["style"]}:{(decimal)r["defect_qty"]:0}"));
         Assert.All(rows, r => Assert.Equal(100m, (decimal)r["plan_qty"]));
@@ -257,7 +257,7 @@ public class QualityReportTests
     [Fact]
     public async Task RepairReportListsTheHandledDefectsWithTheirNames()
     {
-        var api = await Dev.Pc(); var s = await shop.Value;
+        var api = await Api.Admin(); var s = await shop.Value;
         var rows = await Page(api, R + "MaintenanceDetailsReportSearch", "defect_code", ("wocode", s.Wo));
         Same(new[] { $"{s.D1}:划伤{s.X}:2:1:报工:{s.S1}", $"{s.D1}:划伤{s.X}:3:2:收料:{s.S2}", $"{s.D2}:变形{s.X}:1:0:报工:{s.S1}" },
             rows.Select(r => $"{r["defect_code"]}:{r["defect_name"]}:{(decimal)r["repair_qty"]:0}:{(decimal)r["bad_qty"]:0}:{r["style"]}:{r["stepcode"]}"));
