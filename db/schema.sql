@@ -1458,11 +1458,11 @@ GO
             from which MES work orders (TK_Wrk_Man, m_po = wo,
             sourceid = id) are created. Columns are the ones
             ProductionManagementDAL.cs:97-99 reads: id (identity), status,
-            wo, materiel_code, qty, relse_qty, wkshp_code, stck_code,
+            wo, saleOrderCode (KanBanManagerentDAL's line board), materiel_code, qty, relse_qty, wkshp_code, stck_code,
             planstartdate, planenddate, createuser, createdate, is_delete.
             TKimp_Ewo belongs to another group's files.
             New orders start with status 'NEW' and relse_qty 0. Orders still
-            'NEW' (nothing released yet) get quantity and dates refreshed.
+            'NEW' (nothing released yet) get sales order, quantity and dates refreshed.
    Returns: nothing.
    --------------------------------------------------------------------- */
 CREATE PROCEDURE h_p_IFCLD_T8ERPMO
@@ -1471,7 +1471,8 @@ BEGIN
     SET NOCOUNT ON;
 
     UPDATE k
-       SET k.materiel_code = e.inv_code,
+       SET k.saleOrderCode = e.so_code,
+           k.materiel_code = e.inv_code,
            k.qty           = e.mo_qty,
            k.wkshp_code    = e.dept_code,
            k.stck_code     = e.wh_code,
@@ -1481,9 +1482,9 @@ BEGIN
      INNER JOIN T8ERP_MO e ON k.wo = e.mo_code
      WHERE k.status = 'NEW';
 
-    INSERT INTO TKimp_Ewo (status, wo, materiel_code, qty, relse_qty, wkshp_code, stck_code,
+    INSERT INTO TKimp_Ewo (status, wo, saleOrderCode, materiel_code, qty, relse_qty, wkshp_code, stck_code,
                            planstartdate, planenddate, createuser, createdate, is_delete)
-    SELECT 'NEW', e.mo_code, e.inv_code, e.mo_qty, 0, e.dept_code, e.wh_code,
+    SELECT 'NEW', e.mo_code, e.so_code, e.inv_code, e.mo_qty, 0, e.dept_code, e.wh_code,
            e.plan_start_date, e.plan_end_date, e.maker, e.create_date, '0'
       FROM T8ERP_MO e
      WHERE NOT EXISTS (SELECT 1 FROM TKimp_Ewo k WHERE k.wo = e.mo_code);
@@ -1699,4 +1700,21 @@ INSERT INTO TRight (right_code, right_name, right_seq, parent_id, Type, imgurl, 
 ('2046', N'安灯响应', 7, '2030', 'APP', '', '0');
 INSERT INTO TRoleRightRelation (right_code, role_code, lm_user, lm_date, is_delete)
 SELECT right_code, 'admin', 'admin', GETDATE(), '0' FROM TRight WHERE parent_id <> '0';
+GO
+
+/* The program predicts a new row's id as IDENT_CURRENT('T')+1 before it inserts it. On a table
+   that has never held a row, SQL Server answers the seed, so the first guess would be one too
+   high: each of these tables holds a row and loses it again, as in a database in use. */
+INSERT INTO TAnDon_Roul_ConFig DEFAULT VALUES;
+DELETE FROM TAnDon_Roul_ConFig;
+INSERT INTO TAnDon_Task_Info DEFAULT VALUES;
+DELETE FROM TAnDon_Task_Info;
+INSERT INTO TBom_Main DEFAULT VALUES;
+DELETE FROM TBom_Main;
+INSERT INTO TK_Wrk_Record DEFAULT VALUES;
+DELETE FROM TK_Wrk_Record;
+INSERT INTO TK_Wrk_OutRecord DEFAULT VALUES;
+DELETE FROM TK_Wrk_OutRecord;
+INSERT INTO TStepCheckRecord DEFAULT VALUES;
+DELETE FROM TStepCheckRecord;
 GO

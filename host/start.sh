@@ -27,7 +27,8 @@ for i in $(seq 30); do pg_isready -q -h 127.0.0.1 && break; sleep 1; done
 su postgres -c "psql -q -c \"ALTER USER postgres PASSWORD 'postgres'\"" >/dev/null
 
 # Redis
-redis-cli -p $REDIS_PORT ping >/dev/null 2>&1 || redis-server --daemonize yes --bind 127.0.0.1 --port $REDIS_PORT --save "" --logfile $LOGS/redis.log
+redis-cli -p $REDIS_PORT ping >/dev/null 2>&1 || redis-server --daemonize yes --bind 127.0.0.1 --port $REDIS_PORT --save "" --dir $LOGS --logfile $LOGS/redis.log
+for i in $(seq 50); do redis-cli -p $REDIS_PORT ping >/dev/null 2>&1 && break; sleep 0.2; done
 [ -n "$FRESH" ] && redis-cli -p $REDIS_PORT flushall >/dev/null
 
 # SQL Server stand-in

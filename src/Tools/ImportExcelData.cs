@@ -2921,7 +2921,7 @@ namespace VueWebApi.Tools
             {
                 StuCode = "200";
                 message = "数据验证成功";
-                count = excelTable[0].Rows.Count + excelTable[1].Rows.Count;
+                count = excelTable[0].Rows.Count + excelTable[1].Rows.Count + excelTable[2].Rows.Count;
             }
             return Excel;
         }
@@ -4377,8 +4377,8 @@ namespace VueWebApi.Tools
                             break;
                     }
 
-                    Sql = @"insert into TUser(usercode,username,password,enable,mobile,lm_date,email,lm_user,stu_torgcode,wagetype) 
-                            values(@UserCode,@UserName,@password,@Enable,@Mobile,@CreateDate,@Email,@Operator,@StuOrg,@wagetype)";
+                    Sql = @"insert into TUser(usercode,username,password,enable,mobile,lm_date,email,lm_user,stu_torgcode,wagetype,usergroup_code) 
+                            values(@UserCode,@UserName,@password,@Enable,@Mobile,@CreateDate,@Email,@Operator,@StuOrg,@wagetype,@groupcode)";
                     list.Add(new
                     {
                         sql = Sql,
@@ -4393,7 +4393,8 @@ namespace VueWebApi.Tools
                             Email = excelTable[1].Rows[i][6].ToString().Trim(),
                             Operator = User,
                             StuOrg = excelTable[1].Rows[i][7].ToString().Trim(),
-                            wagetype = btype
+                            wagetype = btype,
+                            groupcode = excelTable[1].Rows[i][9].ToString().Trim()
                         }
                     });
                 }

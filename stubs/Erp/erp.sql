@@ -52,6 +52,7 @@ CREATE TABLE T8ERP_Partner (
 GO
 CREATE TABLE T8ERP_MO (
     mo_code nvarchar(100),
+    so_code nvarchar(100),
     inv_code nvarchar(100),
     mo_qty decimal(18,4),
     dept_code nvarchar(100),

@@ -655,6 +655,7 @@ static class Sql
     // INSERT [INTO] t [(cols)] [OUTPUT inserted.x, ...] VALUES/SELECT ... -> INSERT INTO t ... RETURNING x
     static List<Node> Insert(List<Node> s)
     {
+        s = EmptyAsText(s);
         var o = new List<Node> { s[0] }; int i = 1;
         if (i < s.Count && !s[i].Is("INTO")) o.Add(Node.R("INTO")); 
         int outIdx = Find(s, i, "OUTPUT");
@@ -664,6 +665,23 @@ static class Sql
         o.AddRange(Range(s, i, outIdx)); o.AddRange(Range(s, valIdx, s.Count));
         o.Add(Node.R("RETURNING")); o.AddRange(Returning(Range(s, outIdx + 1, valIdx)));
         return o;
+    }
+
+    // VALUES (.., '', ..): typed text, so that an int column takes 0 and a datetime column 1900-01-01
+    // by compat.sql's assignment casts, as in T-SQL
+    static List<Node> EmptyAsText(List<Node> s)
+    {
+        int v = Find(s, 1, "VALUES");
+        if (v < 0) return s;
+        s = new List<Node>(s);
+        for (int k = v + 1; k < s.Count && s[k].Kind is K.Group or K.Comma; k++)
+        {
+            if (s[k].Kind != K.Group) continue;
+            var g = s[k].Kids;
+            s[k] = Node.G(g.Select((x, j) => x.Kind == K.Str && x.Text == "" && (j == 0 || g[j - 1].Kind == K.Comma) && (j == g.Count - 1 || g[j + 1].Kind == K.Comma)
+                ? Node.R("CAST('' AS text)") : x).ToList(), s[k].Sp);
+        }
+        return s;
     }
 
     static List<Node> Returning(List<Node> items)
@@ -1082,6 +1100,8 @@ static class Sql
         {
             var n = s[i]; var next = i + 1 < s.Count ? s[i + 1] : null;
             if (n.Kind == K.Word && next?.Kind == K.Group && Function(s, ref i, o)) continue;
+            if (n.Kind == K.Group && n.Kids.Count > 0 && n.Kids[0].Is("SELECT") && n.Kids.Any(x => x.Is("ORDER")) && !n.Kids.Any(x => x.IsAny("TOP", "OFFSET", "FOR")))
+                throw new SqlError("The ORDER BY clause is invalid in views, inline functions, derived tables, subqueries, and common table expressions, unless TOP, OFFSET or FOR XML is also specified.", 1033, 15);
             if (n.Kind == K.Group)
             {
                 o.Add(Node.G(Level(n.Kids), n.Sp));

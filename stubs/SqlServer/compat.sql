@@ -92,6 +92,10 @@ CREATE OR REPLACE FUNCTION __text_add_int(text, int) RETURNS int LANGUAGE sql IM
 -- types UPDATE ... SET col = '' as text).
 CREATE OR REPLACE FUNCTION __text_to_ts(text) RETURNS timestamp LANGUAGE sql IMMUTABLE
   AS $$ SELECT CASE WHEN $1 = '' THEN timestamp '1900-01-01' ELSE timestamp_in($1::cstring, 0, -1) END $$;
+-- varchar assigned to an int column converts as in T-SQL, and '' is 0 (the translator types '' in
+-- INSERT ... VALUES and UPDATE ... SET as text).
+CREATE OR REPLACE FUNCTION __text_to_int(text) RETURNS int LANGUAGE sql IMMUTABLE
+  AS $$ SELECT CASE WHEN trim($1) = '' THEN 0 ELSE int4in(trim($1)::cstring) END $$;
 
 -- Strings ------------------------------------------------------------------------------------
 -- LEN ignores trailing blanks.
@@ -200,5 +204,11 @@ DO $$ BEGIN
   END IF;
   IF NOT EXISTS (SELECT 1 FROM pg_cast WHERE castsource = 'varchar'::regtype AND casttarget = 'timestamp'::regtype) THEN
     CREATE CAST (varchar AS timestamp) WITH FUNCTION __text_to_ts(text) AS ASSIGNMENT;
+  END IF;
+  IF NOT EXISTS (SELECT 1 FROM pg_cast WHERE castsource = 'text'::regtype AND casttarget = 'int4'::regtype) THEN
+    CREATE CAST (text AS int) WITH FUNCTION __text_to_int(text) AS ASSIGNMENT;
+  END IF;
+  IF NOT EXISTS (SELECT 1 FROM pg_cast WHERE castsource = 'varchar'::regtype AND casttarget = 'int4'::regtype) THEN
+    CREATE CAST (varchar AS int) WITH FUNCTION __text_to_int(text) AS ASSIGNMENT;
   END IF;
 END $$;

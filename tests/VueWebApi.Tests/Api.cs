@@ -12,18 +12,6 @@ public class Api
     public static readonly string BaseUrl =
         Environment.GetEnvironmentVariable("VUEWEBAPI_URL") ?? "http://127.0.0.1:8080";
 
-    /// <summary>
-    /// The program predicts new ids as IDENT_CURRENT+1 before it inserts; on a table that never
-    /// held a row SQL Server (and its stand-in) answers IDENT_CURRENT with the seed, so the first
-    /// row's prediction is one too high. The tests work on a database in use, as the program does:
-    /// each such table has held a row before the first test runs.
-    /// </summary>
-    static Api()
-    {
-        foreach (var table in new[] { "TAnDon_Roul_ConFig", "TAnDon_Task_Info", "TBom_Main", "TK_Wrk_Record", "TK_Wrk_OutRecord", "TStepCheckRecord" })
-            Sql($"if ident_current('{table}') = 1 and not exists (select 1 from {table}) begin insert into {table} default values; delete from {table}; end");
-    }
-
     public readonly HttpClient Http = new(new HttpClientHandler { UseCookies = true })
     {
         BaseAddress = new Uri(BaseUrl),

@@ -99,6 +99,13 @@ public class AppDeviceManageTests
         }
         Assert.Equal(3, Dev.Codes(await Dev.Page(api, "DeviceCheckTakeSearch", "djwo", ("eqpcode", devices[0])), "djwo").Distinct().Count());
         Assert.Equal(3, Dev.Codes(await Dev.Page(api, "DeviceRepairTakeSearch", "bywo", ("eqpcode", devices[0])), "bywo").Distinct().Count());
+        // the counter of the last number is kept under the PC rule of its records too: 1027 点检记录, 1028 保养记录
+        foreach (var (right, page, no) in new[] { ("1027", "DeviceCheckTakeSearch", "djwo"), ("1028", "DeviceRepairTakeSearch", "bywo") })
+        {
+            var last = Dev.Codes(await Dev.Page(api, page, no, ("eqpcode", devices[0])), no).Max()[^4..];
+            var next = (string)Dev.Ok(await api.Get("api/SystemSetting/NewEncodingRules?rightcode=" + right))[0];
+            Assert.Equal((int.Parse(last) + 1).ToString("D4"), next[^4..]);
+        }
     }
 
     [Fact]

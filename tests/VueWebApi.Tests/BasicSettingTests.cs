@@ -111,6 +111,7 @@ public class BasicSettingTests
         Assert.Equal("部门" + u, (string)users[0]["org_name"]);
         Assert.Equal("组" + u, (string)users[0]["group_name"]);
         Assert.Equal("管理员", (string)users[0]["lm_user"]);
+        Assert.Equal(u + "1", (string)Data(await api.Get(B + "UserSearch?" + Page(("UserCode", u), ("UserName", "甲")))).Single()["usercode"]);
         await Ok(api, "AddUpdateUser", User(u + "2", "乙改", org, u + "G", (string)users[1]["id"], "Update"));
         Assert.Equal(2, Data(await api.Get(B + "UserSearch?" + Page(("UserCode", u), ("StuOrg", org), ("wagetype", "JJ"), ("Enable", "Y")))).Count(x => (string)x["group_code"] == u + "G"));
 

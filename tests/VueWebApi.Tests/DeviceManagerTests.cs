@@ -108,7 +108,7 @@ public static class Dev
     public static async Task CodeRules(Api api)
     {
         var rules = Ok(await api.Get("api/SystemSetting/EncodingRules?" + Api.Query(("page", 1), ("rows", 100000), ("prop", "right_code"), ("order", "asc"))));
-        foreach (var (right, prefix) in new[] { ("2040", "DJ"), ("2041", "BY"), ("2042", "BX"), ("2043", "WX") })
+        foreach (var (right, prefix) in new[] { ("2040", "DJ"), ("2041", "BY"), ("2042", "BX"), ("2043", "WX"), ("1027", "DR"), ("1028", "BR") })
             if (rules.Single(r => (string)r["right_code"] == right)["prefix"].Type == JTokenType.Null)
                 Ok(await api.Post("api/SystemSetting/SaveEncodingRules", new { rightcode = right, rightname = "设备", prefix, filingdate = "年月日", incbit = "4" }));
     }
@@ -128,10 +128,10 @@ public static class Dev
 
     public static readonly byte[] Image = { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 };
 
-    /// <summary>Repair request of a device from the app, with one photo.</summary>
-    public static Task<JToken> RepairRequest(Api api, string device, string ws, string fault) =>
+    /// <summary>Repair request of a device from the app, with one photo; source A 设备点检 … D 手工创建.</summary>
+    public static Task<JToken> RepairRequest(Api api, string device, string ws, string fault, string source = "A") =>
         api.PostFile("api/AppDeviceManage/MaintainScanDeviceApplySave", "files", "fault.png", Image,
-            ("username", "报修员"), ("eqpcode", device), ("wkshpcode", ws), ("faultsourcecode", "A"), ("faultdescr", fault));
+            ("username", "报修员"), ("eqpcode", device), ("wkshpcode", ws), ("faultsourcecode", source), ("faultdescr", fault));
 
     /// <summary>The open repair requests of a device.</summary>
     public static async Task<JToken[]> Requests(Api api, string device) =>
@@ -151,9 +151,9 @@ public static class Dev
             ("username", "验证员"), ("repairwo", repair), ("eqpcode", device), ("wkshpcode", ws), ("result", result)));
 
     /// <summary>A request, its repair and its verification; returns the repair's number.</summary>
-    public static async Task<string> Repaired(Api api, string device, string ws)
+    public static async Task<string> Repaired(Api api, string device, string ws, string source = "A")
     {
-        Ok(await RepairRequest(api, device, ws, "漏油"));
+        Ok(await RepairRequest(api, device, ws, "漏油", source));
         Ok(await Repair(api, (string)(await Requests(api, device)).Single()["docu_code"], device, ws));
         var repair = (string)(await Repairs(api, device)).Single()["repair_code"];
         Ok(await Verify(api, repair, device, ws, "OK"));
@@ -449,7 +449,7 @@ public class DeviceManagerTests
         var (ws, devices) = await Dev.Devices(api);
         await Dev.CodeRules(api);
         var repairs = new List<string>();
-        foreach (var d in devices) repairs.Add(await Dev.Repaired(api, d, ws));
+        foreach (var d in devices) repairs.Add(await Dev.Repaired(api, d, ws, d == devices[0] ? "D" : "A"));
 
         var today = DateTime.Now.ToString("yyyy-MM-dd");
         var rows = await Dev.Page(api, "DeviceUpdateSearch", "repair_code", ("wkshopcode", ws), ("reportuser", "报修员"), ("repairuser", "维修员"),
@@ -461,6 +461,7 @@ public class DeviceManagerTests
         var sub = Dev.Ok(await api.Get("api/DeviceManager/DeviceUpdateSubSearch?repair_code=" + repairs[1]));
         Assert.Equal(("设备点检", "漏油"), ((string)sub["data1"]["faultsource"], (string)sub["data1"]["faultdescr"]));
         Assert.StartsWith("/DeviceImage/image1/", (string)sub["data1"]["faultimage"].Single()["img1url"]);
+        Assert.Equal("手工创建", (string)Dev.Ok(await api.Get("api/DeviceManager/DeviceUpdateSubSearch?repair_code=" + repairs[0]))["data1"]["faultsource"]);
         Assert.Equal(("换密封圈", "密封圈", "N"), ((string)sub["data2"]["repaircontent"], (string)sub["data2"]["repairpart"], (string)sub["data2"]["isstoprepair"]));
         Assert.StartsWith("/DeviceImage/image2/", (string)sub["data2"]["repairimage"].Single()["img2url"]);
 

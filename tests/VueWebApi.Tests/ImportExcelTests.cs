@@ -71,8 +71,8 @@ public class ImportExcelTests
     private static Task<JToken> Submit(Api api, string code, string fileName) =>
         api.Post(B + "ExcelImportSubmit?" + Api.Query(("FileCode", code), ("FileName", fileName)));
 
-    /// <summary>Upload, template check, row check and import of a workbook that passes them all.</summary>
-    private static async Task Import(Api api, string code, string fileName, byte[] bytes)
+    /// <summary>Upload, template check, row check and import of a workbook that passes them all; returns the row check's answer.</summary>
+    private static async Task<JToken> Import(Api api, string code, string fileName, byte[] bytes)
     {
         var check = await Upload(api, code, fileName, bytes);
         Assert.Equal(new[] { "200", "200", "200" }, new[] { "json1", "json2", "json3" }.Select(j => (string)check[j]["code"]));
@@ -81,6 +81,7 @@ public class ImportExcelTests
         Assert.Empty((JArray)data["list"]);
         var submit = await Submit(api, code, fileName);
         Assert.Equal("导入成功！", (string)submit["Message"]);
+        return data;
     }
 
     /// <summary>Import of the template filled with rows written "sheet|cell|cell...".</summary>
@@ -139,7 +140,7 @@ public class ImportExcelTests
             new[] { "1", "1", p + "G1", "组一", p + "T1", "g1" }, new[] { "1", "2", p + "G2", "组二", p + "T2", "g2" },
             new[] { "2", "1", p + "E1", "设备一", p + "T1", p + "G1", "2024-01-05", p + "车间", "Y", "85" },
             new[] { "2", "2", p + "E2", "设备二", p + "T2", p + "G2", "2024-02-06", p + "车间", "N", "90.5" });
-        await Import(api, "9", p + ".xlsx", bytes);
+        Assert.Equal(6, (int)(await Import(api, "9", p + ".xlsx", bytes))["Count"]);
 
         var eqp = await Search(api, "api/DeviceManager/DeviceMangerSearch", ("DeviceCode", p), ("prop", "code"));
         Assert.Equal(new[] { p + "E1", p + "E2" }, eqp.Select(e => (string)e["code"]));
@@ -177,6 +178,14 @@ public class ImportExcelTests
         var items = await Search(api, "api/DeviceManager/DeviceMaiItemSearch", ("maiitemcode", p), ("prop", "code"));
         Assert.Equal(new[] { "Y", "N" }, items.Select(i => (string)i["isscan"]));
         Assert.Equal(new[] { "要求一", "要求二" }, items.Select(i => (string)i["description"]));
+
+        // users: each in the group that its 用户组编码 names
+        await Import(api, "2", p + "u.xls", Fill(await Template(api, "2"), false,
+            new[] { "0", "1", p + "G1", "组一", "" }, new[] { "0", "2", p + "G2", "组二", "" },
+            new[] { "1", "1", p + "U1", "用户一", "在职", "pw", "", "", "", "计件制", p + "G1" },
+            new[] { "1", "2", p + "U2", "用户二", "在职", "pw", "", "", "", "计时制", p + "G2" }));
+        var users = await Search(api, "api/BasicSetting/UserSearch", ("UserCode", p), ("prop", "usercode"));
+        Assert.Equal(new[] { p + "G1", p + "G2" }, users.Select(u => (string)u["group_code"]));
     }
 
     [Fact]

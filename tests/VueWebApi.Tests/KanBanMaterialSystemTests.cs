@@ -36,7 +36,11 @@ public class KanBanMaterialSystemTests
         await Make.Route(api, ra, "ra", null, s1, s2); await Make.Route(api, rb, "rb", null, s1, sw);
 
         // ERP orders A (due tomorrow) and B (in 10 days), released as MES orders: A_1 and B_1 are open, A_2 has its final step done, A_3 is closed
-        Api.Sql("insert into TKimp_Ewo(wo,saleOrderCode,status,qty,relse_qty,planstartdate,planenddate) values(@wo+'A','SO'+@wo,'NEW',1000000,0,getdate()-2,getdate()+1),(@wo+'B','SO2'+@wo,'NEW',50,0,getdate()-1,getdate()+10)", new { wo });
+        // synced from the ERP, A's sales order changed in the ERP after the first sync
+        Api.Sql("insert into T8ERP_MO(mo_code,so_code,mo_qty,plan_start_date,plan_end_date) values(@wo+'A','SO0'+@wo,1000000,getdate()-2,getdate()+1),(@wo+'B','SO2'+@wo,50,getdate()-1,getdate()+10)", new { wo });
+        Ok(await api.Post("api/ErpSyncMes/SeaveSearchErpOrder"));
+        Api.Sql("update T8ERP_MO set so_code='SO'+@wo where mo_code=@wo+'A'", new { wo });
+        Ok(await api.Post("api/ErpSyncMes/SeaveSearchErpOrder"));
         async Task<string> Release(string erp, int n, string part, int qty, string ws)
         {
             await Make.Release(api, erp, part, ws, qty);
@@ -67,9 +71,15 @@ public class KanBanMaterialSystemTests
         var shopcode = Api.Query(("shopcode", wa + "," + wb));
         var orders = Rows(await api.Post("api/KanBanManagerent/LineSearchTopLeftData?" + shopcode));
         Assert.Equal(new[] { a1, b1 }, orders.Select(x => (string)x["workcode"]).OrderBy(x => x));
+        Assert.Equal(new[] { "SO" + wo, "SO2" + wo }, orders.OrderBy(x => (string)x["workcode"]).Select(x => (string)x["saleordercode"]));
         var first = orders.Single(x => (string)x["workcode"] == a1);
-        Assert.Equal(("SO" + wo, "物料" + ma, "个" + uom), ((string)first["saleordercode"], (string)first["partname"], (string)first["uom"]));
+        Assert.Equal(("物料" + ma, "个" + uom), ((string)first["partname"], (string)first["uom"]));
         Assert.Equal(new[] { "工序" + s1, "工序" + s2 }, first["children"].OrderBy(x => (int)x["stepseq"]).Select(x => (string)x["stepname"]));
+        foreach (var (shop, refusal) in new[] { ("", "车间参数不能为空!"), (Api.Unique("WZ"), "当前车间下无在生产任务!") })
+        {
+            var refused = await api.Post("api/KanBanManagerent/LineSearchTopLeftData?" + Api.Query(("shopcode", shop)));
+            Assert.Equal(("300", refusal), ((string)refused["code"], (string)refused["Message"]));
+        }
 
         var due = Rows(await api.Get("api/KanBanManagerent/LineSearchBottomLeftData?" + shopcode));
         Assert.Equal(new[] { (a1, 1), (b1, 10) }, due.Select(x => ((string)x["wo_code"], (int)x["warning"])).OrderBy(x => x.Item1));
@@ -77,7 +87,8 @@ public class KanBanMaterialSystemTests
         var output = await api.Get("api/KanBanManagerent/LineSearchTopRightData?" + Api.Query(("shopcode", wa)));
         var inHouse = Row(output, "linename", "产线" + line);
         Assert.Equal(("车间" + wa, "物料" + ma, 900030m), ((string)inHouse["wkshname"], (string)inHouse["partname"], (decimal)inHouse["good_qty"]));
-        Assert.Contains(Rows(output), x => (string)x["partname"] == "物料" + ma && (decimal)x["good_qty"] == 800000m);
+        var outsourced = Row(output, "linename", "外协" + wx);
+        Assert.Equal(("", "物料" + ma, 800000m), ((string)outsourced["wkshname"], (string)outsourced["partname"], (decimal)outsourced["good_qty"]));
 
         var defects = Rows(await api.Get("api/KanBanManagerent/LineSearchBottomRightData?" + shopcode));
         Assert.Equal(new[] { ("缺陷" + d1, 2), ("缺陷" + d2, 1) }, defects.Select(x => ((string)x["name"], (int)x["cont"])));

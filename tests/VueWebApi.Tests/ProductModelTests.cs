@@ -226,6 +226,8 @@ public class ProductModelTests
         Assert.Equal("300", Code(await api.Post(P + "DeleteBoIventory?bomid=" + v2)));
         Assert.Equal("200", Code(await api.Post(P + "DeleteBoIventory?bomid=" + v1)));
         Assert.Equal("V2", (string)Data(await api.Get(P + "BoIventorySelect?" + Page + "id&parentpartcode=" + parent)).Single()["version"]);
+        for (int v = 3; v <= 10; v++) Assert.Equal("200", Code(await AddBom(api, parent, "V" + v, lines: new[] { (c1, "1") })));
+        Assert.Equal("V11", (string)(await api.Get(P + "MaterielDetailedVsion?parentpartcode=" + parent))["data"]);
     }
 
     [Fact]
@@ -248,6 +250,16 @@ public class ProductModelTests
         Assert.Equal(new[] { s1, s2, s3 }, view["Data"].Select(x => (string)x["stepcode"]));
         var chokes = Api.Sql("select step_code, first_choke, last_choke from TFlw_Rtdt where rout_code=@r1 order by seq", new { r1 }).Rows;
         Assert.Equal(new[] { "YN", "NN", "NY" }, chokes.Cast<System.Data.DataRow>().Select(x => (string)x["first_choke"] + (string)x["last_choke"]));
+
+        // r2 edited: its name and steps replaced, r1 as it was
+        var id2 = (string)Row(await api.Get(P + "RouteSearch?" + Page + "code&routecode=" + r2), "code", r2)["id"];
+        var steps = new[] { s2, s1, s3 }.Select((s, i) => new { seq = i + 1, stepcode = s });
+        Assert.Equal("修改操作成功!", (string)(await api.Post(P + "AddUpdateRoute?" + Api.Query(("opertype", "Update"), ("id", id2)), new { code = r2, name = "改" + r2, description = "", enable = "Y", Data = steps }))["Message"]);
+        var edited = (await api.Get(P + "ViewRoute?routecode=" + r2))["data"].Single();
+        Assert.Equal("改" + r2, (string)edited["name"]);
+        Assert.Equal(new[] { s2, s1, s3 }, edited["Data"].Select(x => (string)x["stepcode"]));
+        Assert.Equal("YNNNNY", string.Concat(Api.Sql("select first_choke, last_choke from TFlw_Rtdt where rout_code=@r2 order by seq", new { r2 }).Rows.Cast<System.Data.DataRow>().Select(x => (string)x[0] + (string)x[1])));
+        Assert.Equal("线" + r1, (string)(await api.Get(P + "ViewRoute?routecode=" + r1))["data"].Single()["name"]);
 
         var part = await NewMaterial(api);
         Assert.Equal("200", Code(await SaveRoutes(api, part, r1, r1, r2)));

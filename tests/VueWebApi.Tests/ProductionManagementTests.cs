@@ -112,14 +112,18 @@ public class ProductionManagementTests
         Refused(await Post("ClosedErpOrder", null, ("erporderid", id), ("erpordercode", erp)), "未关闭的MES工单");
         Ok(await Post("DeleteMesOrder", null, ("souceid", id), ("wocode", erp + "_5"), ("m_po", erp), ("orderqty", 25)));
         Assert.Equal(("CREATING", 75m), await Erp());
-        Ok(await Mark(25, 1, 75));
-        Assert.Equal(new[] { "_1", "_2", "_3", "_4", "_6" }.Select(s => erp + s), (await Orders()).Keys);
+        Ok(await Mark(25, 5, 75));
+        Ok(await Post("DeleteMesOrder", null, ("souceid", id), ("wocode", erp + "_10"), ("m_po", erp), ("orderqty", 5)));
+        Ok(await Mark(5, 1, 95)); // numbered on from 10, not from 9
+        var open = new[] { 1, 2, 3, 4, 6, 7, 8, 9, 11 };
+        Assert.Equal(open.Select(n => erp + "_" + n).ToHashSet(), (await Orders()).Keys.ToHashSet());
 
-        // an order split from the ERP gets its route and steps by editing it
+        // an order split from the ERP gets its route and steps by editing it, and keeps them when edited again
         Ok(await Make.Order(api, erp + "_6", m.P, 25, m.R, m.WS, erp, "1", "Update"));
+        Ok(await Make.Order(api, erp + "_6", m.P, 25, m.R, m.WS, erp, "2", "Update"));
         Assert.Equal(new[] { m.S1, m.S2, m.S3 }, Ok(await Get("SearchWorkStep", ("wo_code", erp + "_6")))["data"].Select(s => (string)s["stepcode"]));
 
-        foreach (var n in new[] { 1, 2, 3, 4, 6 }) Ok(await Post("ClosedMesOrder", null, ("wocode", erp + "_" + n), ("m_po", erp)));
+        foreach (var n in open) Ok(await Post("ClosedMesOrder", null, ("wocode", erp + "_" + n), ("m_po", erp)));
         Ok(await Post("ClosedErpOrder", null, ("erporderid", id), ("erpordercode", erp)));
         Assert.Equal("CLOSED", (await Erp()).Item1);
     }
@@ -299,6 +303,7 @@ public class ProductionManagementTests
         Ok(await Post("MesOrderStepUpdateSeave", Edit(rows[1], 45)));
         Assert.Equal(45, Dec(Row("select good_qty from TK_Wrk_Record where id=@id", new { id = int.Parse(rows[1]["id"]) }), "good_qty"));
         Assert.Equal(45, Dec(Row("select report_qty from TK_Wrk_RecordSub where id=@id", new { id = int.Parse(rows[1]["sbid"]) }), "report_qty"));
+        Assert.Equal(55, (await Qty(wo, m.S2)).Item1); // the step's total follows the edit
 
         Ok(await Post("MesOrderStepVerifySeave", Edit(rows[0], 60)));
         Assert.Equal("Y", (string)Ok(await Get("MesOrderStepVerifySearch", Page("sbid", ("wo_code", wo), ("verify", "Y"))))["data"].Single()["verify"]);
@@ -310,7 +315,7 @@ public class ProductionManagementTests
 
         Refused(await Post("MesOrderStepDeleteSeave", Edit(rows[0], 60)), "下道工序已报工");
         Ok(await Post("MesOrderStepDeleteSeave", Edit(rows[2], 10)));
-        Assert.Equal(40, (await Qty(wo, m.S2)).Item1); // 40 + 10 reported, the 10 given back
+        Assert.Equal(45, (await Qty(wo, m.S2)).Item1); // 45 + 10 reported, the 10 given back
         Assert.Equal(0, Api.Sql("select id from TK_Wrk_RecordSub where id=@sbid or m_id=@id", new { sbid = int.Parse(rows[2]["sbid"]), id = int.Parse(rows[2]["id"]) }).Rows.Count);
         Assert.Equal(2, (int)Ok(await Get("MesOrderStepVerifySearch", Page("sbid", ("wo_code", wo))))["count"]);
     }
@@ -351,6 +356,7 @@ public class ProductionManagementTests
         Refused(await Days(m, plan, ""), "默认方案选择不能为空");
         Refused(await Days(m, plan, "BC02"), "工作日历选择不能为空");
         Ok(await Days(m, plan, "BC02", (d1, "BC01"), (d2, "BC02")));
+        Ok(await Days(m, "", "BC02", (d1, "BC01"))); // no plan id: '' goes into the int m_id as 0
 
         row = Ok(await Get("CapacityPlanningSearch", Page("CaptPlanId", ("workshop", m.WS))))["data"].Single();
         Assert.Equal(("两班", $"{d1:yyyy-MM-dd}~{d2:yyyy-MM-dd}", "Y"), ((string)row["CaptPlanWorkShift"], (string)row["CaptPlanShopCalendar"], (string)row["CaptPlanStus"]));

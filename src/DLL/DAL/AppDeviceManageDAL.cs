@@ -167,7 +167,7 @@ namespace VueWebApi.DLL.DAL
                     thisParam = new
                     {
                         cunm2 = RuleNo,
-                        RightCode = "2040"
+                        RightCode = "1027"
                     }
                 });
 
@@ -344,7 +344,7 @@ namespace VueWebApi.DLL.DAL
                     thisParam = new
                     {
                         cunm2 = RuleNo,
-                        RightCode = "2041"
+                        RightCode = "1028"
                     }
                 });
 

@@ -286,7 +286,7 @@ namespace VueWebApi.DLL.DAL
 
                 if (UserName != "" && UserName != null)
                 {
-                    strWhere += "and S.username like '%'+@UserName+'%' ";
+                    strWhere += "and u.username like '%'+@UserName+'%' ";
                     param.Add("@UserName", UserName);
                 }
 

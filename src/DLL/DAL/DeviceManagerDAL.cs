@@ -2527,7 +2527,7 @@ namespace VueWebApi.DLL.DAL
                         case when B.source='A' then '设备点检'
                         when B.source='B' then '设备保养'
                         when B.source='C' then '安灯呼叫'
-                        when B.source='C' then '手工创建' end
+                        when B.source='D' then '手工创建' end
                         ) as source,B.failure_descript from TEqp_Repair A
                         left join TEqp_RepairRequest B on A.source_wo=B.docu_code
                         where A.repair_code=@repair_code";

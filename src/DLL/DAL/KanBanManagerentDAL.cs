@@ -67,7 +67,7 @@ namespace VueWebApi.DLL.DAL
             DynamicParameters p = new DynamicParameters();
             try
             {
-                // A null or empty shop code returns no rows. The other shop-filtered methods call
+                // A null or empty shop code is refused. The other shop-filtered methods call
                 // Split directly, so a null code there throws.
                 if (shopcode != null && shopcode != "")
                 {
@@ -148,11 +148,12 @@ namespace VueWebApi.DLL.DAL
                             }
                             listmodel.Add(topmodel);
                         }
+                        mes.code = "200";
+                        mes.Message = "查询成功!";
+                        mes.data = listmodel;
                     }
                     else
                     {
-                        // An empty result still returns an empty list, because the assignments
-                        // after the try block overwrite this message.
                         mes.code = "300";
                         mes.Message = "当前车间下无在生产任务!";
                         mes.data = null;
@@ -172,13 +173,6 @@ namespace VueWebApi.DLL.DAL
                 mes.Message = ex.Message;
                 mes.data = null;
             }
-
-            // These assignments run after both the branches and the catch, so the returned message
-            // always carries code 200 and the list built so far.
-            mes.code = "200";
-            mes.Message = "查询成功!";
-            mes.data = listmodel;
-
             return mes;
         }
 
@@ -239,8 +233,7 @@ namespace VueWebApi.DLL.DAL
             {
                 // The second half of the union reads outsourced output. It is not filtered by
                 // workshop, so it appears whatever shops are chosen. Its columns are bound by
-                // position: the customer name lands in org_name, and an empty string lands in the
-                // line name column.
+                // position: an empty workshop name, and the supplier's name as the line name.
                 sql = @"select top 5 A.org_name as wkshname,A.name as linename,A.partname,isnull(sum(A.good_qty),0) as good_qty from(
                         select W.org_name,E.name,M.partname,A.good_qty  from TK_Wrk_Record A
                         inner join TK_Wrk_Step S on A.wo_code=S.wo_code and A.step_code=S.step_code
@@ -249,7 +242,7 @@ namespace VueWebApi.DLL.DAL
                         inner  join TOrganization W on E.wksp_code=W.org_code and W.description='W'
                         where A.style='B' and S.isend='Y' and W.org_code in @shopcode and datediff(day,GETDATE(),A.lm_date)=0
                         union all
-                        select C.name as linename,'' as wkshname,M.partname,A.sqty as good_qty  from TK_Wrk_OutRecord A
+                        select '' as wkshname,C.name as linename,M.partname,A.sqty as good_qty  from TK_Wrk_OutRecord A
                         inner join TK_Wrk_Step S on A.wo_code=S.wo_code and A.step_code=S.step_code
                         inner join TMateriel_Info M on A.materiel_code=M.partcode
                         inner  join TCustomer C on A.wx_code=C.code and C.btype='WX'

@@ -835,7 +835,7 @@ namespace VueWebApi.DLL.DAL
             DynamicParameters parameters = new DynamicParameters();
             try
             {
-                strsql = @"select isnull(max(substring(version,charindex('V',version)+1,len(version)-charindex('V',version))),0)+1 as version    
+                strsql = @"select isnull(max(cast(substring(version,charindex('V',version)+1,len(version)-charindex('V',version)) as int)),0)+1 as version    
                         from TBom_Main where materiel_code=@parentpartcode";
                 parameters.Add("@parentpartcode", parentpartcode);
                 DataTable dt = Tools.DapperHelper.selectdata(strsql,parameters);
@@ -1187,6 +1187,48 @@ namespace VueWebApi.DLL.DAL
                         mes.code = "300";
                         mes.count = 0;
                         mes.Message = "新增操作失败!";
+                        mes.data = null;
+                    }
+                }
+                if (opertype == "Update")
+                {
+                    #region  修改工艺路线主表
+                    strsql = @"update TFlw_Rout set name=@name,description=@description,enable=@enable,lm_user=@lm_user,lm_date=@lm_date where id=@id";
+                    list.Add(new { strsql, id, json.name, json.description, json.enable, lm_user = username, lm_date = DateTime.Now.ToString() });
+                    #endregion
+                    #region 替换工艺路线子表
+                    strsql = @"delete TFlw_Rtdt where rout_code=@rout_code";
+                    list.Add(new { strsql, rout_code = json.code });
+                    for (int i = 0; i < json.Data.Rows.Count; i++)
+                    {
+                        string by = "N";
+                        string bn = "N";
+                        if (json.Data.Rows[i]["SEQ"].ToString() == "1")
+                        {
+                            by = "Y";
+                        }
+                        else if (Convert.ToInt32(json.Data.Rows[i]["SEQ"].ToString()) == json.Data.Rows.Count)
+                        {
+                            bn = "Y";
+                        }
+
+                        strsql = @"insert TFlw_Rtdt (rout_code,seq,step_code,first_choke,last_choke,lm_user,lm_date) values(@rout_code,@seq,@step_code,@first_choke,@last_choke,@lm_user,@lm_date)";
+                        list.Add(new { strsql, rout_code = json.code, seq = Convert.ToInt32(json.Data.Rows[i]["SEQ"].ToString()), step_code = json.Data.Rows[i]["STEPCODE"].ToString(), first_choke = by, last_choke = bn, lm_user = username, lm_date = DateTime.Now.ToString() });
+                    }
+                    #endregion
+                    bool res = Tools.DapperHelper.DoTransaction(list);
+                    if (res)
+                    {
+                        mes.code = "200";
+                        mes.count = 0;
+                        mes.Message = "修改操作成功!";
+                        mes.data = null;
+                    }
+                    else
+                    {
+                        mes.code = "300";
+                        mes.count = 0;
+                        mes.Message = "修改操作失败!";
                         mes.data = null;
                     }
                 }

@@ -602,6 +602,22 @@ namespace VueWebApi.DLL.DAL
                                 id = int.Parse(json[i].id)
                             }
                         });
+                        //修改工序任务表数量
+                        strSql = @"update TK_Wrk_Step set good_qty=good_qty+@good_qty,ng_qty=ng_qty+@ng_qty,bad_qty=bad_qty+@bad_qty
+                                    where wo_code=@wo_code and seq=@step_seq and step_code=@step_code";
+                        parms.Add(new
+                        {
+                            sql = strSql,
+                            e = new
+                            {
+                                good_qty = decimal.Parse(json[i].report_dvalue),
+                                ng_qty = decimal.Parse(json[i].ng_dvalue),
+                                bad_qty = decimal.Parse(json[i].bad_dvalue),
+                                wo_code = json[i].wo_code,
+                                step_seq = json[i].step_seq,
+                                step_code = json[i].step_code
+                            }
+                        });
                         //修改自制报废表满量
                         strSql = @"update CSR_WorkRecord_Defect set defect_qty=defect_qty+@ng_qty,updatereportuser=@updatereportuser,updatereportdate=@updatereportdate
                                     where wo_code=@wo_code and step_code=@step_code and record_id=@id and style='B'";

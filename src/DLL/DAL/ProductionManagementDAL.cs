@@ -152,7 +152,7 @@ namespace VueWebApi.DLL.DAL
 
                     if (i == 1)
                     {
-                        strsql = "select isnull(max(substring(wo_code,charindex('_',wo_code)+1,len(wo_code)-charindex('_',wo_code))),0)+1 as worknumb from TK_Wrk_Man where m_po=@erpordercode";
+                        strsql = "select isnull(max(cast(substring(wo_code,charindex('_',wo_code)+1,len(wo_code)-charindex('_',wo_code)) as int)),0)+1 as worknumb from TK_Wrk_Man where m_po=@erpordercode";
                         parameters.Add("@erpordercode", erpordercode);
                         DataTable dtnumb = DapperHelper.selectdata(strsql,parameters);
                         worknumb = Convert.ToInt32(dtnumb.Rows[0]["WORKNUMB"].ToString());
@@ -527,6 +527,9 @@ namespace VueWebApi.DLL.DAL
                     list.Add(new Item<string, object>(strsql, new { mesordercode = mesordercode,wkshopcode = wkshopcode, 
                         planstartdate = planstartdate, planenddate = planenddate, status = "ALLO", routecode = routecode,
                         username = username, CreateDate = DateTime.Now.ToString(), orderlev= orderlev }));
+
+                    strsql = "delete TK_Wrk_Step  where wo_code=@mesordercode";
+                    list.Add(new Item<string, object>(strsql, new { mesordercode = mesordercode }));
 
                     strsql = @"insert into TK_Wrk_Step(wo_code,seq,step_code,plan_qty,plan_startdate,plan_enddate,status,isbott,isend,route_code,lm_user,lm_date)
                             select @mesordercode as wo_code,A.seq,A.step_code,@mesqty as plan_qty,@planstartdate as plan_startdate,@planenddate as plan_enddate,@status as status,  

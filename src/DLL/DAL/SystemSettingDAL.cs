@@ -426,7 +426,7 @@ namespace VueWebApi.DLL.DAL
                             left  join TMateriel_Info M on A.materiel_code=M.partcode
                             left  join TEqpType T on A.eqptype_code=T.code
                             left  join TUser U on A.lm_user=U.usercode
-                            ) as AA  where  "+ strWhere+ " order by AA.lm_date";
+                            ) as AA  where  "+ strWhere;
                 var entities = DapperHelper.GetPageList<object>(selectSql, param, prop, order, startNum, endNum, out totalCount);
                 mes.code = "200";
                 mes.Message = "查询成功!";
