@@ -22,6 +22,7 @@ public class AppDeviceManageTests
                 Mobile = "", Email = "", Operator = "admin", OperType = "Add"
             }));
             Dev.Ok(await api.Post("api/BasicSetting/AnDengDigoResponUserSeave?" + Api.Query(("wkshopcode", ws), ("calltypecode", type), ("enable", "N")), new[] { new { code = user } }));
+            Assert.Equal(new[] { user }, Dev.Codes(Dev.Ok(await api.Get("api/BasicSetting/AnDengResponUserSearch?" + Api.Query(("wkshopcode", ws), ("calltypecode", type)))), "usercode"));
             result.Add((type, name));
         }
         return result.ToArray();
@@ -34,6 +35,11 @@ public class AppDeviceManageTests
     private static async Task<JToken> Call(Api api, string device, string ws, params string[] types) =>
         await api.Post("api/AppDeviceManage/AppDeviceAnDengCallSave?" + Api.Query(("username", "操作员"), ("eqpcode", device), ("wkshpcode", ws)),
             (await AndonItems(api, device, ws)).Where(t => types.Contains((string)t["code"])));
+
+    /// <summary>The andon messages that the app shows a responder for a device.</summary>
+    private static async Task<JToken[]> Messages(Api api, string responder, string device) =>
+        Dev.Ok(await api.Post("api/Login/LoginAppAnDonMessage?" + Api.Query(("userid", 0), ("usercode", "x"), ("username", responder), ("usertype", "APP"))))
+            .Where(m => (string)m["eqp_code"] == device).ToArray();
 
     private static Task<JToken> Respond(Api api, string device, string ws, params string[] types) =>
         api.Post("api/AppDeviceManage/AppDeviceAnDengLampResponseSave?" + Api.Query(("username", "响应人"), ("eqpcode", device), ("wkshpcode", ws)),
@@ -193,9 +199,11 @@ public class AppDeviceManageTests
         Assert.Equal(new[] { "N", "N" }, Dev.Codes(await AndonItems(api, devices[1], ws), "flag"));
 
         Dev.Ok(await Call(api, devices[0], ws, t2));
-        var messages = Dev.Ok(await api.Post("api/Login/LoginAppAnDonMessage?" + Api.Query(("userid", 0), ("usercode", "x"), ("username", andon[1].responder), ("usertype", "APP"))));
-        var message = messages.Single(m => (string)m["eqp_code"] == devices[0]);
-        Assert.Equal((t2, "安灯" + t2, "操作员", "组织" + ws), ((string)message["typecode"], (string)message["typename"], (string)message["start_user"], (string)message["wkshp_name"]));
+        foreach (var (type, responder) in andon)
+        {
+            var message = (await Messages(api, responder, devices[0])).Single();
+            Assert.Equal((type, "安灯" + type, "操作员", "组织" + ws), ((string)message["typecode"], (string)message["typename"], (string)message["start_user"], (string)message["wkshp_name"]));
+        }
     }
 
     [Fact]
@@ -206,6 +214,7 @@ public class AppDeviceManageTests
         var andon = await Andon(api, ws);
         string d = devices[0], t1 = andon[0].type, t2 = andon[1].type;
         Dev.Ok(await Call(api, d, ws, t1, t2));
+        foreach (var (type, responder) in andon) Assert.Equal(new[] { type }, Dev.Codes(await Messages(api, responder, d), "typecode"));
         var open = Dev.Ok(await api.Post("api/AppDeviceManage/AppDeviceAnDengLampResponseScanSearch?eqpcode=" + d));
         Assert.Equal(new[] { t1, t2 }, Dev.Codes(open, "typecode").OrderBy(t => t == t2));
         Assert.Equal("安灯" + t1, (string)open.Single(o => (string)o["typecode"] == t1)["typename"]);
@@ -216,8 +225,7 @@ public class AppDeviceManageTests
         var task = Api.Sql("select status, resp_user, taking from TAnDon_Task_Info where eqp_code=@d and type=@t1", new { d, t1 }).Rows[0];
         Assert.Equal(("CLOSED", "响应人"), ((string)task["status"], (string)task["resp_user"]));
         Assert.Matches(@"^0天0小时0分[1-9]\d*秒$", (string)task["taking"]);
-        var messages = Dev.Ok(await api.Post("api/Login/LoginAppAnDonMessage?" + Api.Query(("userid", 0), ("usercode", "x"), ("username", andon[1].responder), ("usertype", "APP"))));
-        Assert.DoesNotContain(messages, m => (string)m["eqp_code"] == d && (string)m["typecode"] == t1);
+        Assert.DoesNotContain(await Messages(api, andon[1].responder, d), m => (string)m["typecode"] == t1);
 
         Dev.Ok(await Call(api, d, ws, t1));
         Dev.Ok(await Respond(api, d, ws, t1, t2));

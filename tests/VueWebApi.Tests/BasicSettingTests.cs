@@ -317,6 +317,7 @@ public class BasicSettingTests
         Assert.Equal(new[] { "缺料", "设备故障" }, Data(await api.Get(B + "AnDengTypeSearch")).Where(x => ((string)x["code"]).StartsWith(a)).Select(x => (string)x["name"]));
 
         await Ok(api, "AnDengDigoResponUserSeave?" + Api.Query(("wkshopcode", a + "W"), ("calltypecode", a + "1"), ("enable", "Y")), new[] { new { code = "admin", name = "管理员" } });
+        Assert.Equal("admin", (string)Data(await api.Get(B + "AnDengResponUserSearch?" + Api.Query(("wkshopcode", a + "W"), ("calltypecode", a + "1")))).Single()["usercode"]);
         await Refused(api, "DeleteAnDengType?andengtypecode=" + a + "1", null, "已关联呼叫配置");
         await Ok(api, "DeleteAnDengType?andengtypecode=" + a + "2");
         Assert.Equal(new[] { a + "1" }, Data(await api.Get(B + "AnDengTypeSearch")).Select(x => (string)x["code"]).Where(x => x.StartsWith(a)));
