@@ -1156,23 +1156,7 @@ namespace VueWebApi.DLL.DAL
                     list.Add(new { strsql, json.code, json.name, json.description, json.enable, lm_user = username, lm_date = DateTime.Now.ToString() });
                     #endregion
                     #region 新增工艺路线子表
-                    for (int i = 0; i < json.Data.Rows.Count; i++)
-                    {
-                        //新增数据
-                        string by = "N";
-                        string bn = "N";
-                        if (json.Data.Rows[i]["SEQ"].ToString() == "1")
-                        {
-                            by = "Y";
-                        }
-                        else if (Convert.ToInt32(json.Data.Rows[i]["SEQ"].ToString()) == json.Data.Rows.Count)
-                        {
-                            bn = "Y";
-                        }
-
-                        strsql = @"insert TFlw_Rtdt (rout_code,seq,step_code,first_choke,last_choke,lm_user,lm_date) values(@rout_code,@seq,@step_code,@first_choke,@last_choke,@lm_user,@lm_date)";
-                        list.Add(new { strsql, rout_code = json.code, seq = Convert.ToInt32(json.Data.Rows[i]["SEQ"].ToString()), step_code = json.Data.Rows[i]["STEPCODE"].ToString(), first_choke = by, last_choke = bn, lm_user = username, lm_date = DateTime.Now.ToString() });
-                    }
+                    AddRouteSteps(list, json, username);
                     #endregion
                     bool res = Tools.DapperHelper.DoTransaction(list);
                     if (res)
@@ -1199,22 +1183,7 @@ namespace VueWebApi.DLL.DAL
                     #region 替换工艺路线子表
                     strsql = @"delete TFlw_Rtdt where rout_code=@rout_code";
                     list.Add(new { strsql, rout_code = json.code });
-                    for (int i = 0; i < json.Data.Rows.Count; i++)
-                    {
-                        string by = "N";
-                        string bn = "N";
-                        if (json.Data.Rows[i]["SEQ"].ToString() == "1")
-                        {
-                            by = "Y";
-                        }
-                        else if (Convert.ToInt32(json.Data.Rows[i]["SEQ"].ToString()) == json.Data.Rows.Count)
-                        {
-                            bn = "Y";
-                        }
-
-                        strsql = @"insert TFlw_Rtdt (rout_code,seq,step_code,first_choke,last_choke,lm_user,lm_date) values(@rout_code,@seq,@step_code,@first_choke,@last_choke,@lm_user,@lm_date)";
-                        list.Add(new { strsql, rout_code = json.code, seq = Convert.ToInt32(json.Data.Rows[i]["SEQ"].ToString()), step_code = json.Data.Rows[i]["STEPCODE"].ToString(), first_choke = by, last_choke = bn, lm_user = username, lm_date = DateTime.Now.ToString() });
-                    }
+                    AddRouteSteps(list, json, username);
                     #endregion
                     bool res = Tools.DapperHelper.DoTransaction(list);
                     if (res)
@@ -1241,6 +1210,27 @@ namespace VueWebApi.DLL.DAL
                 mes.data = null;
             }
             return mes;
+        }
+        //工艺路线子表：每道工序一行，首道、末道工序标记
+        private static void AddRouteSteps(List<object> list, RoutEdit json, string username)
+        {
+            for (int i = 0; i < json.Data.Rows.Count; i++)
+            {
+                //新增数据
+                string by = "N";
+                string bn = "N";
+                if (json.Data.Rows[i]["SEQ"].ToString() == "1")
+                {
+                    by = "Y";
+                }
+                else if (Convert.ToInt32(json.Data.Rows[i]["SEQ"].ToString()) == json.Data.Rows.Count)
+                {
+                    bn = "Y";
+                }
+
+                string strsql = @"insert TFlw_Rtdt (rout_code,seq,step_code,first_choke,last_choke,lm_user,lm_date) values(@rout_code,@seq,@step_code,@first_choke,@last_choke,@lm_user,@lm_date)";
+                list.Add(new { strsql, rout_code = json.code, seq = Convert.ToInt32(json.Data.Rows[i]["SEQ"].ToString()), step_code = json.Data.Rows[i]["STEPCODE"].ToString(), first_choke = by, last_choke = bn, lm_user = username, lm_date = DateTime.Now.ToString() });
+            }
         }
         //删除
         public static Tools.ToMessage DeleteRoute(string routecode)
