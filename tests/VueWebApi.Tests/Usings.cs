@@ -12,6 +12,8 @@ namespace VueWebApi.Tests;
 /// The test classes in a fixed order (xunit shuffles them otherwise), those whose jobs write the first
 /// inspection, outsourcing, BOM and andon configuration of the fresh database first: their tests
 /// see whether db/schema.sql leaves those tables as in a database in use (IDENT_CURRENT+1 ids).
+/// (TK_Wrk_Record needs no such test: its first row is a step's start, which predicts no id, and a report
+/// always follows one.)
 /// </summary>
 public class FreshDatabaseOrder : ITestCollectionOrderer
 {
