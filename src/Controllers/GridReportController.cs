@@ -59,7 +59,7 @@ namespace VueWebApi.Controllers
                 string path = HttpContext.Current.Server.MapPath("/grf/Rework.frx");
                 LogHelper.WriteLogData("文件地址：" + path);
                 report.Load(path);
-                report.PrintSettings.ShowDialog = true;
+                report.PrintSettings.ShowDialog = false;
                 data.data.TableName = "Table1";
                 DataSet dataSet = new DataSet();
                 dataSet.Tables.Add(data.data);
