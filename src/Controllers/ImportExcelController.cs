@@ -35,6 +35,12 @@ namespace VueWebApi.Controllers
         {
             List<ScoreReport> Report = ExcelList.ExcelData(); //下载路径
             Report = Report.Where(s => s.FileCode == FileCode).ToList();
+            if (Report.Count == 0)
+            {
+                mes.code = "300";
+                mes.Message = "文件编码不正确！";
+                return TJson.toJson(mes);
+            }
             string FileName = Report[0].FileName + ".xls";
             string FilIP = ConfigurationManager.AppSettings["FileIP"];
             string Url = FilIP + "/Excel/" + FileName;
@@ -117,7 +123,7 @@ namespace VueWebApi.Controllers
                 string path = ExcelFile(tempPath, fileName);
 
                 //格式判断只能上传如下格式，否者提示重新上传
-                if (!strEx.Contains(fileExtension))
+                if (!strEx.Split(',').Contains(fileExtension.ToLower()))
                 {
                     mes.code = "300";
                     mes.Message = "文件类型不对,上传失败！";
@@ -245,10 +251,10 @@ namespace VueWebApi.Controllers
                         break;
                 }
             }
-            var sheet = wk.GetSheetAt(0);
-            var headerRow = sheet.GetRow(0);
-            int cellCount = headerRow.LastCellNum;
-            int rowCount = sheet.LastRowNum;
+            var sheet = wk?.GetSheetAt(0);
+            var headerRow = sheet?.GetRow(0);
+            int cellCount = headerRow?.LastCellNum ?? 0;
+            int rowCount = sheet?.LastRowNum ?? 0;
 
 
             //上传文件内容必须存在

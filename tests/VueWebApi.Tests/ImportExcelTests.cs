@@ -226,6 +226,9 @@ public class ImportExcelTests
         var text = await Upload(api, "1", Api.Unique("f") + ".txt", "序号,角色类型编号(唯一)"u8.ToArray());
         Assert.Equal(("300", "文件类型不对,上传失败！"), ((string)text["json1"]["code"], (string)text["json1"]["Message"]));
         Assert.Null((string)text["json2"]);
+        Assert.Equal("300", (string)(await Upload(api, "1", Api.Unique("f"), roles))["json1"]["code"]); // no extension
+        Assert.Equal("文件上传成功！", (string)(await Upload(api, "1", Api.Unique("f") + ".XLS", roles))["json1"]["Message"]);
+        Assert.Equal("300", (string)(await api.Get(B + "DownLoadExcel?FileCode=5"))["code"]);
 
         var sheets = await Upload(api, "4", Api.Unique("f") + ".xls", roles); // four sheets where two are expected
         Assert.Equal(("300", "导入模板不符合规范,请检查sheet数"), ((string)sheets["json2"]["code"], (string)sheets["json2"]["Message"]));
