@@ -29,6 +29,13 @@ namespace VueWebApi.Controllers
 
         private static readonly string Enterprise = ConfigurationManager.AppSettings["Enterprise"];
 
+        private static User WithoutPassword(User user)
+        {
+            User copy = JsonConvert.DeserializeObject<User>(JsonConvert.SerializeObject(user));
+            copy.password = null;
+            return copy;
+        }
+
         #region 接口方法
         /// <summary>
         /// 登录验证
@@ -48,7 +55,7 @@ namespace VueWebApi.Controllers
                 {
                     List<User> userlist = new List<User>();
                     User user = new User();
-                    user.guid = username + password + System.Guid.NewGuid().ToString();
+                    user.guid = username + System.Guid.NewGuid().ToString();
                     user.userid = Convert.ToInt32(dt.Rows[0]["ID"].ToString());
                     user.usercode = dt.Rows[0]["USERCODE"].ToString();
                     user.username = dt.Rows[0]["USERNAME"].ToString();
@@ -67,14 +74,14 @@ namespace VueWebApi.Controllers
                         mes = LoginBLL.LoginBas(user.usercode, user.usertype);
                         mes.code = "200";
                         mes.Message = "登录成功!";
-                        mes.data = user;
+                        mes.data = WithoutPassword(user);
                     }
                     else
                     {
                         User userForLogin = redis.Get<User>(Enterprise + "LoginUserID" + user.usertype + user.userid.ToString());
                         if ((userForLogin.usercode + userForLogin.usertype).Equals(UserNew.usercode + UserNew.usertype))
                         {
-                            mes.data = user;
+                            mes.data = WithoutPassword(user);
                             mes.code = "302";
                             mes.Message = "当前账号已登录,是否强制下线!";
                         }
@@ -82,7 +89,7 @@ namespace VueWebApi.Controllers
                             redis.Set(Enterprise + "LoginUserID" + user.usertype + UserNew.userid.ToString(), UserNew, redis.secondsTimeOut);
                             HttpContext.Current.Session["User"] = JsonConvert.SerializeObject(user);
                             mes = LoginBLL.LoginBas(user.usercode, user.usertype);
-                            mes.data = user;
+                            mes.data = WithoutPassword(user);
                             mes.code = "200";
                             mes.Message = "登录成功!";
                         }
@@ -174,7 +181,7 @@ namespace VueWebApi.Controllers
                 {
                     List<User> userlist = new List<User>();
                     User user = new User();
-                    user.guid = username + password + System.Guid.NewGuid().ToString();
+                    user.guid = username + System.Guid.NewGuid().ToString();
                     user.userid = Convert.ToInt32(dt.Rows[0]["ID"].ToString());
                     user.usercode = dt.Rows[0]["USERCODE"].ToString();
                     user.username = dt.Rows[0]["USERNAME"].ToString();
@@ -185,7 +192,7 @@ namespace VueWebApi.Controllers
 
                     mes.code = "200";
                     mes.Message = "登录成功!";
-                    mes.data = user;
+                    mes.data = WithoutPassword(user);
                 }
                 else
                 {

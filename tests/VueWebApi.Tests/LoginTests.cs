@@ -23,6 +23,7 @@ public class LoginTests
         var login = JToken.Parse(await api.Text(response));
         Assert.Equal("200", (string)login["code"]);
         Assert.Equal("VueWebApiLoginUserIDPC" + id, (string)login["data"]["rediskey"]);
+        Assert.Null((string)login["data"]["password"]);
         Assert.Contains(response.Headers.GetValues("Set-Cookie"), c => c.StartsWith("ASP.NET_SessionId="));
         Assert.Equal("Y", LoginStatus(code, "PC"));
 
@@ -79,6 +80,7 @@ public class LoginTests
         var login = await api.Get("api/Login/LoginAppSave?" + Api.Query(("username", code), ("password", "app"), ("usertype", "APP")));
         Assert.Equal("200", (string)login["code"]);
         Assert.Equal(id, (int)login["data"]["userid"]);
+        Assert.Null((string)login["data"]["password"]);
 
         var args = Api.Query(("userid", id), ("usercode", code), ("username", "用户" + code), ("usertype", "APP"));
         Assert.Equal("300", (string)(await api.Post("api/Login/LoginAppOut?" + args))["code"]); // no login record yet
