@@ -111,7 +111,7 @@ namespace VueWebApi.Controllers
         [HttpPost]
         public HttpResponseMessage ClosedErpOrder(string erporderid ,string erpordercode )
         {
-            string CreateUser ="Admin";
+            string CreateUser = HttpContext.Current.Request.Cookies["admin"].Value.ToString();
             mes = ProductionManagementBLL.ClosedErpOrder(erporderid, erpordercode, CreateUser);
             return TJson.toJson(mes);
         }
