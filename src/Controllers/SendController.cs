@@ -44,32 +44,57 @@ namespace VueWebApi.Controllers
             try
             {
                 WebSocket socket = context.WebSocket;
-                _sockets.Add(socket);
+                lock (_sockets)
+                {
+                    _sockets.Add(socket);
+                }
 
                 while (true)
                 {
                     ArraySegment<Byte> buffer = new ArraySegment<Byte>(new Byte[1024]);
-                    var receivedResult = await socket.ReceiveAsync(buffer, CancellationToken.None);
+                    WebSocketReceiveResult receivedResult;
+                    MemoryStream received = new MemoryStream();
+                    do
+                    {
+                        receivedResult = await socket.ReceiveAsync(buffer, CancellationToken.None);
+                        received.Write(buffer.Array, 0, receivedResult.Count);
+                    } while (!receivedResult.EndOfMessage);
                     if (receivedResult.MessageType == WebSocketMessageType.Close)
                     {
                         await socket.CloseAsync(WebSocketCloseStatus.Empty, String.Empty, CancellationToken.None);
 
-                        _sockets.Remove(socket);
+                        lock (_sockets)
+                        {
+                            _sockets.Remove(socket);
+                        }
                         break;
                     }
 
                     if (socket.State == WebSocketState.Open)
                     {
-                        string recvMsg = Encoding.UTF8.GetString(buffer.Array, 0, receivedResult.Count);
+                        string recvMsg = Encoding.UTF8.GetString(received.ToArray());
                         byte[] recvBytes = Encoding.UTF8.GetBytes(recvMsg);
                         ArraySegment<byte> sendBuffer = new ArraySegment<byte>(recvBytes);
-                        foreach (var innerSocket in _sockets)
+                        WebSocket[] targets;
+                        lock (_sockets)
                         {
-                            if (innerSocket != socket)
+                            targets = _sockets.ToArray();
+                        }
+                        await _sendLock.WaitAsync();
+                        try
+                        {
+                            foreach (var innerSocket in targets)
                             {
-                                await innerSocket.SendAsync(sendBuffer, WebSocketMessageType.Text, true,
-                                    CancellationToken.None);
+                                if (innerSocket != socket)
+                                {
+                                    await innerSocket.SendAsync(sendBuffer, WebSocketMessageType.Text, true,
+                                        CancellationToken.None);
+                                }
                             }
+                        }
+                        finally
+                        {
+                            _sendLock.Release();
                         }
                     }
 
@@ -78,6 +103,10 @@ namespace VueWebApi.Controllers
             }
             catch (Exception ex)
             {
+                lock (_sockets)
+                {
+                    _sockets.Remove(context.WebSocket);
+                }
                 throw new Exception(ex.Message);
             }
         }
@@ -122,5 +151,6 @@ namespace VueWebApi.Controllers
             }
         }
         private static List<WebSocket> _sockets = new List<WebSocket>();
+        private static readonly SemaphoreSlim _sendLock = new SemaphoreSlim(1, 1);
     }
 }
