@@ -529,10 +529,9 @@ namespace VueWebApi.DLL.BLL
         /// <returns></returns>
         public static ToMessage DeviceRepairTakeSearch(string wkshopcode, string eqpcode, string eqpname, string stanedname, string repairuser, string repairopendate, string repairclosedate, string repairresult, int startNum, int endNum, string prop, string order)
         {
-            // C# picks the DAL overload by argument count. The extra repairresult argument is what
-            // binds this call to the eight-filter overload instead of the one used for check
-            // statistics above, so dropping it would silently return check data.
-            return DeviceManagerDAL.DeviceCheckTakeSearch(wkshopcode, eqpcode, eqpname, stanedname, repairuser, repairopendate, repairclosedate, repairresult, startNum, endNum, prop, order);
+            // The extra repairresult argument is the filter that repair statistics add on top of
+            // those used for check statistics above.
+            return DeviceManagerDAL.DeviceRepairTakeSearch(wkshopcode, eqpcode, eqpname, stanedname, repairuser, repairopendate, repairclosedate, repairresult, startNum, endNum, prop, order);
         }
 
         /// <summary>

@@ -2187,7 +2187,7 @@ namespace VueWebApi.DLL.DAL
         /// <param name="prop"></param>
         /// <param name="order"></param>
         /// <returns></returns>
-        public static ToMessage DeviceCheckTakeSearch(string wkshopcode, string eqpcode, string eqpname, string stanedname, string repairuser, string repairopendate, string repairclosedate, string repairresult, int startNum, int endNum, string prop, string order)
+        public static ToMessage DeviceRepairTakeSearch(string wkshopcode, string eqpcode, string eqpname, string stanedname, string repairuser, string repairopendate, string repairclosedate, string repairresult, int startNum, int endNum, string prop, string order)
         {
             DynamicParameters p = new DynamicParameters();
             string strCondient = "";
