@@ -508,7 +508,7 @@ namespace VueWebApi.DLL.BLL
         /// <returns></returns>
         public static ToMessage DeleteBeatRate(string partcode, string routecode, string stepcode, string eqpcode)
         {
-            return ProductModelDAL.SaveBeatRate(partcode, routecode, stepcode, eqpcode);
+            return ProductModelDAL.DeleteBeatRate(partcode, routecode, stepcode, eqpcode);
         }
     }
 }

@@ -2082,7 +2082,7 @@ namespace VueWebApi.DLL.DAL
             return mes;
         }
         //删除
-        public static Tools.ToMessage SaveBeatRate(string partcode, string routecode, string stepcode, string eqpcode)
+        public static Tools.ToMessage DeleteBeatRate(string partcode, string routecode, string stepcode, string eqpcode)
         {
             string strsql = "";
             List<object> list = new List<object>();
