@@ -21,7 +21,7 @@ public class AppDeviceManageTests
                 id = "", UserCode = user, UserName = name, Password = "x", Enable = "Y", StuOrg = ws, groupcode = "", wagetype = "",
                 Mobile = "", Email = "", Operator = "admin", OperType = "Add"
             }));
-            Dev.Ok(await api.Post("api/BasicSetting/AnDengDigoResponUserSeave?" + Api.Query(("wkshopcode", ws), ("calltypecode", type), ("enable", "N")), new[] { new { code = user } }));
+            Dev.Ok(await api.Post("api/BasicSetting/AnDengDigoResponUserSeave?" + Api.Query(("wkshopcode", ws), ("calltypecode", type), ("enable", "Y")), new[] { new { code = user } }));
             Assert.Equal(new[] { user }, Dev.Codes(Dev.Ok(await api.Get("api/BasicSetting/AnDengResponUserSearch?" + Api.Query(("wkshopcode", ws), ("calltypecode", type)))), "usercode"));
             result.Add((type, name));
         }

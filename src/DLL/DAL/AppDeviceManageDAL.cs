@@ -24,8 +24,15 @@ namespace VueWebApi.DLL.DAL
         public static string strProcName = "";
         public static List<SqlParameter> listStr = new List<SqlParameter>();
 
+        private static bool IsImageFile(string fileName)
+        {
+            string ext = Path.GetExtension(fileName ?? "").ToLowerInvariant();
+            return ext == ".jpg" || ext == ".jpeg" || ext == ".png" || ext == ".gif" || ext == ".bmp" || ext == ".webp";
+        }
+
         public static ToMessage CheckScanDeviceQrCodeData(string eqpcode)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             DynamicParameters param = new DynamicParameters();
             try
@@ -62,6 +69,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage SelectScanDeviceQrCodeItem(string eqpcode)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             DynamicParameters param = new DynamicParameters();
             try
@@ -99,6 +107,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage AppDeviceCheckSave(string username, AppDevicecCheck json)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             string Number = "";
             string RuleNo = "";
@@ -200,6 +209,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage RepairScanDeviceQrCodeData(string eqpcode)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             DynamicParameters param = new DynamicParameters();
             try
@@ -238,6 +248,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage RepairSelectScanDeviceQrCodeItem(string eqpcode)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             DynamicParameters param = new DynamicParameters();
             try
@@ -275,6 +286,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage AppDeviceRepairSave(string username,string maintcyc,AppDevicecCheck json)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             string Number = "";
             string RuleNo = "";
@@ -376,6 +388,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage MaintainScanDeviceApplyQrCodeData(string eqpcode)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             DynamicParameters param = new DynamicParameters();
             try
@@ -434,6 +447,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage MaintainScanDeviceApplySave(string username,string eqpcode,string wkshpcode,string faultsourcecode,string faultdescr,HttpFileCollection files)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             string Number = "";
             string RuleNo = "";
@@ -459,6 +473,14 @@ namespace VueWebApi.DLL.DAL
                     {
                         HttpPostedFile file = files[i];
                         string NowTime = DateTime.Now.ToString("yyyyMMddhhmmss") + i.ToString();
+                        if (!IsImageFile(file.FileName))
+                        {
+                            mes.code = "300";
+                            mes.count = 0;
+                            mes.Message = "上传文件格式不正确!";
+                            mes.data = null;
+                            return mes;
+                        }
                         string filepath = "/DeviceImage/image1/" + NowTime + Path.GetFileName(file.FileName);
                         String FullPath = HttpContext.Current.Server.MapPath(filepath);
                         file.SaveAs(FullPath);
@@ -535,6 +557,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage RepairScanDeviceQrCodeDataList()
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             try
             {
@@ -573,6 +596,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage RepairScanDeviceSave(string docu_code, string username, string eqpcode, string wkshpcode, string faultdescr, string is_stoprepair, string repaircontent, string replaceparts, HttpFileCollection files)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             string Number = "";
             string RuleNo = "";
@@ -602,6 +626,14 @@ namespace VueWebApi.DLL.DAL
                         HttpPostedFile file = files[i];
                         string NowTime = DateTime.Now.ToString("yyyyMMddhhmmss") + i.ToString();
                         string key = files.AllKeys[i].ToString();
+                        if (!IsImageFile(file.FileName))
+                        {
+                            mes.code = "300";
+                            mes.count = 0;
+                            mes.Message = "上传文件格式不正确!";
+                            mes.data = null;
+                            return mes;
+                        }
                         if (key == "files1")
                         {
                             filepath = "/DeviceImage/image1/" + NowTime + Path.GetFileName(file.FileName);
@@ -705,6 +737,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage RepairVerificationScanDeviceData()
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             try
             {
@@ -742,6 +775,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage RepairVerificationScanDeviceDataSub(string repair_code, string eqpcode, string wkshpcode)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             DynamicParameters param = new DynamicParameters();
             Dictionary<string, object> thisRow = new Dictionary<string, object>();
@@ -802,6 +836,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage RepairVerificationScanDeviceSave(string username, string repairwo, string eqpcode, string wkshpcode,string result)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             List<object> listTran = new List<object>();
 
@@ -872,6 +907,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage AppDeviceAnDengCallScanSearch(string eqpcode)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             DynamicParameters param = new DynamicParameters();
             try
@@ -908,6 +944,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage AppDeviceAnDengCallItemSearch(string eqpcode,string wkshpcode)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             DynamicParameters param = new DynamicParameters();
             var list = new List<AnDnDate>();
@@ -918,7 +955,7 @@ namespace VueWebApi.DLL.DAL
                         inner join TAnDonType B on A.andotype_code=B.code
                         inner  join TEqpInfo E on A.wkshp_code=e.wksp_code
                         left join(select type,wkshp_code,eqp_code  from TAnDon_Task_Info where eqp_code=@eqpcode and wkshp_code=@wkshpcode and status='START') F on A.wkshp_code=F.wkshp_code and E.code=F.eqp_code and A.andotype_code=F.type
-                        where A.wkshp_code=@wkshpcode and E.code=@eqpcode and A.enable='N'";
+                        where A.wkshp_code=@wkshpcode and E.code=@eqpcode and A.enable='Y'";
                 param.Add("@wkshpcode", wkshpcode);
                 param.Add("@eqpcode", eqpcode);
                 var dt = DapperHelper.selectdata(strSql, param);
@@ -973,6 +1010,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage AppDeviceAnDengCallSave(string username, string eqpcode, string wkshpcode, List<AnDnDate> json)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             int Number = 0;
             DynamicParameters param = new DynamicParameters();
@@ -1065,6 +1103,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage AppDeviceAnDengLampResponseScanSearch(string eqpcode)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             DynamicParameters param = new DynamicParameters();
             try
@@ -1102,6 +1141,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage AppDeviceAnDengLampResponseSave(string username, string eqpcode, string wkshpcode,List<ObjectData> json)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             DynamicParameters param = new DynamicParameters();
             List<object> listTran = new List<object>();
