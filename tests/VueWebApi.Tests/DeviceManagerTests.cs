@@ -413,6 +413,8 @@ public class DeviceManagerTests
         Assert.Equal(3, sheet.Count);
         Assert.Contains(sheet, r => r[0] == djwo && r[2] == devices[1]);
         Assert.Equal(items, sheet.Skip(1).Select(r => r[Array.IndexOf(sheet[0], "点检部位编码")]).OrderBy(c => c));
+        var both = await Dev.Workbook(api, await api.Get("api/DeviceManager/DeviceCheckTakeOutExcel?" + Api.Query(("wkshopcode", ws))));
+        Assert.Equal(2, both.Count(r => r[1] == "组织" + ws)); // the one workshop, on each check
     }
 
     [Fact]

@@ -29,6 +29,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage DeviceTypeSearch(int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters p = new DynamicParameters();
 
             try
@@ -62,6 +63,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage AddUpdateDeviceType(List<ObjectDataCont> json, string username)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             List<object> list = new List<object>();
             DynamicParameters p = new DynamicParameters();
@@ -107,6 +109,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage DeleteDeviceType(string devicetypecode)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             List<object> list = new List<object>();
             DynamicParameters p = new DynamicParameters();
@@ -172,6 +175,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage DeviceTypeSelect()
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             DynamicParameters p = new DynamicParameters();
             List<TreeObejct> list = new List<TreeObejct>();
@@ -204,6 +208,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage DeviceGroupSearch(int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters p = new DynamicParameters();
 
             try
@@ -238,6 +243,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage AddUpdateDeviceGroup(List<ObjectDataCont> json, string username)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             List<object> list = new List<object>();
             DynamicParameters p = new DynamicParameters();
@@ -283,6 +289,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage DeleteDeviceGroup(string devicegroupcode)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             List<object> list = new List<object>();
             DynamicParameters p = new DynamicParameters();
@@ -336,6 +343,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage DeviceTypeSelectGroup(string eqptypecode)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             DynamicParameters p = new DynamicParameters();
             List<TreeObejct> list = new List<TreeObejct>();
@@ -366,6 +374,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage WorkShopSelect()
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             try
             {
@@ -391,6 +400,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage WorkShopSelectLine(string workshopcode)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             DynamicParameters p = new DynamicParameters();
             List<TreeObejct> list = new List<TreeObejct>();
@@ -421,6 +431,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage DeviceMangerSearch(string deviceCode, string deviceName, string status, string workShop, string deviceType, string deviceGroup, int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters p = new DynamicParameters();
             string strCondient = "";
             try
@@ -492,6 +503,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage AddUpdateDeviceManger(string deviceid, string devicecode, string devicename, string devicetype, string devicegroup, string importdate, string workshop, string linecode, string status, string ratio, string usercode, string operType)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters p = new DynamicParameters();
        
             try
@@ -578,6 +590,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage DeleteDeviceManger(string devicecode)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             List<object> list = new List<object>();
             DynamicParameters p = new DynamicParameters();
@@ -668,6 +681,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage DeviceCheckItemSearch(string checkitemcode, string checkitemname, string checkdescr, string isqrcode, string cycle, int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters p = new DynamicParameters();
             string strCondient = "";
             try
@@ -730,6 +744,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage AddUpdateDeviceCheckItem(string checkitemid, string checkitemcode, string checkitemname, string checkitemdescr, string cycle, string isqrcode, string usercode, string operType)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters p = new DynamicParameters();
             try
             {
@@ -807,6 +822,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage DeleteDeviceCheckItem(string checkitemcode)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             List<object> list = new List<object>();
             DynamicParameters p = new DynamicParameters();
@@ -864,6 +880,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage DeviceMaiItemSearch(string maiitemcode, string maiitemname, string maidescr, string isqrcode, int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters p = new DynamicParameters();
             string strCondient = "";
             try
@@ -921,6 +938,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage AddUpdateDeviceMaiItem(string maiitemid, string maiitemcode, string maiitemname, string maiitemdescr, string isqrcode, string usercode, string operType)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters p = new DynamicParameters();
             try
             {
@@ -995,6 +1013,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage DeleteDeviceMaiItem(string maiitemcode)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             List<object> list = new List<object>();
             DynamicParameters p = new DynamicParameters();
@@ -1052,6 +1071,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage DeviceCheckStandArdSearch(string checkstandcode, string checkstandname, string checkcontr, int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters p = new DynamicParameters();
             string strCondient = "";
             try
@@ -1103,6 +1123,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage DeviceCheckItemSelect()
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             try
             {
@@ -1128,6 +1149,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage ViewDeviceCheckStanedSearch(string checkstand_code)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             DynamicParameters p = new DynamicParameters();
             try
@@ -1181,6 +1203,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage AddUpdateDeviceCheckStandArd(string opertype, RoutEdit json, string username)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             DynamicParameters p = new DynamicParameters();
             List<object> list = new List<object>();
@@ -1310,6 +1333,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage DeleteDeviceCheckStaned(string checkstand_code)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             List<object> list = new List<object>();
             DynamicParameters p = new DynamicParameters();
@@ -1362,6 +1386,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage DeviceCheckStanedAssociationEqp(string checkstand_code)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             DynamicParameters p = new DynamicParameters();
             List<StandEqp> list = new List<StandEqp>();
@@ -1436,6 +1461,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage SaveDeviceCheckStanedAssociationEqp(string checkstand_code, string username, List<ObjectData> json)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             List<object> list = new List<object>();
             try
@@ -1507,6 +1533,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage DeviceRepairStandArdSearch(string repairstandcode, string repairstandname, string repairstanddescr, int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters p = new DynamicParameters();
             string strCondient = "";
             try
@@ -1558,6 +1585,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage DeviceRepairItemSelect()
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             try
             {
@@ -1583,6 +1611,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage ViewDeviceRepairStanedSearch(string repairstand_code)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             DynamicParameters p = new DynamicParameters();
             try
@@ -1636,6 +1665,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage AddUpdateDeviceRepairStandArd(string opertype, EqpRepair json, string username)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             DynamicParameters p = new DynamicParameters();
             List<object> list = new List<object>();
@@ -1764,6 +1794,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage DeleteDeviceRepairStaned(string repairstand_code)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             List<object> list = new List<object>();
             DynamicParameters p = new DynamicParameters();
@@ -1816,6 +1847,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage DeviceRepairStanedAssociationEqp(string repairstand_code)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             DynamicParameters p = new DynamicParameters();
             List<StandEqp> list = new List<StandEqp>();
@@ -1890,6 +1922,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage SaveDeviceRepairStanedAssociationEqp(string repairstand_code, string username, List<ObjectData> json)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             List<object> list = new List<object>();
             try
@@ -1968,6 +2001,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage DeviceCheckTakeSearch(string wkshopcode, string eqpcode, string eqpname, string stanedname, string checkuser, string checkopendate, string checkclosedate, int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters p = new DynamicParameters();
             string strCondient = "";
             try
@@ -2039,6 +2073,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage DeviceCheckSubTakeSearch( string djwo)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             DynamicParameters p = new DynamicParameters();
             try
@@ -2075,6 +2110,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage DeviceCheckTakeOutExcel(string wkshopcode, string eqpcode, string eqpname, string stanedname, string checkuser, string checkopendate, string checkclosedate)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters p = new DynamicParameters();
             string strCondient = "";
             try
@@ -2120,7 +2156,7 @@ namespace VueWebApi.DLL.DAL
                             ROW_NUMBER() OVER (PARTITION BY A.djwo ORDER BY B.eqpchkdeta_code) = 1 THEN A.djwo
                             ELSE ''END AS '点检单号',
                             CASE WHEN
-                            ROW_NUMBER() OVER (PARTITION BY E.wksp_code ORDER BY B.eqpchkdeta_code) = 1 THEN T.org_name
+                            ROW_NUMBER() OVER (PARTITION BY A.djwo ORDER BY B.eqpchkdeta_code) = 1 THEN T.org_name
                             ELSE ''END AS '生产车间',
                             CASE WHEN
                             ROW_NUMBER() OVER (PARTITION BY A.eqp_code ORDER BY B.eqpchkdeta_code) = 1 THEN A.eqp_code
@@ -2135,10 +2171,10 @@ namespace VueWebApi.DLL.DAL
                             ROW_NUMBER() OVER (PARTITION BY A.eqpchkmain_code ORDER BY B.eqpchkdeta_code) = 1 THEN M.name
                             ELSE ''END AS '点检标准名称',
                             CASE WHEN
-                            ROW_NUMBER() OVER (PARTITION BY A.chk_user ORDER BY B.eqpchkdeta_code) = 1 THEN A.chk_user
+                            ROW_NUMBER() OVER (PARTITION BY A.djwo ORDER BY B.eqpchkdeta_code) = 1 THEN A.chk_user
                             ELSE ''END AS '检验人员',
                             CASE WHEN
-                            ROW_NUMBER() OVER (PARTITION BY A.chk_result ORDER BY B.eqpchkdeta_code) = 1 THEN A.chk_result
+                            ROW_NUMBER() OVER (PARTITION BY A.djwo ORDER BY B.eqpchkdeta_code) = 1 THEN A.chk_result
                             ELSE ''END AS '检验结果',
                             CASE WHEN
                             ROW_NUMBER() OVER (PARTITION BY A.chk_date ORDER BY B.eqpchkdeta_code) = 1 THEN A.chk_date
@@ -2189,6 +2225,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage DeviceRepairTakeSearch(string wkshopcode, string eqpcode, string eqpname, string stanedname, string repairuser, string repairopendate, string repairclosedate, string repairresult, int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters p = new DynamicParameters();
             string strCondient = "";
             try
@@ -2265,6 +2302,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage DeviceRepairSubTakeSearch(string bywo)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             DynamicParameters p = new DynamicParameters();
             try
@@ -2302,6 +2340,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage DeviceRepairTakeOutExcel(string wkshopcode, string eqpcode, string eqpname, string stanedname, string repairuser, string repairopendate, string repairclosedate, string repairresult)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters p = new DynamicParameters();
             string strCondient = "";
             try
@@ -2428,6 +2467,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage DeviceUpdateSearch(string wkshopcode, string eqpcode, string eqpname, string reportuser, string repairuser, string vrifcatuser, string reportopendate, string reportclosedate, string repairopendate, string repairclosedate, string vrifcatopendate, string vrifcatclosedate, int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters p = new DynamicParameters();
             string strCondient = "";
             try
@@ -2517,6 +2557,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage DeviceUpdateSubSearch(string repair_code)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             DynamicParameters p = new DynamicParameters();
             Dictionary<object, object> d = new Dictionary<object, object>();
@@ -2592,6 +2633,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage DeviceUpdateOutExcel(string wkshopcode, string eqpcode, string eqpname, string reportuser, string repairuser, string vrifcatuser, string reportopendate, string reportclosedate, string repairopendate, string repairclosedate, string vrifcatopendate, string vrifcatclosedate)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters p = new DynamicParameters();
             string strCondient = "";
             try
