@@ -12,8 +12,8 @@ namespace VueWebApi.DLL.DAL
     public class ErpSyncMesDAL
     {
         /// <summary>
-        /// This ToMessage is static and shared, so every call in the process writes to the same
-        /// object; a caller holding a returned reference can see it change when another sync runs.
+        /// This static ToMessage is kept as it was; each method fills and returns its own reply,
+        /// so a returned reference does not change when another sync runs.
         /// </summary>
         public static ToMessage mes = new ToMessage();
         /// <summary>
@@ -22,6 +22,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage SeaveSearchUnit(string username)
         {
+            ToMessage mes = new ToMessage();
             // The procedure name is fixed per method; the only input passed to it is the operator
             // name, where one is taken.
             string proc = "";
@@ -50,8 +51,8 @@ namespace VueWebApi.DLL.DAL
             }
             catch (Exception ex)
             {
-                // The catch sets all four fields again, so nothing from an earlier call on the
-                // shared object carries over into the error reply.
+                // The catch sets all four fields again, so nothing set earlier in the call
+                // carries over into the error reply.
                 mes.code = "300";
                 mes.count = 0;
                 mes.Message = ex.Message;
@@ -66,6 +67,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage SeaveSearchInventoryClass()
         {
+            ToMessage mes = new ToMessage();
             string proc = "";
             // This parameter object is never filled or passed, because IsProcedureNo takes only
             // the procedure name.
@@ -108,6 +110,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage SeaveSearchInventory(string username)
         {
+            ToMessage mes = new ToMessage();
             string proc = "";
             // The operator name goes to the procedure as @username, as in the unit, location and
             // partner syncs.
@@ -147,6 +150,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage SeaveSearchWhareHouseLocation(string username)
         {
+            ToMessage mes = new ToMessage();
             string proc = "";
             DynamicParameters myparameter = new DynamicParameters();
             try
@@ -186,6 +190,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage SeaveSearchPartner(string username)
         {
+            ToMessage mes = new ToMessage();
             string proc = "";
             DynamicParameters myparameter = new DynamicParameters();
             try
@@ -225,6 +230,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage SeaveSearchErpOrder()
         {
+            ToMessage mes = new ToMessage();
             string proc = "";
             // As in the inventory class sync, this parameter object is unused and the procedure
             // runs with no operator.
