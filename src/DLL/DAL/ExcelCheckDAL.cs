@@ -12,8 +12,8 @@ namespace VueWebApi.DLL.DAL
     public class ExcelCheckDAL
     {
         /// <summary>
-        /// This ToMessage is static and shared. ExcelCheck and ExcelImportSubmit set only code and
-        /// Message, so count and data keep whatever an earlier call left on the same object.
+        /// This static ToMessage is not returned by the methods below. ExcelCheck and ExcelImportSubmit
+        /// each build their own reply per call and set only its code and Message.
         /// </summary>
         public static ToMessage mes = new ToMessage();
         /// <summary>
@@ -24,6 +24,7 @@ namespace VueWebApi.DLL.DAL
         {
             // Each routine sets stuCode through its out parameter; the switch copies it into
             // mes.code without change.
+            ToMessage mes = new ToMessage();
             string stuCode = "";
             string message = "";
             // Code "6" calls the SixOne routines. There is no case "5", so "5" goes to the default
@@ -204,10 +205,11 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage ExcelImportSubmit(string FileCode, string savePath, string User)
         {
+            ToMessage mes = new ToMessage();
             string stuCode = "";
             string message = "";
             // With no default branch, an unknown FileCode leaves code and Message as empty strings
-            // on the shared object.
+            // on the returned object.
             switch (FileCode)
             {
                 case "1":
