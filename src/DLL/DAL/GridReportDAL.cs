@@ -11,7 +11,7 @@ namespace VueWebApi.DLL.DAL
     /// <summary>
     /// Loads the production task steps of one work order for printing. dt, res, parameters,
     /// strProcName, listStr and the static mes are shared across all requests; these queries read
-    /// only their own locals, apart from mes and gidmes.
+    /// only their own locals.
     /// </summary>
     public class GridReportDAL
     {
@@ -23,11 +23,13 @@ namespace VueWebApi.DLL.DAL
         public static ToMessage mes = new ToMessage();
         public static GridMessage gidmes = new GridMessage();
         /// <summary>
-        /// Fills the static gidmes and mes, so concurrent requests share the same reply objects and
-        /// the same recordset reference.
+        /// Fills a local gidmes and mes, so each request gets its own reply objects and its own
+        /// recordset reference.
         /// </summary>
         public static ToMessage MesOrderPrintSearch(string username,string mesordercode)
         {         
+            ToMessage mes = new ToMessage();
+            GridMessage gidmes = new GridMessage();
             string strsql = "";
             DynamicParameters myparameter = new DynamicParameters();
             // All three joins are left joins, so a step with no matching route, material or step
