@@ -30,10 +30,11 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static DataTable LoginSearch(string username, string password)
         {
-            strProcName = "select *  from [dbo].[TUser] where usercode=@username and password=@password and is_delete='0'";
+            string strProcName = "select *  from [dbo].[TUser] where usercode=@username and password=@password and is_delete='0'";
+            List<SqlParameter> listStr = new List<SqlParameter>();
             listStr.Add(new SqlParameter("@username", username));
             listStr.Add(new SqlParameter("@password", password));
-            parameters = listStr.ToArray();
+            SqlParameter[] parameters = listStr.ToArray();
             listStr.Clear();
             DataTable dt = DBHelper.GetTable(strProcName, parameters);
             return dt;
@@ -46,6 +47,7 @@ namespace VueWebApi.DLL.DAL
         /// <param name="usertype">用户类型</param>
         public static ToMessage LoginBas(string usercode, string usertype)
         {
+            ToMessage mes = new ToMessage();
             string strProcName = "";
             int res =0;
             DynamicParameters parameters = new DynamicParameters();
@@ -121,6 +123,7 @@ namespace VueWebApi.DLL.DAL
         /// <param name="usertype">用户类型</param>
         public static ToMessage LoginMenu(string usercode, string usertype)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             DynamicParameters parameters = new DynamicParameters();
             try
@@ -177,6 +180,7 @@ namespace VueWebApi.DLL.DAL
         public static ToMessage UpdateUserPassword(string usercode,string username,string password,string newpassword)
         {
             string sql = "";
+            ToMessage mes = new ToMessage();
             List<object> sqllist = new List<object>();
             DynamicParameters parameters = new DynamicParameters();
             sql = @"select *  from [dbo].[TUser] where usercode=@usercode and username=@username and password=@password";
@@ -223,6 +227,7 @@ namespace VueWebApi.DLL.DAL
         /// <param name="usertype">用户类型</param>
         public static ToMessage LoginOut(int userid,string usercode,string username,string usertype)
         {
+            ToMessage mes = new ToMessage();
             string strProcName = "";
             int res = 0;
             DynamicParameters parameters = new DynamicParameters();
@@ -268,6 +273,7 @@ namespace VueWebApi.DLL.DAL
         /// <param name="usertype">用户类型</param>
         public static ToMessage LoginAppOut(int userid, string usercode, string username, string usertype)
         {
+            ToMessage mes = new ToMessage();
             string strProcName = "";
             int res = 0;
             DynamicParameters parameters = new DynamicParameters();
@@ -315,6 +321,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage LoginAppAnDonMessage(int userid, string usercode, string username, string usertype)
         {
+            ToMessage mes = new ToMessage();
             string strProcName = "";
             DynamicParameters parameters = new DynamicParameters();
             RedisHelper redisHelper = new RedisHelper();
