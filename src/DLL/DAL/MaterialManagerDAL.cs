@@ -26,7 +26,7 @@ namespace VueWebApi.DLL.DAL
         public static bool res;
         public static SqlParameter[] parameters;
         /// <summary>
-        /// One static ToMessage is shared by every method and returned as is, so each branch sets
+        /// Each method declares its own local ToMessage that hides this field, and each branch sets
         /// code, Message and data itself.
         /// </summary>
         public static VueWebApi.Tools.ToMessage mes = new VueWebApi.Tools.ToMessage();
@@ -50,6 +50,7 @@ namespace VueWebApi.DLL.DAL
         //仓库查询
         public static ToMessage WareHouseDefSearch(string warehousecode, string warehousename, string description, string createuser,int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters dp = new DynamicParameters();
             string strwhere = "";
             try
@@ -116,6 +117,7 @@ namespace VueWebApi.DLL.DAL
         //仓库新增修改
         public static ToMessage AddUpdateWareHouseDef(string warehouseid, string warehousecode, string warehousename, string description, string username, string operType)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters dp = new DynamicParameters();
             try
             {
@@ -190,6 +192,7 @@ namespace VueWebApi.DLL.DAL
         //仓库删除
         public static ToMessage DeleteWareHouseDef(string warehousecode)
         {
+            ToMessage mes = new ToMessage();
             string strsql = "";
             List<object> list = new List<object>();
             DynamicParameters dp = new DynamicParameters();
@@ -251,6 +254,7 @@ namespace VueWebApi.DLL.DAL
         //仓库下拉查询
         public static ToMessage WareHouseSelect()
         {
+            ToMessage mes = new ToMessage();
             string strsql = "";
             try
             {
@@ -274,6 +278,7 @@ namespace VueWebApi.DLL.DAL
         //库位查询
         public static ToMessage StorageDefSearch(string storagecode, string storagename, string description, string createuser,string stockcode, int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters dp = new DynamicParameters();
             string strwhere = "";
             try
@@ -340,6 +345,7 @@ namespace VueWebApi.DLL.DAL
         //库位新增修改
         public static ToMessage AddUpdateStorageDef(string storageid, string storagecode, string storagename, string description,string stockcode, string username, string operType)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters dp = new DynamicParameters();
             try
             {
@@ -410,6 +416,7 @@ namespace VueWebApi.DLL.DAL
         //库位删除
         public static ToMessage DeleteStorageDef(string storagecode)
         {
+            ToMessage mes = new ToMessage();
             string strsql = "";
             List<object> list = new List<object>();
             DynamicParameters dp = new DynamicParameters();
