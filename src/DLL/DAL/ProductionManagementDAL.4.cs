@@ -221,26 +221,23 @@ namespace VueWebApi.DLL.DAL
                     }
                 });
 
-                // Predicts the id that the header insert above will receive, so every detail row
-                // can carry it as m_id before the batch runs. IDENT_CURRENT returns the last
-                // identity issued for the table, so if it is 41 the header is expected to get 42.
-                // On a table that has never issued an identity it is NULL, and ISNULL makes the
-                // result 1.
-                strSql = @"select ISNULL(IDENT_CURRENT('TStepCheckRecord')+1,1) as id";
-                DataTable dt = DapperHelper.selecttable(strSql);
+                // Each detail row looks up the id of the header inserted above inside the same
+                // transaction, by its order, step, check type, user and timestamp.
                 // The header insert and all detail inserts run together in one DoTransaction call,
                 // so either the whole inspection is stored or none of it. An empty item list
                 // stores only the header row.
                 for (int i=0;i<json.Count;i++)
                 {
                     strSql = @"insert into  TStepCheckRecordSub(m_id,checkitem_seq,checkitem_code,checkitem_name,checkitem_descr,check_result,lm_user,lm_date) 
-                                values(@m_id,@checkiem_seq,@checkitem_code,@checkitem_name,@checkitem_descr,@check_result,@lm_user,@lm_date)";
+                                values((select max(id) from TStepCheckRecord where wo_code=@wo_code and step_code=@step_code and check_type=@check_type and lm_user=@lm_user and lm_date=@lm_date),@checkiem_seq,@checkitem_code,@checkitem_name,@checkitem_descr,@check_result,@lm_user,@lm_date)";
                     parms.Add(new
                     {
                         sql = strSql,
                         e = new
                         {
-                            m_id=int.Parse(dt.Rows[0]["ID"].ToString()),
+                            wo_code = mesordercode,
+                            step_code = stepcode,
+                            check_type = checktypecode,
                             checkiem_seq=int.Parse(json[i].seq),
                             checkitem_code=json[i].code,
                             checkitem_name = json[i].name,
