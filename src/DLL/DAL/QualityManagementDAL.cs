@@ -20,6 +20,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage DedectSearch(string defectcode, string defectname, string defectdescr, int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters param = new DynamicParameters();
             string sqlWhere = "";
             try
@@ -60,6 +61,7 @@ namespace VueWebApi.DLL.DAL
         }
         public static ToMessage AddUpdateDedect(string defectcode, string defectname, string defectdescr,string opertype,string username)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             DynamicParameters param = new DynamicParameters();
             List<object> sqllist = new List<object>();
@@ -140,6 +142,7 @@ namespace VueWebApi.DLL.DAL
         }
         public static ToMessage DeleteDedect(string defectcode)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             List<object> sqllist = new List<object>();
             DynamicParameters param=new DynamicParameters();
@@ -193,6 +196,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage StepCheckStanedSearch(string stanedcode,string stanedname,string staneddescr,int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters param = new DynamicParameters();
             string sqlWhere = "";
             try
@@ -233,6 +237,7 @@ namespace VueWebApi.DLL.DAL
         }
         public static ToMessage EditStepCheckStanedSearch(string defectcode)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             DynamicParameters param = new DynamicParameters();
             try
@@ -279,6 +284,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage StepCheckItemSelect()
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             try
             {
@@ -300,6 +306,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage DeleteStepCheckStaned(string stanedcode)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             List<object> sqllist = new List<object>();
             DynamicParameters param = new DynamicParameters();
@@ -362,6 +369,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage AddUpdateStepCheckStaned(string opertype, RoutEdit json,string username)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             DynamicParameters param = new DynamicParameters();
             List<object> sqllist = new List<object>();
@@ -485,6 +493,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage StepCheckItemSearch(string itemcode, string itemname, string itemdescr, int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters param = new DynamicParameters();
             string sqlWhere = "";
             try
@@ -525,6 +534,7 @@ namespace VueWebApi.DLL.DAL
         }
         public static ToMessage AddUpdateStepCheckItem(string checkitemcode, string checkitemname, string checkitemdescr, string opertype, string username)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             DynamicParameters param = new DynamicParameters();
             List<object> sqllist = new List<object>();
@@ -606,6 +616,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage DeleteStepCheckItem(string checkitemcode)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             List<object> sqllist = new List<object>();
             DynamicParameters param = new DynamicParameters();
@@ -659,6 +670,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage StepCheckTableSearch(string wocode, string partcode, string partname, string partapec, string stepname, string standname, string checktype, string checkresult, int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters param = new DynamicParameters();
             string sqlWhere = "";
             try
@@ -734,6 +746,7 @@ namespace VueWebApi.DLL.DAL
         }
         public static ToMessage StepCheckTableSubSearch(string id)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             DynamicParameters param=new DynamicParameters();
             try
@@ -759,6 +772,7 @@ namespace VueWebApi.DLL.DAL
         }
         public static ToMessage StepCheckTableOutExcel(string wocode, string partcode, string partname, string partapec, string stepname, string standname, string checktype, string checkresult, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters param = new DynamicParameters();
             string sqlWhere = "";
             try
@@ -776,12 +790,12 @@ namespace VueWebApi.DLL.DAL
                 }
                 if (partname != "" && partname != null)
                 {
-                    sqlWhere += "and B.partname like '%'+@partname+'%' ";
+                    sqlWhere += "and M.partname like '%'+@partname+'%' ";
                     param.Add("@partname", partname);
                 }
                 if (partapec != "" && partapec != null)
                 {
-                    sqlWhere += "and B.partspec like '%'+@partapec+'%' ";
+                    sqlWhere += "and M.partspec like '%'+@partapec+'%' ";
                     param.Add("@partapec", partapec);
                 }
                 if (stepname != "" && stepname != null)
