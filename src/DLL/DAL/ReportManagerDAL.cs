@@ -39,6 +39,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
 		public static ToMessage OutSourceReportSearch(string wocode, string partcode, string partname, string partspec, string stepname, string suppername, string type,string receivopendate, string receivclosedate, int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters dynamicParameters = new DynamicParameters();
             string where = "";
             string sql = "";
@@ -140,6 +141,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage OutSourceReportExcelSearch(string wocode, string partcode, string partname, string partspec, string stepname, string suppername, string type, string receivopendate, string receivclosedate)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters dynamicParameters = new DynamicParameters();
             string where = "";
             string sql = "";
@@ -260,6 +262,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage GroupSalaryReportSearch(string wocode, string partcode, string partname, string partspec, string stepname, string groupcode,string username, string operopendate, string operclosedate, int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters dynamicParameters = new DynamicParameters();
             string where = "";
             string sql = "";
@@ -349,6 +352,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage GroupSalaryReportSearchUser(string id)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             DynamicParameters dynamicParameters = new DynamicParameters();
             try
@@ -380,6 +384,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage GroupSalaryReportExcelSearch(string wocode, string partcode, string partname, string partspec, string stepname, string groupcode, string username, string operopendate, string operclosedate)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters dynamicParameters = new DynamicParameters();
             string where = "";
             string sql = "";
@@ -486,6 +491,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage PeopleSalaryReportSearch(string wocode, string partcode, string partname, string partspec, string stepname, string groupcode, string reportname, string reportopendate, string reportclosedate, int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters dynamicParameters = new DynamicParameters();
             string where = "";
             string sql = "";
@@ -564,6 +570,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage PeopleSalaryReportExcelSearch(string wocode, string partcode, string partname, string partspec, string stepname, string groupcode, string reportname, string reportopendate, string reportclosedate)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters dynamicParameters = new DynamicParameters();
             string where = "";
             string sql = "";
@@ -660,6 +667,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
 		public static ToMessage DefectDetailsReportSearch(string wocode, string partcode, string partname, string partspec, string stepname, string defectcode,string defectname, string reportname, string reportopendate, string reportclosedate, int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters dynamicParameters = new DynamicParameters();
             string where = "";
             string sql = "";
@@ -750,6 +758,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage DefectDetailsReportExcelSearch(string wocode, string partcode, string partname, string partspec, string stepname, string defectcode, string defectname, string reportname, string reportopendate, string reportclosedate)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters dynamicParameters = new DynamicParameters();
             string where = "";
             string sql = "";
@@ -843,6 +852,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage QuaneryDefectReportSearch()
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             DynamicParameters dynamicParameters = new DynamicParameters();
             try
@@ -891,6 +901,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage MaintenanceDetailsReportSearch(string wocode, string partcode, string partname, string partspec, string stepname, string style, string defectname, string repairname, string repairopendate, string repairclosedate, int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters dynamicParameters = new DynamicParameters();
             string where = "";
             string sql = "";
@@ -988,6 +999,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage MaintenanceDetailsReportExcelSearch(string wocode, string partcode, string partname, string partspec, string stepname, string style, string defectname, string repairname, string repairopendate, string repairclosedate)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters dynamicParameters = new DynamicParameters();
             string where = "";
             string sql = "";
