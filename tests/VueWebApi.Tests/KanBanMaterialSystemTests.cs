@@ -367,5 +367,11 @@ public class KanBanMaterialSystemTests
         Ok(await api.Post("api/SystemSetting/SystemSopDelete?" + Api.Query(("id", (string)v2["id"]), ("filepath", (string)v2["file_path"]))));
         Assert.Equal(HttpStatusCode.NotFound, (await api.Http.GetAsync(url)).StatusCode);
         Assert.Equal(2, (int)(await Search(api, "SystemSetting/SystemSopSearch", ("search", part), ("prop", "id"), ("order", "asc")))["count"]);
+
+        Ok(await Upload(t2, "P001", "V9", "作业v9.pdf", "%PDF-1 v9"u8.ToArray()));
+        Ok(await Upload(t2, "P001", "V10", "作业v10.pdf", "%PDF-1 v10"u8.ToArray()));
+        Assert.Equal("V11", await MaxVersion(t2, "P001"));
+        Assert.Contains(Rows(await Search(api, "SystemSetting/SystemSopSearch", ("search", part), ("check", "Y"), ("prop", "id"), ("order", "asc"))),
+            x => (string)x["file_version"] == "V10" && (string)x["eqptype_name"] == "类型" + t2);
     }
 }

@@ -13,8 +13,8 @@ namespace VueWebApi.DLL.DAL
     public class SystemSettingDAL
     {
         /// <summary>
-        /// All methods write into this one shared static result object and return it, so concurrent
-        /// requests can overwrite each other's code, message and data before the caller reads them.
+        /// Each method builds and returns its own local result object, which hides this shared
+        /// static field, so concurrent requests do not overwrite each other's results.
         /// </summary>
         public static ToMessage mes = new ToMessage();
         public static DataTable dt;
@@ -29,6 +29,7 @@ namespace VueWebApi.DLL.DAL
         /// </summary>
         public static ToMessage EncodingRules(string rightname, string prefix, int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters param = new DynamicParameters();
             string strWhere = "";
             try
@@ -79,6 +80,7 @@ namespace VueWebApi.DLL.DAL
         /// </summary>
         public static ToMessage SaveEncodingRules(string rightcode, string rightname, string prefix, string filingdate, string incbit, string lm_user)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             List<object> sqlList = new List<object>();
             DynamicParameters param = new DynamicParameters();
@@ -165,12 +167,11 @@ namespace VueWebApi.DLL.DAL
         }
 
         /// <summary>
-        /// Builds the next number for the right through SeachEncode; the result replaces the shared
-        /// static result object.
+        /// Builds the next number for the right through SeachEncode and returns that result.
         /// </summary>
         public static ToMessage NewEncodingRules(string rightcode)
         {
-            mes = SeachEncode.EncodingSeach(rightcode);
+            ToMessage mes = SeachEncode.EncodingSeach(rightcode);
             return mes;
         }
 
@@ -181,6 +182,7 @@ namespace VueWebApi.DLL.DAL
         /// </summary>
         public static ToMessage SystemAnnouncementSearch(string wkspcode, string ancetitle, string ancecont, string cancel, string level, int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters param = new DynamicParameters();
             string strWhere = "";
             try
@@ -242,6 +244,7 @@ namespace VueWebApi.DLL.DAL
         /// </summary>
         public static ToMessage SystemAnnouncementAddUpdate(string id,DataTable dt, string ancetitle, string ancecont, string cancel, string level, string username, string opertype)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             DynamicParameters param = new DynamicParameters();
             List<object> sqlList = new List<object>();
@@ -347,6 +350,7 @@ namespace VueWebApi.DLL.DAL
         /// </summary>
         public static ToMessage SystemAnnouncementDelete(string id)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             List<object> sqlList = new List<object>();
             DynamicParameters param = new DynamicParameters();
@@ -391,6 +395,7 @@ namespace VueWebApi.DLL.DAL
         /// </summary>
         public static ToMessage SystemSopSearch(string search,string check, int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters param = new DynamicParameters();
             string strWhere = "";
             try
@@ -418,10 +423,10 @@ namespace VueWebApi.DLL.DAL
                 int totalCount = 0;
                 string selectSql = @"select AA.id,AA.partcode,AA.partname,AA.partspec,AA.eqptype_code,AA.eqptype_name,AA.filetype_code,AA.filetype_name,AA.file_name,AA.file_version,AA.file_path,
                             AA.username,AA.lm_date,AA.rn  from(
-                            select top 100  A.id,M.partcode,M.partname,M.partspec,A.eqptype_code,T.name as eqptype_name,A.filetype_code,
+                            select A.id,M.partcode,M.partname,M.partspec,A.eqptype_code,T.name as eqptype_name,A.filetype_code,
                             (case when A.filetype_code='P001' then '作业指导书' when A.filetype_code='P002' then '检验指导书' when A.filetype_code='P003' then '图纸'  end) as filetype_name,
                             A.file_name,A.file_version,A.file_path,U.username,A.lm_date,
-                            row_number() over(partition by A.materiel_code,A.filetype_code order by replace(A.file_version,'V','') desc) rn  
+                            row_number() over(partition by A.materiel_code,A.filetype_code order by try_cast(replace(A.file_version,'V','') as int) desc) rn  
                             from  TK_Sop_Matfile A
                             left  join TMateriel_Info M on A.materiel_code=M.partcode
                             left  join TEqpType T on A.eqptype_code=T.code
@@ -446,6 +451,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage SystemSopDeviceSearch()
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             try
             {
@@ -472,13 +478,14 @@ namespace VueWebApi.DLL.DAL
         /// </summary>
         public static ToMessage SystemSopMaxVersion(string devicetypecode,string filetypecode,string partcode)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             DynamicParameters param = new DynamicParameters();
             try
             {
-                // max runs over the version text, and the result is then added to an integer, so a
-                // non-numeric suffix makes the query fail and the catch returns code 300.
-                sql = @"select isnull(max(substring(file_version,charindex('V',file_version)+1,len(file_version)-charindex('V',file_version))),0)+1 as file_version    
+                // max runs over the version text converted to an integer, so a non-numeric suffix
+                // makes the query fail and the catch returns code 300.
+                sql = @"select isnull(max(cast(substring(file_version,charindex('V',file_version)+1,len(file_version)-charindex('V',file_version)) as int)),0)+1 as file_version    
                         from TK_Sop_Matfile where materiel_code=@partcode and eqptype_code=@devicetypecode and filetype_code=@filetypecode ";
                 param.Add("@devicetypecode", devicetypecode);
                 param.Add("@filetypecode", filetypecode);
@@ -514,6 +521,7 @@ namespace VueWebApi.DLL.DAL
         /// </summary>
         public static ToMessage SystemSopSava(string devicetypecode, string filetypecode, string partcode,string fileversion,string file_name,string defilename,string username,string strPath)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             List<object> sqlList = new List<object>();
             try
@@ -568,6 +576,7 @@ namespace VueWebApi.DLL.DAL
         /// </summary>
         public static ToMessage SystemSopDelete(string id,string filepath)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             List<object> sqlList = new List<object>();
             try
