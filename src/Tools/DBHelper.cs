@@ -111,8 +111,8 @@ namespace VueWebApi.Tools
             catch (Exception ex)
             {
                 LogHelper.WriteLog(ex);
-                // Failure returns 0, which callers cannot tell apart from a count of zero.
-                return 0;
+                // Failure is logged and rethrown, as in the parameterised overload.
+                throw ex;
             }
             finally
             {
