@@ -504,10 +504,9 @@ namespace VueWebApi.Tools
                     // method returns 0.
                     if (result != 0)
                     {
-                        // IDENT_CURRENT returns the last identity value generated for the named
-                        // table in any session and scope. It is not tied to the statement above.
-                        // The table name is bound as a parameter.
-                        result=conn.Query<int>("select ident_current(@table)", new { table = tableName }).Single();
+                        // @@IDENTITY returns the last identity value generated on this connection's
+                        // session, so inserts from other sessions do not affect it.
+                        result=conn.Query<int>("select @@identity").Single();
                     }
                 }
                 catch (Exception exp)
