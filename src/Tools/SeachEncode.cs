@@ -16,16 +16,20 @@ namespace VueWebApi.Tools
     {
         #region 动态编码
         /// <summary>
-        /// This one static ToMessage instance is shared by every call and overwritten each time, so
-        /// concurrent requests can read each other's code, Message and data.
+        /// This static ToMessage instance is not used by EncodingSeach, which builds its own result
+        /// for each call.
         /// </summary>
         public static ToMessage mes = new ToMessage();
+        private static readonly object encodeLock = new object();
         /// <summary>
         /// Builds the next number for one rule as prefix + date part + counter and returns both the
         /// full number and the counter in a two-item list.
         /// </summary>
         public static ToMessage EncodingSeach(string rightcode)
         {
+            ToMessage mes = new ToMessage();
+            lock (encodeLock)
+            {
             try
             {
                 // sqlone is reused: it first holds the rule query and later holds each update
@@ -56,8 +60,8 @@ namespace VueWebApi.Tools
                     // and returned as a 300 message.
                     if (int.Parse(value) > 0)
                     {
-                        // If filingdate matches none of the three labels, no case runs and the
-                        // response from the previous call is returned.
+                        // If filingdate matches none of the three labels, no case runs and an
+                        // empty response is returned.
                         switch (filingdate)
                         {
                             case "年月日":
@@ -122,7 +126,7 @@ namespace VueWebApi.Tools
                                 else
                                 {
                                     // mes.count is set only on failure, so a success keeps the
-                                    // count left over from an earlier call.
+                                    // default count.
                                     mes.code = "300";
                                     mes.count = 0;
                                     mes.Message = "失败!";
@@ -409,6 +413,7 @@ namespace VueWebApi.Tools
                 mes.count = 0;
                 mes.Message = e.Message;
                 mes.data = null;
+            }
             }
             return mes;
         }
