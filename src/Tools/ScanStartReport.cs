@@ -19,12 +19,13 @@ namespace VueWebApi.Tools
         public static ToMessage mes = new ToMessage();
         /// <summary>
         /// Scans a label for an in-house step ('Z') and decides whether the operator gets the start
-        /// dialog, the report dialog, or a refusal. The result goes in the shared mes object. code
+        /// dialog, the report dialog, or a refusal. The result goes in its own mes object. code
         /// "200" means go ahead and "300" means refused. count 0 opens the start dialog and count 1
         /// opens the report dialog.
         /// </summary>
         public static ToMessage ZZEncodingSeach(string ordercode, string stepcode)
         {
+            ToMessage mes = new ToMessage();
             string selectsql = "";
             string flwtype = "";
             string isbott = "";
@@ -496,6 +497,7 @@ namespace VueWebApi.Tools
         /// </summary>
         public static ToMessage WXEncodingSeach(string SelectType, string ordercode, string stepcode)
         {
+            ToMessage mes = new ToMessage();
             string selectsql = "";
             string flwtype = "";
             string isbott = "";

@@ -25,6 +25,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage OrganizationSearch(string orgCode,string orgName, string orgType,string userName,int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters param = new DynamicParameters();
             string strWhere = "";
             try
@@ -90,6 +91,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage PrentOrganization(string orgcode)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             DynamicParameters param = new DynamicParameters();
             string strWhere = "";
@@ -150,6 +152,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage AddUpdateOrganization(string organType,string organCode, string organName, string Operator,int supUnit,string RightCode,string numvalue, string operType)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             List<object> list = new List<object>();
             DynamicParameters param = new DynamicParameters();
@@ -226,6 +229,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage DeleteOrganization(int  orgid)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             int cnt = 0;
             DynamicParameters param = new DynamicParameters();
@@ -274,6 +278,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage UserSearch(string UserCode, string UserName, string StuOrg,string wagetype, string Enable,int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters param = new DynamicParameters();
             string strWhere = "";
             try
@@ -337,6 +342,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage UserOrganization()
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters param = new DynamicParameters();
             string strWhere = "";
             try
@@ -374,6 +380,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage UserGroup()
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters param = new DynamicParameters();
             try
             {
@@ -425,6 +432,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage AddUpdateUser(string UserId, string UserCode, string UserName, string Password,string Enable,string StuOrg,string groupcode,string wagetype, string Mobile,string Email,string Operator, string OperType)
         {
+            ToMessage mes = new ToMessage();
          
             DynamicParameters param = new DynamicParameters();
             try
@@ -515,6 +523,7 @@ namespace VueWebApi.DLL.DAL
         }
         public static ToMessage DeleteUser(int userid)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             List<object> list = new List<object>();
             DynamicParameters param = new DynamicParameters();
@@ -558,6 +567,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage UserAssociationRole(string usercode)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             DynamicParameters param = new DynamicParameters();
             List<TreeObejct> tree = new List<TreeObejct> { };
@@ -602,6 +612,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage SaveUserAssoctRole(string usercode,List<RoleUserSubmit> json)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             List<object> list = new List<object>();
             try
@@ -661,6 +672,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage ImportUserExcel(string username,string filesName)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             List<object> list = new List<object>();
             DataTable dt = new DataTable();
@@ -725,6 +737,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage UserGroupSearch(int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters param = new DynamicParameters();
             try
             {
@@ -750,6 +763,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage UserGroupAdd(List<StepDefect> json, string username)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             List<object> list = new List<object>();
             DynamicParameters param = new DynamicParameters();
@@ -801,6 +815,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage UserGroupDelete(string UserGrupCode)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             List<object> list = new List<object>();
             DynamicParameters param = new DynamicParameters();
@@ -851,6 +866,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage RoleTypeSearch(int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters param = new DynamicParameters();
             try
             {
@@ -876,6 +892,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage RoleTypeAdd(List<ObjectData> json)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             List<object> list = new List<object>();
             DynamicParameters param = new DynamicParameters();
@@ -926,6 +943,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage RoleTypeDelete(string roleTypeCode)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             List<object> list = new List<object>();
             try
@@ -965,6 +983,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage RoleTypeSelect()
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             try
             {
@@ -986,6 +1005,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage RoleSearch(string RoleCode, string RoleName,string RoleTypeCode, string CreateUser, int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters param = new DynamicParameters();
             string strWhere = "";
             try
@@ -1042,6 +1062,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage AddUpdateRole(string RoleId, string RoleCode, string RoleName, string RoleTypeCode, string description, string Usercode, string OperType)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters param = new DynamicParameters();
             try
             {
@@ -1122,6 +1143,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage DeleteRole(string RoleCode)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             List<object> list = new List<object>();
             try
@@ -1161,6 +1183,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage RoleAssociationUser(string rolecode,string usercode,string username,string orgcode,string isrole, int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters param = new DynamicParameters();
             string strWhere = "";
             try
@@ -1223,6 +1246,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage RoleAssociationUserTwo(string rolecode)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             DynamicParameters param = new DynamicParameters();
             List<TreeObejct> tree = new List<TreeObejct> { };
@@ -1248,6 +1272,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage SaveRoleAssoctUser(string rolecode, List<ObjectData> json)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             string strWhere = "";
             List<object> list = new List<object>();
@@ -1306,6 +1331,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage RoleAssociationRight(string rolecode, string type)
         {
+            ToMessage mes = new ToMessage();
             List<object> list = new List<object>();
             try
             {
@@ -1340,6 +1366,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage SaveUserAssoctRight(string rolecode,string usercode,List<TreeDM> json)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             List<object> list = new List<object>();
             try
@@ -1401,6 +1428,7 @@ namespace VueWebApi.DLL.DAL
         }
 
         public static ToMessage CurrentUnitSearch(string cuntUnitCode, string cuntUnitName, string unitAttr, string createUser, int startNum, int endNum, string prop, string order) {
+            ToMessage mes = new ToMessage();
             DynamicParameters param = new DynamicParameters();
             string strWhere = "";
             try
@@ -1469,6 +1497,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage AddUpdateCurrentUnit(string unitid, string unitcode, string unitname, string mtypecode, string btypecode, string htypecode, string person, string contact,string description, string usercode, string OperType)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters param = new DynamicParameters();
             try
             {
@@ -1557,6 +1586,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage DeleteCurrentUnit(string  unitcode)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             List<object> list = new List<object>();
             DynamicParameters param = new DynamicParameters();
@@ -1606,6 +1636,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage AnDengTypeSearch()
         {
+            ToMessage mes = new ToMessage();
             try
             {
                 int cnt = 0;
@@ -1631,6 +1662,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage AddUpdateAnDengType(List<ObjectData> json,string username)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             List<object> list = new List<object>();
             DynamicParameters param = new DynamicParameters();
@@ -1670,6 +1702,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage DeleteAnDengType(string andengtypecode)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             List<object> list = new List<object>();
             DynamicParameters param = new DynamicParameters();
@@ -1720,6 +1753,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage AnDengResponUserSearch(string wkshopcode,string calltypecode)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             DynamicParameters param = new DynamicParameters();
             try
@@ -1749,6 +1783,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage AnDengDialogResponUserSearch(string wkshopcode, string calltypecode)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             DynamicParameters param = new DynamicParameters();
             try
@@ -1791,6 +1826,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage AnDengDigoResponUserSeave(string wkshopcode, string calltypecode, string enable,string usercode, DataTable json)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             int mid = 0;
             List<object> list = new List<object>();
@@ -1851,6 +1887,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage AnDengResponUserCloseSeave(string wkshopcode, string calltypecode, string enable, string usercode)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             List<object> list = new List<object>();
             try
@@ -1887,6 +1924,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage AnDengResponUserDeleteSeave(string id,string ando_cogfigid)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             List<object> list = new List<object>();
             DynamicParameters param = new DynamicParameters();

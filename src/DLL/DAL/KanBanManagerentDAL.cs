@@ -15,8 +15,8 @@ using VueWebApi.DDKanBanModel;
 namespace VueWebApi.DLL.DAL
 {
     /// <summary>
-    /// Every method writes to the one static ToMessage and returns that same instance, so
-    /// concurrent requests share one result object.
+    /// Each method fills and returns its own ToMessage, so concurrent requests do not share one
+    /// result object.
     /// </summary>
     public class KanBanManagerentDAL
     {
@@ -33,6 +33,7 @@ namespace VueWebApi.DLL.DAL
         /// </summary>
         public static ToMessage ShopSearch()
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             string where = "";
             DynamicParameters p = new DynamicParameters();
@@ -61,6 +62,7 @@ namespace VueWebApi.DLL.DAL
         /// </summary>
         public static ToMessage LineSearchTopLeftData(string shopcode)
         {
+            ToMessage mes = new ToMessage();
             string sql0 = "";
             List<ShopTopLeft> listmodel = new List<ShopTopLeft>(); 
             
@@ -181,6 +183,7 @@ namespace VueWebApi.DLL.DAL
         /// </summary>
         public static ToMessage LineSearchBottomLeftData(string shopcode)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             DynamicParameters p = new DynamicParameters();
             // Split runs before the try block, so a null shopcode throws out of this method
@@ -224,6 +227,7 @@ namespace VueWebApi.DLL.DAL
         /// </summary>
         public static ToMessage LineSearchTopRightData(string shopcode)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             DynamicParameters p = new DynamicParameters();
             // Split runs outside the try block; a null shopcode throws to the caller.
@@ -268,6 +272,7 @@ namespace VueWebApi.DLL.DAL
         /// </summary>
         public static ToMessage LineSearchBottomRightData(string shopcode)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             DynamicParameters p = new DynamicParameters();
             // Split runs outside the try block; a null shopcode throws to the caller.
@@ -303,6 +308,7 @@ namespace VueWebApi.DLL.DAL
         /// </summary>
         public static ToMessage PurchaseLeftTop()
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             try
             {
@@ -330,6 +336,7 @@ namespace VueWebApi.DLL.DAL
         /// </summary>
         public static ToMessage PurchaseLeftBottom()
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             try
             {
@@ -355,6 +362,7 @@ namespace VueWebApi.DLL.DAL
         /// </summary>
         public static ToMessage PurchaseRight()
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             try
             {
@@ -379,6 +387,7 @@ namespace VueWebApi.DLL.DAL
         /// </summary>
         public static ToMessage WareHouseTopLeftData()
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             try
             {
@@ -405,6 +414,7 @@ namespace VueWebApi.DLL.DAL
         /// </summary>
         public static ToMessage WareHouseTopBottomData()
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             try
             {
@@ -429,6 +439,7 @@ namespace VueWebApi.DLL.DAL
         /// </summary>
         public static ToMessage WareHouseRightTopData()
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             try
             {
@@ -453,6 +464,7 @@ namespace VueWebApi.DLL.DAL
         /// </summary>
         public static ToMessage WareHouseRightBottomData()
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             try
             {
@@ -477,6 +489,7 @@ namespace VueWebApi.DLL.DAL
         /// </summary>
         public static ToMessage WkspReportNotice(string shopcode)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             DynamicParameters p = new DynamicParameters();
             try

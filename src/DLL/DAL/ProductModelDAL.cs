@@ -21,6 +21,7 @@ namespace VueWebApi.DLL.DAL
         //选择--物料
         public static Tools.ToMessage StockTypeSelect()
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
 
             string strsql = "";
             DataTable dt = new DataTable();
@@ -44,6 +45,7 @@ namespace VueWebApi.DLL.DAL
         //搜索
         public static Tools.ToMessage MaterialTypeSearch(string materialtypecode, string materialtypename, string stocktypecode, int startNum, int endNum, string prop, string order)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             DynamicParameters parameters = new DynamicParameters();
             string wh = "";
             try
@@ -92,6 +94,7 @@ namespace VueWebApi.DLL.DAL
         //新增、修改
         public static Tools.ToMessage AddUpdateMaterialType(string materialtypeid, string materialtypecode, string materialtypename,string stocktypecode, string username, string operType)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             DynamicParameters parameters = new DynamicParameters();
             try
             {
@@ -172,6 +175,7 @@ namespace VueWebApi.DLL.DAL
         //删除
         public static Tools.ToMessage DeleteMaterialType(string materialtypecode)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             string strsql = "";
             List<object> list = new List<object>();
             DynamicParameters parameters = new DynamicParameters();
@@ -224,6 +228,7 @@ namespace VueWebApi.DLL.DAL
         //搜索
         public static Tools.ToMessage UomSearch(int startNum, int endNum, string prop, string order)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             DynamicParameters parameters = new DynamicParameters();
             try
             {
@@ -250,6 +255,7 @@ namespace VueWebApi.DLL.DAL
         //批量新增
         public static Tools.ToMessage UomAdd(string username, List<Uom> json)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             string strsql = "";
             List<object> list = new List<object>();
             DynamicParameters parameters = new DynamicParameters();
@@ -302,6 +308,7 @@ namespace VueWebApi.DLL.DAL
         //删除
         public static Tools.ToMessage UomDelete(string uomcode)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             string strsql = "";
             int nCont = 0;
             DynamicParameters parameters = new DynamicParameters();
@@ -350,6 +357,7 @@ namespace VueWebApi.DLL.DAL
         //仓库类型选择
         public static Tools.ToMessage StockTypeSelectMaterialType(string stocktypecode)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             string strsql = "";
             DynamicParameters parameters = new DynamicParameters();
             try
@@ -373,6 +381,7 @@ namespace VueWebApi.DLL.DAL
         //单位选择
         public static Tools.ToMessage UomSelect()
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
 
             string strsql = "";
             DataTable dt = new DataTable();
@@ -399,6 +408,7 @@ namespace VueWebApi.DLL.DAL
         //查询主表条件
         public static Tools.ToMessage InventoryFileSelect(string partcode, string partname, string partspec, string stocktypecode, string materialtypecode, string storehousecode, int startNum, int endNum, string prop, string order)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             DynamicParameters parameters = new DynamicParameters();
             string wh = "";
             try
@@ -467,6 +477,7 @@ namespace VueWebApi.DLL.DAL
         //新增、修改
         public static Tools.ToMessage AddUpdateInventoryFile(string materialid, string materialcode, string materialname, string materialspec, string uomcode, string warehousecode, string stocktypecode, string materialtypecode, string minstockqty, string maxstockqty, string username, string operType)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             DynamicParameters parameters = new DynamicParameters();
             try
             {
@@ -560,6 +571,7 @@ namespace VueWebApi.DLL.DAL
         //删除
         public static Tools.ToMessage DeleteInventoryFile(string materialcode)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             string strsql = "";
             List<object> list = new List<object>();
             DynamicParameters parameters = new DynamicParameters();
@@ -654,6 +666,7 @@ namespace VueWebApi.DLL.DAL
         //查看选择框工艺路线搜索
         public static Tools.ToMessage InventoryFileAssociationRoute(string partcode)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             string strsql = "";
             DynamicParameters parameters = new DynamicParameters();
             List<MaterialRout> Mlist = new List<MaterialRout>();
@@ -697,6 +710,7 @@ namespace VueWebApi.DLL.DAL
         //产品关联工艺路线保存
         public static Tools.ToMessage SaveInventoryFile(string partcode,string defaultroute_code,string username, List<ObjectData> json)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             string strsql = "";
             List<object> list = new List<object>();
             try
@@ -754,6 +768,7 @@ namespace VueWebApi.DLL.DAL
         //查询主表条件
         public static Tools.ToMessage BoIventorySelect(string parentpartcode, string parentpartname, string parentpartspec, string parttype, string status, string version, string createusername, string createopendate, string createclosedate, int startNum, int endNum, string prop, string order)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             DynamicParameters parameters = new DynamicParameters();
             string wh = "";
             try
@@ -831,6 +846,7 @@ namespace VueWebApi.DLL.DAL
         //获取当前物料清单版本
         public static Tools.ToMessage MaterielDetailedVsion(string parentpartcode)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             string strsql = "";
             DynamicParameters parameters = new DynamicParameters();
             try
@@ -864,6 +880,7 @@ namespace VueWebApi.DLL.DAL
         //新增、修改
         public static Tools.ToMessage AddUpdateBoIventory(string bomid, string parentpartcode, string parentpartname, string parentpartspec, string status, string uomcode, string quantity, string startdate, string version,string username, string opertype,List<BomSub> objs)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             string strsql = "";
             List<object> list = new List<object>();
             DynamicParameters parameters = new DynamicParameters();
@@ -943,6 +960,7 @@ namespace VueWebApi.DLL.DAL
         //查看选择详细标签搜索
         public static Tools.ToMessage BoIventorySelectView(string bomid)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             string strsql = "";
             DynamicParameters parameters = new DynamicParameters();
             try
@@ -982,6 +1000,7 @@ namespace VueWebApi.DLL.DAL
         //删除
         public static Tools.ToMessage DeleteBoIventory(string bomid)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             string strsql = "";
             List<object> list = new List<object>();
             DynamicParameters parameters = new DynamicParameters();
@@ -1038,6 +1057,7 @@ namespace VueWebApi.DLL.DAL
         //搜索条件
         public static Tools.ToMessage RouteSearch(string routecode, string routename, string description, string createuser, int startNum, int endNum, string prop, string order)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             DynamicParameters parameters = new DynamicParameters();
             string wh = "";
             try
@@ -1089,6 +1109,7 @@ namespace VueWebApi.DLL.DAL
         //查看编辑获取主表、子表
         public static Tools.ToMessage ViewRoute(string routecode)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
 
             string strsql = "";
             DynamicParameters parameters = new DynamicParameters();
@@ -1131,6 +1152,7 @@ namespace VueWebApi.DLL.DAL
         //新增、修改
         public static Tools.ToMessage AddUpdateRoute(string id, string opertype, string username, RoutEdit json)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             string strsql = "";
             DynamicParameters parameters = new DynamicParameters();
             List<object> list = new List<object>();
@@ -1235,6 +1257,7 @@ namespace VueWebApi.DLL.DAL
         //删除
         public static Tools.ToMessage DeleteRoute(string routecode)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             string strsql = "";
             List<object> list = new List<object>();
             DynamicParameters parameters = new DynamicParameters();
@@ -1302,6 +1325,7 @@ namespace VueWebApi.DLL.DAL
         //选择
         public static Tools.ToMessage StepSelect()
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             string strsql = "";
             try
             {
@@ -1323,6 +1347,7 @@ namespace VueWebApi.DLL.DAL
         //搜索条件
         public static Tools.ToMessage StepSearch(string stepcode,string stepname,string enable,string steptypecode,string createuser, int startNum, int endNum, string prop, string order)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             DynamicParameters parameters = new DynamicParameters();
             string wh = "";
             try
@@ -1379,6 +1404,7 @@ namespace VueWebApi.DLL.DAL
         //新增、修改
         public static Tools.ToMessage AddUpdateStep(string stepid, string stepcode, string stepname, string steptypecode, string enable, string description, string username, string operType)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             DynamicParameters parameters = new DynamicParameters();
             List<object> list = new List<object>();
             string strsql = "";
@@ -1500,6 +1526,7 @@ namespace VueWebApi.DLL.DAL
         //删除
         public static Tools.ToMessage DeleteStep(string stepcode)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             string strsql = "";
             List<object> list = new List<object>();
             DynamicParameters parameters = new DynamicParameters();
@@ -1556,6 +1583,7 @@ namespace VueWebApi.DLL.DAL
         //查看选择框工序搜索
         public static Tools.ToMessage StepAssociationEqp(string stepcode)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             string strsql = "";
             DynamicParameters parameters = new DynamicParameters();
             List<StepEqp> Mlist = new List<StepEqp>();
@@ -1648,6 +1676,7 @@ namespace VueWebApi.DLL.DAL
         //工序关联设备或部外保存
         public static Tools.ToMessage SaveStepAssociationEqp(string stepcode,string username, List<ObjectData> json)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             string strsql = "";
             List<object> list = new List<object>();
             try
@@ -1702,6 +1731,7 @@ namespace VueWebApi.DLL.DAL
         //查看选择框不良关联
         public static Tools.ToMessage StepAssociationDefect(string stepcode)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             string strsql = "";
             DynamicParameters parameters = new DynamicParameters();
             List<StepDefect> Mlist = new List<StepDefect>();
@@ -1737,6 +1767,7 @@ namespace VueWebApi.DLL.DAL
         //保存工序关联的不良
         public static Tools.ToMessage SaveStepAssociationDefect(string stepcode,string username, List<ObjectData> json)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             string strsql = "";
             List<object> list = new List<object>();
             try
@@ -1794,6 +1825,7 @@ namespace VueWebApi.DLL.DAL
         //物料选择框
         public static Tools.ToMessage PartSelect()
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
 
             string strsql = "";
             DataTable dt = new DataTable();
@@ -1823,6 +1855,7 @@ namespace VueWebApi.DLL.DAL
         //物料选择框关联的工艺路线
         public static Tools.ToMessage PartSelectRpute(string partcode)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             string strsql = "";
             DynamicParameters parameters = new DynamicParameters();
             try
@@ -1849,6 +1882,7 @@ namespace VueWebApi.DLL.DAL
         //工艺路线选择框关联的工序
         public static Tools.ToMessage RouteSelectStep(string routecode)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             string strsql = "";
             DynamicParameters parameters = new DynamicParameters();
             try
@@ -1875,6 +1909,7 @@ namespace VueWebApi.DLL.DAL
         //工序选择框
         public static Tools.ToMessage StepSelectEqp(string stepcode)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             string strsql = "";
             DynamicParameters parameters = new DynamicParameters();
             try
@@ -1899,6 +1934,7 @@ namespace VueWebApi.DLL.DAL
         }
         public static Tools.ToMessage StepSelectEqpList(string partcode, string routecode, string stepcode,string steptype, int startNum, int endNum, string prop, string order)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             DynamicParameters parameters = new DynamicParameters();
             string wh = "";
             string strsql = "";
@@ -1959,6 +1995,7 @@ namespace VueWebApi.DLL.DAL
         //主表搜索
         public static Tools.ToMessage BeatRateSearch(string partcode, string routecode, string stepcode,string eqpcode,int startNum, int endNum, string prop, string order)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             DynamicParameters parameters = new DynamicParameters();
             string wh = "";
             try
@@ -2031,6 +2068,7 @@ namespace VueWebApi.DLL.DAL
         //保存
         public static Tools.ToMessage SaveBeatRate(string partcode,string routecode, string stepcode, string eqpcode,string wkshopcode, string eqp_value, string stand_value, string cavity_qty, string unprice,string username)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             string strsql = "";
             List<object> list = new List<object>();
             DynamicParameters parameters = new DynamicParameters();
@@ -2084,6 +2122,7 @@ namespace VueWebApi.DLL.DAL
         //删除
         public static Tools.ToMessage DeleteBeatRate(string partcode, string routecode, string stepcode, string eqpcode)
         {
+            Tools.ToMessage mes = new Tools.ToMessage();
             string strsql = "";
             List<object> list = new List<object>();
             DynamicParameters parameters = new DynamicParameters();

@@ -27,6 +27,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage MesOrderStepSearch(string orderstepqrcode, int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             string temporder = "";
 
@@ -140,6 +141,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage MesOrderWxStepSearch(string orderstepqrcode, int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             string temporder = "";
 
@@ -254,6 +256,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage MesOrderNgStepSearch(string orderstepqrcode, int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             string temporder = "";
 
@@ -362,6 +365,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage MesOrderNgSubStepSearch(string orderstepqrcode)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             string temporder = "";
 
@@ -509,6 +513,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage MesOrderStepStart(string OperType, string SelectType, string orderstepqrcode)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             string temporder = "";
 
@@ -579,6 +584,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage MesOrderStepStartSelectEqp(string orderstepqrcode)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             string ordercode = "";
             string stepcode = "";
@@ -640,6 +646,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage MesOrderStepReportSelectUserGroup()
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             try
             {
@@ -669,6 +676,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage MesOrderGroupSelectUser(string usergroupcode)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
 
             DynamicParameters parameter = new DynamicParameters();
@@ -698,6 +706,7 @@ namespace VueWebApi.DLL.DAL
         }
         public static ToMessage MesOrderSelectUser(string usercode)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
 
             string temporder = "";
@@ -741,6 +750,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage MesOrderStepSelectWX(string orderstepqrcode)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             string ordercode = "";
             string stepcode = "";
@@ -803,6 +813,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage MesOrderStepSelectCause(string orderstepqrcode)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             string ordercode = "";
             string stepcode = "";
@@ -861,6 +872,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage SavaMesOrderStepStart(string mesordercode, string partcode, string stepseq, string stepcode, string eqpcode, string taskqty, string startqty, string username)
         {
+            ToMessage mes = new ToMessage();
             string sql = "";
             List<object> list_cmd = new List<object>();
             DynamicParameters parameter = new DynamicParameters();

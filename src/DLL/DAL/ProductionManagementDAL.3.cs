@@ -18,6 +18,7 @@ namespace VueWebApi.DLL.DAL
         public static ToMessage SavaMesOrderStepReport(string mesordercode, string partcode, string stepseq, string stepcode, string eqpcode, string usergroupcode,
            string reportuser, string taskqty, string startqty, string reportqty, string ngqty, string badcode,string remarks,string username)
         {    
+            ToMessage mes = new ToMessage();
             string sqlStr = "";
             string[] saleuser = new string[] { };
             // Stays empty unless defect codes are split below, so the defect loops can run without
@@ -199,6 +200,7 @@ namespace VueWebApi.DLL.DAL
         public static ToMessage SavaMesOrderStepOut(string mesordercode, string partcode, string stepseq, string stepcode, string wxcode, 
             string outuser, string taskqty, string fqty,string username)
         {
+            ToMessage mes = new ToMessage();
             // Dispatch to an outside processor: this adds to or creates the 'F' header and always
             // writes a sub row.
             string sqlStr = "";
@@ -305,6 +307,7 @@ namespace VueWebApi.DLL.DAL
         public static ToMessage SavaMesOrderStepIn(string mesordercode, string partcode, string stepseq, string stepcode, string wxcode,
             string inuser, string taskqty, string sqty,string ngqty,string badcode,string remarks, string username)
         {
+            ToMessage mes = new ToMessage();
             // Receipt from an outside processor: it is checked against what was dispatched before
             // anything is written.
             string sqlStr = "";
@@ -509,6 +512,7 @@ namespace VueWebApi.DLL.DAL
         //工序不良返工
         public static ToMessage EditOrderNgStepSeave(ReportDefectHandle json, string username)
         {
+            ToMessage mes = new ToMessage();
             string sqlStr = "";
             string[] saleuser = new string[] { };
 

@@ -21,6 +21,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage MesOrderStepCheckSearch(string orderstepqrcode)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             string wo_code = "";
             string step_code = "";
@@ -106,6 +107,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage MesOrderStepCheckSelect()
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             DynamicParameters dp = new DynamicParameters();
             try
@@ -137,6 +139,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage MesOrderStepCheckItemList(string checkstandcode)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             DynamicParameters dp = new DynamicParameters();
             try
@@ -174,6 +177,7 @@ namespace VueWebApi.DLL.DAL
             string stepcode, string checkstanedcode, string checkusercode, string checktypecode,
             string checkresult, string checkdescr, string checkqty,string username, List<StepCheck> json)
         {
+            ToMessage mes = new ToMessage();
             string strSql = "";
             string[] partNumber= new string[] { };
             string[] days= new string[] { };
@@ -289,6 +293,7 @@ namespace VueWebApi.DLL.DAL
             string partspec, string reportuser, string reportdateopendate, string reportdateclosedate,
             int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             int count = 0;
             DynamicParameters dp = new DynamicParameters();
             string sqltemp = "";
@@ -397,6 +402,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage MesOrderStepUpdateSeave(string username,List<UpdateProductReport> json)
         {
+            ToMessage mes = new ToMessage();
             bool flag;
             string strSql = "";
             List<object> parms = new List<object>();
@@ -670,6 +676,7 @@ namespace VueWebApi.DLL.DAL
         //保存审核事务
         public static ToMessage MesOrderStepVerifySeave(string username,List<UpdateProductReport> json)
         {
+            ToMessage mes = new ToMessage();
             bool flag;
             string strSql = "";
             List<object> parms = new List<object>();

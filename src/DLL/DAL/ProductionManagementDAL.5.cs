@@ -22,6 +22,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage MesOrderStepNoVerifySeave(string username, List<UpdateProductReport> json)
         {
+            ToMessage mes = new ToMessage();
             string sqlexec = "";
             List<object> list_sql = new List<object>();
             try
@@ -81,6 +82,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage MesOrderStepDeleteSeave(string username, List<UpdateProductReport> json)
         {
+            ToMessage mes = new ToMessage();
             string sqlexec = "";
             string[] stepid = new string[0];
             List<object> list_sql = new List<object>();
@@ -181,6 +183,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage MesOrderBitchClosedSearch(string mesorderstus, string mesordercode, string sourceorder, string ordertype, string partcode, string partname, string partspec, int startNum, string creatuser, string createdate, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters sqlpar = new DynamicParameters();
             string join = "";
             try
@@ -274,6 +277,7 @@ namespace VueWebApi.DLL.DAL
         }
         public static ToMessage MesOrderBitchClosedSeave(string username,  DataTable dt)
         {
+            ToMessage mes = new ToMessage();
             //保存语句
             string sqlexec = "";
             List<object> list_sql = new List<object>();
@@ -321,6 +325,7 @@ namespace VueWebApi.DLL.DAL
         }
         public static ToMessage MesOrderBitchAntiClosedSeave(string username,  DataTable dt)
         {
+            ToMessage mes = new ToMessage();
             //保存语句
             string sqlexec = "";
             List<object> list_sql = new List<object>();
@@ -369,6 +374,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage CapacityPlanningSearch(string workshop, string devicetype, string stustype, int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters sqlpar = new DynamicParameters();
             string sqlwhere = "";
             try
@@ -454,13 +460,13 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage CapacityPlanSubmit(string type, string captplanid, string wkshopcode, string capunitcode, string capsetupcode, string captplantype, string username)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters sqlpar = new DynamicParameters();
 
             try
             {
                 // type must be exactly "Add" or "Update" and is case-sensitive. Any other value
-                // runs no SQL and returns the shared message object with whatever values it
-                // already held.
+                // runs no SQL and returns an empty message object.
                 if (type=="Add")
                 {
                     string str_sql = @"insert into TWkm_capac_plan(wkshop, eqp_typecode, wkshift_code, enable, lm_user, lm_date,classtype) 
@@ -531,6 +537,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage CapacityPlanningCalendar(string captplanid)
         {
+            ToMessage mes = new ToMessage();
             string sqlexec = "";
             DynamicParameters sqlpar = new DynamicParameters();
             List<CapaPlan> calist = new List<CapaPlan>();
@@ -568,6 +575,7 @@ namespace VueWebApi.DLL.DAL
 
         public static ToMessage CapacityPlanningOnclickSelect(string captplanid, string datetime)
         {
+            ToMessage mes = new ToMessage();
             string sqlexec = "";
             DynamicParameters sqlpar = new DynamicParameters();
             List<CapacityPlanSect> catlist = new List<CapacityPlanSect>();

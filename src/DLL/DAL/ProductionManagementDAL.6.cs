@@ -23,6 +23,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage CapacityPlanningGivePlanSubmit(string captplanid, string wkshopcode, string capunitcode, string capsetupcode, string captplantype, List<CapaPlan> objs, string type, string username)
         {
+            ToMessage mes = new ToMessage();
             string sqlStr = "";
             List<object> lstCommand = new List<object>();
             var param = new DynamicParameters();
@@ -224,6 +225,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage AdvancedSchedulingSearch(string workshop, string wocode, string partcode, string partname, int startNum, int endNum, string prop, string order)
         {
+            ToMessage mes = new ToMessage();
             var param = new DynamicParameters();
             string where = "";
 

@@ -23,6 +23,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage SubmitAlreadyScheduling(string username, string wocode, string botprocecode, List<AlreadyScheduling> objs)
         {
+            ToMessage mes = new ToMessage();
             string psql = "";
             List<Object> list = new List<Object>();
             DynamicParameters param = new DynamicParameters();

@@ -43,6 +43,7 @@ namespace VueWebApi.DLL.DAL
                                       int startNum, String paydatestartdate, String paydateenddate,
                                       String paydatestartdate1, String paydateenddate2, String creatuser, int endNum, String prop, String order)
         {
+            ToMessage mes = new ToMessage();
 
             DynamicParameters parameters = new DynamicParameters();
             String sqlwhere = "";
@@ -134,6 +135,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage MarkSaveErpOrder(string erporderid, string erpordercode, string partcode, string wkshopcode, string warehousecode,string erpqty, string markqty, string ordernum, string relse_qty, String username)
         {
+            ToMessage mes = new ToMessage();
             string strsql = "";
             List<object> list = new List<object>();
             DynamicParameters parameters = new DynamicParameters();
@@ -221,6 +223,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage ClosedErpOrder(string erporderid, string erpordercode, String username)
         {
+            ToMessage mes = new ToMessage();
             string strsql = "";
             List<object> list = new List<object>();
             DynamicParameters parameters = new DynamicParameters();
@@ -284,6 +287,7 @@ namespace VueWebApi.DLL.DAL
         public static ToMessage MesOrderSearch(String mesorderstus, String mesordercode,String sourceorder, String ordertype, String partcode,
                             String partname, String partspec, int startNum,  String creatuser, String createdate, int endNum, String prop, String order)
         {
+            ToMessage mes = new ToMessage();
             DynamicParameters parameters = new DynamicParameters();
             String sqlwhere = "";
             try
@@ -373,6 +377,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage PartSelectRoute(String partcode)
         {
+            ToMessage mes = new ToMessage();
             String strsql = "";
             DynamicParameters parameters = new DynamicParameters();
             try
@@ -404,6 +409,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage RouteSelectWkshop(String partcode,String routecode)
         {
+            ToMessage mes = new ToMessage();
             String strsql = "";
             DynamicParameters parameters = new DynamicParameters();
             try
@@ -439,6 +445,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage SelectRouteStep(String routecode)
         {
+            ToMessage mes = new ToMessage();
             String strsql = "";
             DynamicParameters parameters = new DynamicParameters();
             try
@@ -482,6 +489,7 @@ namespace VueWebApi.DLL.DAL
                                             string routecode, string wkshopcode, string planstartdate, string planenddate,
                                             string orderlev, String username, String opertype)
         {
+            ToMessage mes = new ToMessage();
             String strsql = "";
             DynamicParameters parameters = new DynamicParameters();
             List<object> list = new List<object>();
@@ -581,6 +589,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage DeleteMesOrder(String souceid, String wocode, String m_po ,String orderqty)
         {
+            ToMessage mes = new ToMessage();
             String strsql = "";
             DynamicParameters parameters = new DynamicParameters();
             List<object> list = new List<object>();
@@ -659,6 +668,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage ClosedMesOrder(String username, String wocode, String m_po)
         {
+            ToMessage mes = new ToMessage();
             String strsql = "";
             DynamicParameters parameters = new DynamicParameters();
             List<object> list = new List<object>();
@@ -702,6 +712,7 @@ namespace VueWebApi.DLL.DAL
         /// <returns></returns>
         public static ToMessage SearchWorkStep(String wo_code)
         {
+            ToMessage mes = new ToMessage();
             String strsql = "";
             DynamicParameters parameters = new DynamicParameters();
             try
