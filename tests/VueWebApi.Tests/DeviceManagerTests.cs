@@ -442,6 +442,8 @@ public class DeviceManagerTests
         Assert.Equal("保养单号", sheet[0][0]);
         Assert.Contains(sheet, r => r[0] == (string)ng["bywo"] && r[2] == devices[1] && r[6] == "month");
         Assert.Equal(items, sheet.Skip(1).Select(r => r[Array.IndexOf(sheet[0], "保养部位编码")]).OrderBy(c => c));
+        var both = await Dev.Workbook(api, await api.Get("api/DeviceManager/DeviceRepairTakeOutExcel?" + Api.Query(("wkshopcode", ws))));
+        Assert.Equal(2, both.Count(r => r[1] == "组织" + ws)); // the one workshop, on each maintenance
     }
 
     [Fact]

@@ -182,6 +182,7 @@ public class QualityReportTests
         Assert.Equal(new[] { s.I1 + ":尺寸:OK", s.I2 + ":外观:NG" }, items.OrderBy(i => (int)i["checkitem_seq"]).Select(i => $"{i["checkitem_code"]}:{i["checkitem_name"]}:{i["check_result"]}"));
 
         var sheet = await Export(api, Q + "StepCheckTableOutExcel", ("wocode", s.Wo), ("partname", "零件"));
+        Assert.Equal(2, sheet.Count(r => r["检验人员"] != "")); // one inspector, on each of the two records
         Same(new[] { s.I1 + ":OK", s.I1 + ":OK", s.I2 + ":NG", s.I2 + ":OK" }, sheet.Select(r => r["检验项目编码"] + ":" + r["检验项目结果"]));
         Assert.Equal(new[] { s.Wo }, sheet.Select(r => r["工单号"]).Where(c => c != ""));
         Same(new[] { "完工检验", "首检" }, sheet.Select(r => r["检验类型"]).Where(c => c != ""));

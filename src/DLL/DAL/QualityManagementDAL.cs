@@ -847,13 +847,13 @@ namespace VueWebApi.DLL.DAL
                             ROW_NUMBER() OVER (PARTITION BY A.checkstaned_code ORDER BY B.checkitem_code) = 1 THEN T.name
                             ELSE ''END AS '标准名称',
                             CASE WHEN
-                            ROW_NUMBER() OVER (PARTITION BY A.check_user ORDER BY B.checkitem_code) = 1 THEN U.username
+                            ROW_NUMBER() OVER (PARTITION BY A.id ORDER BY B.checkitem_code) = 1 THEN U.username
                             ELSE ''END AS '检验人员',
 	                        CASE WHEN
                             ROW_NUMBER() OVER (PARTITION BY A.check_typename ORDER BY B.checkitem_code) = 1 THEN A.check_typename
                             ELSE ''END AS '检验类型',
 	                        CASE WHEN
-                            ROW_NUMBER() OVER (PARTITION BY A.check_result ORDER BY B.checkitem_code) = 1 THEN A.check_result
+                            ROW_NUMBER() OVER (PARTITION BY A.id ORDER BY B.checkitem_code) = 1 THEN A.check_result
                             ELSE ''END AS '检验结果',
 	                        CASE WHEN
                             ROW_NUMBER() OVER (PARTITION BY A.check_descr ORDER BY B.checkitem_code) = 1 THEN A.check_descr
