@@ -206,7 +206,7 @@ namespace VueWebApi.Controllers
             int MaxContentLength = 1024 * 4000;   //设置文件大小为4M   
             string AllowFileExtensions = ".xls,.xlsx"; //设置文件类型  
 
-            if (!((IList<string>)AllowFileExtensions.Split(',')).Contains(fileExtension))
+            if (!((IList<string>)AllowFileExtensions.Split(',')).Contains(fileExtension.ToLower()))
             {
                 mes.code = "300"; mes.Message = "文件类型不对，只能导入xls和xlsx格式的文件！";
                 return TJson.toJson(mes);
