@@ -1493,7 +1493,7 @@ GO
 
 /* -------------------------------------------------------------------------------------
    PROCEDURE h_p_IFCLD_MesReportDefectHandleSelect
-   Caller: ProductionManagementDAL.2.cs:460-465  MesOrderNgSubStepSearch(orderstepqrcode)
+   Caller: ProductionManagementDAL.StepScan.cs  MesOrderNgSubStepSearch(orderstepqrcode)
            DapperHelper.selectProcedure("h_p_IFCLD_MesReportDefectHandleSelect",
                  parameters "@ordercode" = work order code, "@stepcode" = step code)
    Purpose ("获取再制作工单信息", defect handling / rework of a scanned order step):
@@ -1501,7 +1501,7 @@ GO
            handled) quantity, together with their defect codes, so the operator can enter
            repair_qty / bad_qty for each line.  The result is sent to the client as "data2"
            and comes back unchanged (plus the entered quantities) as ReportDefectHandle.Data to
-           ProductionManagementDAL.3.cs:511 EditOrderNgStepSeave, which reads per row:
+           ProductionManagementDAL.StepReport.cs EditOrderNgStepSeave, which reads per row:
              STYLE        'Z' = in-house report line (TK_Wrk_Record/TK_Wrk_RecordSub style 'B')
                           'S' = outsourcing receipt line (TK_Wrk_OutRecord/TK_Wrk_OutRecordSub style 'S')
              ID           header id: TK_Wrk_Record.id / TK_Wrk_OutRecord.id
@@ -1606,8 +1606,8 @@ GO
 
 /* -------------------------------------------------------------------------------------
    SEED ROWS
-   TBas_wkshift_info (shift schemes) is read by ProductionManagementDAL.5.cs:412/585/602 and
-   ProductionManagementDAL.6.cs:468-471 (capacity plan calendar, advanced scheduling), but no
+   TBas_wkshift_info (shift schemes) is read by ProductionManagementDAL.ReportUndoCloseAndCapacity.cs and
+   ProductionManagementDAL.PlanAndScheduling.cs (capacity plan calendar, advanced scheduling), but no
    code anywhere in src/ inserts into it, and capacity planning cannot offer any shift without
    rows.  Two plain shift schemes so the screens work on a fresh database (drop if the team
    provides shift data elsewhere).  wktmeN_start are time-of-day texts 'HH:mm'.
