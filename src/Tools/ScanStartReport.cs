@@ -16,7 +16,6 @@ namespace VueWebApi.Tools
     public class ScanStartReport
     {
 
-        public static ToMessage mes = new ToMessage();
         /// <summary>
         /// Scans a label for an in-house step ('Z') and decides whether the operator gets the start
         /// dialog, the report dialog, or a refusal. The result goes in its own mes object. code

@@ -15,11 +15,6 @@ namespace VueWebApi.Tools
     public class SeachEncode
     {
         #region 动态编码
-        /// <summary>
-        /// This static ToMessage instance is not used by EncodingSeach, which builds its own result
-        /// for each call.
-        /// </summary>
-        public static ToMessage mes = new ToMessage();
         private static readonly object encodeLock = new object();
         /// <summary>
         /// Builds the next number for one rule as prefix + date part + counter and returns both the

@@ -20,7 +20,6 @@ namespace VueWebApi.DLL.DAL
         public static bool res;
 
         public static SqlParameter[] parameters;
-        public static ToMessage mes = new ToMessage();
         public static string strProcName = "";
         public static List<SqlParameter> listStr = new List<SqlParameter>();
 

@@ -15,7 +15,6 @@ namespace VueWebApi.DLL.DAL
     /// </summary>
     public class BasicSettingDAL
     {
-        public static ToMessage mes = new ToMessage();
         public static DataTable dt;
         public static string strProcName = "";
         public static List<SqlParameter> listStr = new List<SqlParameter>();

@@ -12,7 +12,6 @@ namespace VueWebApi.DLL.DAL
 {
     public class DeviceManagerDAL
     {
-        public static ToMessage mes = new ToMessage();
         public static string strProcName = "";
         public static DataTable dt;
         public static bool res;

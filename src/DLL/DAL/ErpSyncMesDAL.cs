@@ -12,11 +12,6 @@ namespace VueWebApi.DLL.DAL
     public class ErpSyncMesDAL
     {
         /// <summary>
-        /// This static ToMessage is kept as it was; each method fills and returns its own reply,
-        /// so a returned reference does not change when another sync runs.
-        /// </summary>
-        public static ToMessage mes = new ToMessage();
-        /// <summary>
         /// 单位信息同步
         /// </summary>
         /// <returns></returns>

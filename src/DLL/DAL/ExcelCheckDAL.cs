@@ -12,11 +12,6 @@ namespace VueWebApi.DLL.DAL
     public class ExcelCheckDAL
     {
         /// <summary>
-        /// This static ToMessage is not returned by the methods below. ExcelCheck and ExcelImportSubmit
-        /// each build their own reply per call and set only its code and Message.
-        /// </summary>
-        public static ToMessage mes = new ToMessage();
-        /// <summary>
         /// 导入模板编码检查
         /// </summary>
         /// <returns></returns>

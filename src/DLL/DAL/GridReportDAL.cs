@@ -10,8 +10,8 @@ namespace VueWebApi.DLL.DAL
 {
     /// <summary>
     /// Loads the production task steps of one work order for printing. dt, res, parameters,
-    /// strProcName, listStr and the static mes are shared across all requests; these queries read
-    /// only their own locals.
+    /// strProcName and listStr are shared across all requests; these queries read only their own
+    /// locals.
     /// </summary>
     public class GridReportDAL
     {
@@ -20,8 +20,6 @@ namespace VueWebApi.DLL.DAL
         public static SqlParameter[] parameters;
         public static string strProcName = "";
         public static List<SqlParameter> listStr = new List<SqlParameter>();
-        public static ToMessage mes = new ToMessage();
-        public static GridMessage gidmes = new GridMessage();
         /// <summary>
         /// Fills a local gidmes and mes, so each request gets its own reply objects and its own
         /// recordset reference.
@@ -70,8 +68,6 @@ namespace VueWebApi.DLL.DAL
         {
             string strsql = "";
             DynamicParameters myparameter = new DynamicParameters();
-            // This local PrintMessage hides the static mes, so this method never touches the
-            // shared reply object.
             PrintMessage mes = new PrintMessage();
             strsql = "select A.seq,A.wo_code,P.partcode,P.partname,P.partspec,R.name as routename,M.plan_qty as orderqty,@username as lm_user,@createdate as lm_date,\r\n                        B.stepcode,B.stepname,A.plan_qty,(case when A.good_qty=0 then '' end) as good_qty,(case when A.ng_qty=0 then '' end) as ng_qty,A.wo_code+';'+B.stepcode as stepqrcode    \r\n                        from TK_Wrk_Step A\r\n                        left join TK_Wrk_Man M on A.wo_code=M.wo_code\r\n                        left join TFlw_Rout R on A.route_code=R.code\r\n                        left join TMateriel_Info P on M.materiel_code=P.partcode\r\n                        left join TStep B on A.step_code=B.stepcode\r\n                        where A.wo_code=@mesordercode ";
             myparameter.Add("@username", username);

@@ -22,7 +22,6 @@ namespace VueWebApi.DLL.DAL
     {
         public static DataTable dt;
         public static bool res = new bool();
-        public static ToMessage mes = new ToMessage();
         public static SqlParameter[] parameters;
         public static string strProcName = "";
         public static List<SqlParameter> listStr = new List<SqlParameter>();

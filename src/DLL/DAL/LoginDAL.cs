@@ -13,7 +13,6 @@ namespace VueWebApi.DLL.DAL
 {
     public class LoginDAL
     {
-        public static ToMessage mes = new ToMessage();
         public static string strProcName = "";
         public static DataTable dt;
         public static bool res;

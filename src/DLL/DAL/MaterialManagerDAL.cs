@@ -25,11 +25,6 @@ namespace VueWebApi.DLL.DAL
         public static System.Data.DataTable dt;
         public static bool res;
         public static SqlParameter[] parameters;
-        /// <summary>
-        /// Each method declares its own local ToMessage that hides this field, and each branch sets
-        /// code, Message and data itself.
-        /// </summary>
-        public static VueWebApi.Tools.ToMessage mes = new VueWebApi.Tools.ToMessage();
         public static string strProcName = "";
         public static List<SqlParameter> listStr = new List<SqlParameter>();
 

@@ -13,7 +13,6 @@ namespace VueWebApi.DLL.DAL
         public static DataTable dt;
         public static bool res;
         public static SqlParameter[] parameters;
-        public static Tools.ToMessage mes = new Tools.ToMessage();
         public static string strProcName = "";
         public static List<SqlParameter> listStr = new List<SqlParameter>();
 

@@ -19,7 +19,6 @@ namespace VueWebApi.DLL.DAL
         public static DataTable dt = new DataTable();
         public static bool res;
         public static SqlParameter[] parameters;
-        public static ToMessage mes = new ToMessage();
 
         /// <summary>
         /// 编辑工单管理--ERP订单查询

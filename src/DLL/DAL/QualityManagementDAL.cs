@@ -12,7 +12,6 @@ namespace VueWebApi.DLL.DAL
     public class QualityManagementDAL
     {
         public static DataTable dt;
-        public static ToMessage mes = new ToMessage();
         public static string strProcName = "";
         public static bool res;
         public static SqlParameter[] parameters;

@@ -12,7 +12,6 @@ namespace VueWebApi.DLL.DAL
 {
     public class ReportManagerDAL
     {
-        public static ToMessage mes = new ToMessage();
         public static string strProcName = "";//存储过程.用来区分权限
         public static List<SqlParameter> listStr = new List<SqlParameter>();
         public static DataTable dt;

@@ -12,11 +12,6 @@ namespace VueWebApi.DLL.DAL
 {
     public class SystemSettingDAL
     {
-        /// <summary>
-        /// Each method builds and returns its own local result object, which hides this shared
-        /// static field, so concurrent requests do not overwrite each other's results.
-        /// </summary>
-        public static ToMessage mes = new ToMessage();
         public static DataTable dt;
         public static string strProcName = "";
         public static bool res;
