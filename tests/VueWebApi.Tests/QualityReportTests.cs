@@ -233,10 +233,12 @@ public class QualityReportTests
         var rows = await Page(api, R + "PeopleSalaryReportSearch", "stepcode", ("wocode", s.Wo));
         Same(new[] { "下料:工人一:45", "装配:工人一:175", "装配:工人二:175" },
             rows.Select(r => $"{((string)r["stepname"]).Replace(s.X, "")}:{((string)r["username"]).Replace(s.X, "")}:{(decimal)r["moneys"]:0}"));
-        Assert.Single(await Page(api, R + "PeopleSalaryReportSearch", "stepcode", ("partcode", s.P), ("partname", s.X), ("stepname", "装配"), ("reportname", "工人二" + s.X), ("reportdate", Days)));
+        Assert.Single(await Page(api, R + "PeopleSalaryReportSearch", "stepcode", ("partcode", s.P), ("partname", s.X), ("stepname", "装配"), ("groupcode", s.G), ("reportname", "工人二" + s.X), ("reportdate", Days)));
+        Assert.Empty(await Page(api, R + "PeopleSalaryReportSearch", "stepcode", ("wocode", s.Wo), ("groupcode", s.G + "2")));
 
-        var sheet = await Export(api, R + "PeopleSalaryReportExcelSearch", ("wocode", s.Wo), ("stepname", "装配"));
+        var sheet = await Export(api, R + "PeopleSalaryReportExcelSearch", ("wocode", s.Wo), ("stepname", "装配"), ("groupcode", s.G));
         Same(new[] { "工人一" + s.X, "工人二" + s.X }, sheet.Select(r => r["报工人员"]));
+        Assert.Empty(await Export(api, R + "PeopleSalaryReportExcelSearch", ("wocode", s.Wo), ("groupcode", s.G + "2")));
     }
 
     [Fact]

@@ -521,6 +521,11 @@ namespace VueWebApi.DLL.DAL
                     where += "and S.stepname like '%'+@stepname+'%' ";
                     dynamicParameters.Add("@stepname", stepname);
                 }
+                if (groupcode != "" && groupcode != null)
+                {
+                    where += "and U.usergroup_code=@groupcode ";
+                    dynamicParameters.Add("@groupcode", groupcode);
+                }
                 if (reportname != "" && reportname != null)
                 {
                     where += "and U.username like '%'+@reportname+'%' ";
@@ -599,6 +604,11 @@ namespace VueWebApi.DLL.DAL
                 {
                     where += "and S.stepname like '%'+@stepname+'%' ";
                     dynamicParameters.Add("@stepname", stepname);
+                }
+                if (groupcode != "" && groupcode != null)
+                {
+                    where += "and U.usergroup_code=@groupcode ";
+                    dynamicParameters.Add("@groupcode", groupcode);
                 }
                 if (reportname != "" && reportname != null)
                 {
