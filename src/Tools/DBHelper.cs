@@ -296,9 +296,7 @@ namespace VueWebApi.Tools
             catch (Exception ex)
             {
                 LogHelper.WriteLog(ex);
-                // Failure returns an empty Hashtable, not null. Callers looking up keys in it get
-                // null values rather than an error.
-                return new Hashtable();
+                throw ex;
             }
             finally
             {
